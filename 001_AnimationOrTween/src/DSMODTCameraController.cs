@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public abstract class DSMODTCameraController : MonoBehaviour
+{
+    internal float MouseSensitivity = 1;
+
+    protected Vector3 _lastFocus;
+
+    internal void FocusOn(GameObject gameObject)
+    {
+        var renderer = gameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+        _lastFocus = renderer.bounds.center;
+
+        Refocus();
+    }
+
+    internal abstract void Refocus();
+}

@@ -1,0 +1,5 @@
+internal class ObjFiles
+{
+	internal Flver Mesh;
+	internal Tpf Textures;
+}

@@ -1,0 +1,3264 @@
+#pragma warning disable 1591
+
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+
+namespace Havok
+{
+
+internal unsafe partial class Module1 {
+
+	[FixedAddressValueType]
+	internal static int exitStarted;
+	[FixedAddressValueType]
+	internal static f.Progress.State firstProgressState;
+	[FixedAddressValueType]
+	internal static bool initializedFlag;
+	[FixedAddressValueType]
+	internal static f.Progress.State secondProgressState;
+	[FixedAddressValueType]
+	internal static int exitEnabled;
+	[FixedAddressValueType]
+	internal static f.Progress.State thirdProgressState;
+	[FixedAddressValueType]
+	internal static f.Progress.State fourthProgressState;
+	[FixedAddressValueType]
+	internal static uint __exit_list_size_app_domain;
+	[FixedAddressValueType]
+	internal static delegate*<void>* __onexitbegin_app_domain;
+	[FixedAddressValueType]
+	internal static delegate*<void>* __onexitend_app_domain;
+	[FixedAddressValueType]
+	internal static void* lockHandle;
+	[FixedAddressValueType]
+	internal static int lockCount;
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_700(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_2011_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_2010_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_2010_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_2010_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_710(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_710(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_660(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_2011_3(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_2011_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_2011_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_2011_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_710(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_Legacy(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_2010_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_2010_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_2010_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_2010_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_700(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_2011_2(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_2011_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_2010_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_660(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_2012_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_660(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_2012_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_2011_3(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_2011_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_700(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCollidePatches_700(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_Legacy(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_2011_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_710(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_2012_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_Legacy(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerPhysicsPatches_660(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_Legacy(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_2012_1(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerAnimationPatches_2011_3(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void registerCommonPatches_2011_3(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4Finalize(hkVector4* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4SetAddMul(hkVector4* p0, hkVector4* p1, hkVector4* p2, hkSimdReal* p3);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4SetAddMul(hkVector4* p0, hkVector4* p1, hkVector4* p2, hkVector4* p3);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4SetInverseRotation(hkVector4* p0, hkVector4* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4SetNeg(hkVector4* p0, hkVector4* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4Assign(hkVector4* p0, hkVector4* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void EnsureDenormalsFlushed();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4SetReciprocal(__m128* p0, hkVector4* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void CopyTransforms(hkQsTransform* p0, hkQsTransform* p1, int p2);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkaDefaultAnimationControl* DefaultAnimationControlConstruct(hkaDefaultAnimationControl* p0, hkaAnimationBinding* p1, hkBool p2, int p3);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkResult* ArrayReserveNative(hkResult* p0, hkMemoryAllocator* p1, void* p2, int p3, int p4);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void ArrayReserveMoreNative(hkMemoryAllocator* p0, void* p1, int p2);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpAccurateInertiaTensorComputer_registerSelf();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void ClearVersionPatches(hkVersionPatchManager* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpContinuousSimulation_registerSelf();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkQsTransform* PoseGetBoneTransform(hkaPose* p0, int p1);
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* LocalAlloc(uint p0, uint p1) ;
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpMultiThreadedSimulation_registerSelf();
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void delete(void* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpSampledHeightField_registerAllRayCastFunctions();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpHeightFieldAgent_registerSelf();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkaAnimatedSkeleton* AnimatedSkeletonConstruct(hkaAnimatedSkeleton* p0, hkaSkeleton* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void AnimatedSkeletonAddControl(hkaAnimatedSkeleton* p0, hkaAnimationControl* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkxAttributeHolder* AttributeHolderCopy(hkxAttributeHolder* p0, hkxAttributeHolder* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void AttributeHolderDestruct(hkxAttributeHolder* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkFeature_serializeDeprecatedPre700();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpTreeBroadPhase_registerSelf();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkObjectResource* LoadObjectResource(void* p0, int p1, hkSerializeUtil.ErrorDetails* p2, hkSerializeUtil.LoadOptions p3);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkObjectResource* LoadObjectResource(sbyte* p0, hkSerializeUtil.ErrorDetails* p1, hkSerializeUtil.LoadOptions p2);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkp3AxisSweep_registerSelf();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkMemoryRouter* InitFreeListMemorySystem(hkMemoryAllocator* p0, hkMemorySystem.FrameInfo* p1, hkFreeListAllocator.Cinfo* p2, hkFreeListMemorySystem.SetupFlags p3);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkResult* InitSystemResult(hkResult* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkStringPtr* StringPtrConstruct(hkStringPtr* p0, hkStringPtr* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkStringPtr* StringPtrConstruct(hkStringPtr* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void StringPtrDestruct(hkStringPtr* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkStringPtr* StringPtrAssign(hkStringPtr* p0, hkStringPtr* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkxAttributeGroup* AttributeGroupCopy(hkxAttributeGroup* p0, hkxAttributeGroup* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkMemorySystem.FrameInfo* FrameInfoConstruct(hkMemorySystem.FrameInfo* p0, int p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkResult* QuitSystemResult(hkResult* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Vector4RotateInverse(hkVector4* p0, hkQuaternion* p1, hkVector4* p2);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void hkpSimulation_registerSelf();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static sbyte* ClassGetName(hkClass* p0);
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* TlsGetValue(uint p0) ;
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void AddReference(hkReferencedObject* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void RemoveReference(hkReferencedObject* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkClass* GetRootContainerClass();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* FindObjectByType(hkRootLevelContainer* p0, sbyte* p1, void* p2);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* _getFiberPtrId();
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void _amsg_exit(int value) ;
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void __security_init_cookie();
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void Sleep(uint p0) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void anr(string message, Exception innerException) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void anr(string message) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void ans() ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void ant(Exception innerException, Exception exception) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void anu(EventHandler h) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void _cexit() ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void terminate() ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static int __FrameUnwindFilter(_EXCEPTION_POINTERS* info) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* _encode_pointer(void* ptr) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* _decode_pointer(void* ptr) ;
+
+	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void* _encoded_null() ;
+
+
+	internal static CustomMeshParameter* CustomMeshParameterConstruct(CustomMeshParameter* a) {
+		return a;
+	}
+
+	internal static void CustomMeshParameterDestruct(CustomMeshParameter* a) {
+	}
+
+	internal static CustomParamStorageExtendedMeshShape* CustomParamStorageConstruct(CustomParamStorageExtendedMeshShape* a) {
+		return a;
+	}
+
+	internal static void CustomParamStorageDestruct(CustomParamStorageExtendedMeshShape* a) {
+	}
+
+	internal static hkBool* BoolConstruct(hkBool* a) {
+		return a;
+	}
+
+	internal static hkBool* BoolConstruct(hkBool* a, [MarshalAs (UnmanagedType.U1)] bool b) {
+		*(sbyte*)a = (sbyte)(b ? 1 : 0);
+		return a;
+	}
+
+	internal static hkResult* ResultConstruct(hkResult* a, hkResultEnum b) {
+		*(int*)a = (int)b;
+		return a;
+	}
+
+	internal static hkMemoryAllocator* GetHeapAllocator(hkMemoryRouter* a) {
+		return (hkMemoryAllocator*)(*(int*)((byte*)a + 44));
+	}
+
+	internal static void BaseObjectDestruct(hkBaseObject* a) {
+	}
+
+	internal static void* @new(uint __unnamed000, hkPlacementNewArg* p) {
+		return (void*)p;
+	}
+
+	internal static void delete(void* a, hkPlacementNewArg* b) {
+	}
+
+	[SpecialName]
+	internal static hkRefVariant* RefVariantCopyConstruct(hkRefVariant* a, hkRefVariant* other) {
+		uint value = (uint)(*(int*)other);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)other;
+		return a;
+	}
+
+	internal static void RefVariantAssign(hkRefVariant* a, hkRefVariant* other) {
+		if (a != other)
+		{
+			hkReferencedObject* tmp = (hkReferencedObject*)(*(int*)other);
+			if (tmp != null)
+			{
+				AddReference(tmp);
+			}
+			uint old = (uint)(*(int*)a);
+			if (old != 0u)
+			{
+				RemoveReference((hkReferencedObject*)old);
+			}
+			*(int*)a = (int)tmp;
+		}
+	}
+
+	internal static hkVector4* Vector4Construct(hkVector4* a) {
+		return a;
+	}
+
+	internal static hkSimdReal* SimdRealConstruct(hkSimdReal* a) {
+		return a;
+	}
+
+	internal static void AddMul(hkVector4* c, hkVector4* a, hkVector4* b) {
+		Vector4SetAddMul(c, c, a, b);
+	}
+
+	internal static void AddMul(hkVector4* b, hkVector4* a, hkSimdReal* r) {
+		Vector4SetAddMul(b, b, a, r);
+	}
+
+	internal static void AddMul(hkVector4* b, hkSimdReal* r, hkVector4* a) {
+		Vector4SetAddMul(b, b, a, r);
+	}
+
+	internal static hkVector4* QuaternionGetVector(hkQuaternion* a) {
+		return (hkVector4*)a;
+	}
+
+	internal static void QuaternionAssign(hkQuaternion* a, hkQuaternion* q) {
+		Vector4Assign((hkVector4*)a, (hkVector4*)q);
+	}
+
+	internal static hkVector4* QsTransformGetTranslation(hkQsTransform* a) {
+		return (hkVector4*)a;
+	}
+
+	internal static hkQuaternion* QsTransformGetRotation(hkQsTransform* a) {
+		return (hkQuaternion*)((byte*)a + 16);
+	}
+
+	internal static hkVector4* QsTransformGetScale(hkQsTransform* a) {
+		return (hkVector4*)((byte*)a + 32);
+	}
+
+	internal static void QsTransformSetInverse(hkQsTransform* a, hkQsTransform* t) {
+		hkQsTransform* tmpscale;
+		hkQsTransform* tmprotation = (hkQsTransform*)((byte*)t + 16);
+		Vector4RotateInverse((hkVector4*)a, (hkQuaternion*)tmprotation, (hkVector4*)t);
+		Vector4SetNeg((hkVector4*)a, (hkVector4*)a);
+		Vector4SetInverseRotation((hkVector4*)((byte*)a + 16), (hkVector4*)tmprotation);
+		tmpscale = (hkQsTransform*)((byte*)a + 32);
+		Vector4SetReciprocal((__m128*)tmpscale, (hkVector4*)((byte*)t + 32));
+		Vector4Finalize((hkVector4*)tmpscale);
+	}
+
+	internal static sbyte* StringPtrGetString(hkStringPtr* a) {
+		return (sbyte*)(*(int*)a & -2);
+	}
+
+	internal static void PlatformInit() {
+	}
+
+	internal static hkMemoryRouter* InitMemoryRouter(hkMemoryAllocator* memoryAllocator, hkMemorySystem.FrameInfo* info) {
+		return InitFreeListMemorySystem(memoryAllocator, info, null, (hkFreeListMemorySystem.SetupFlags)5);
+	}
+
+	internal static void RefVariantDestruct(hkRefVariant* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	[SpecialName]
+	internal static hkBitField* BitFieldConstruct(hkBitField* a, hkBitField* b) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void AnimationControlSetLocalTime(hkaAnimationControl* a, float lTime) {
+		*(float*)((byte*)a + 8) = lTime;
+	}
+
+	internal static hkaSkeleton* AnimatedSkeletonGetSkeleton(hkaAnimatedSkeleton* a) {
+		return (hkaSkeleton*)(*(int*)((byte*)a + 28));
+	}
+
+	internal static hkQsTransform* QsTransformAssign(hkQsTransform* a, hkQsTransform* b) {
+		Vector4Assign((hkVector4*)a, (hkVector4*)b);
+		Vector4Assign((hkVector4*)((byte*)a + 16), (hkVector4*)((byte*)b + 16));
+		Vector4Assign((hkVector4*)((byte*)a + 32), (hkVector4*)((byte*)b + 32));
+		return a;
+	}
+
+	internal static bk* PoseGetTransforms(hkaPose* a) {
+		return (bk*)((byte*)a + 44);
+	}
+
+	[SpecialName]
+	internal static hkSubString* SubStringAssign(hkSubString* a, hkSubString* rhs) {
+		*(int*)a = *(int*)rhs;
+		*(int*)((byte*)a + 4) = *(int*)((byte*)rhs + 4);
+		return a;
+	}
+
+	internal static void IncrementDataRefCount(hkDataRefCounted* a) {
+		*(int*)((byte*)a + 8) = *(int*)((byte*)a + 8) + 1;
+	}
+
+	internal static void IncrementDataRefCounts(hkDataRefCounted* a) {
+		*(short*)((byte*)a + 6) = (short)(*(short*)((byte*)a + 6) + 1);
+		*(int*)((byte*)a + 8) = *(int*)((byte*)a + 8) + 1;
+	}
+
+	[SpecialName]
+	internal static hkDataObject* DataObjectCopyConstruct(hkDataObject* a, hkDataObject* o) {
+		int tmp = *(int*)o;
+		*(int*)a = tmp;
+		if (tmp != 0)
+		{
+			hkDataRefCounted* counted = (hkDataRefCounted*)tmp;
+			*(short*)((byte*)counted + 6) = (short)(*(short*)((byte*)counted + 6) + 1);
+			*(int*)((byte*)counted + 8) = *(int*)((byte*)counted + 8) + 1;
+		}
+		return a;
+	}
+
+	internal static int VersionPatchManagerGetCount(hkVersionPatchManager* a) {
+		return *(int*)((byte*)a + 16);
+	}
+
+	internal static void RegisterVersionPatches() {
+		hkVersionPatchManager* versionPatchManager = rj;
+		registerCommonPatches_Legacy(versionPatchManager);
+		registerCollidePatches_Legacy(versionPatchManager);
+		registerAnimationPatches_Legacy(versionPatchManager);
+		registerPhysicsPatches_Legacy(versionPatchManager);
+		registerCommonPatches_660(versionPatchManager);
+		registerCollidePatches_660(versionPatchManager);
+		registerAnimationPatches_660(versionPatchManager);
+		registerPhysicsPatches_660(versionPatchManager);
+		registerCommonPatches_700(versionPatchManager);
+		registerCollidePatches_700(versionPatchManager);
+		registerAnimationPatches_700(versionPatchManager);
+		registerPhysicsPatches_700(versionPatchManager);
+		registerCommonPatches_710(versionPatchManager);
+		registerCollidePatches_710(versionPatchManager);
+		registerAnimationPatches_710(versionPatchManager);
+		registerPhysicsPatches_710(versionPatchManager);
+		registerCommonPatches_2010_1(versionPatchManager);
+		registerCollidePatches_2010_1(versionPatchManager);
+		registerAnimationPatches_2010_1(versionPatchManager);
+		registerPhysicsPatches_2010_1(versionPatchManager);
+		registerCommonPatches_2010_2(versionPatchManager);
+		registerCollidePatches_2010_2(versionPatchManager);
+		registerAnimationPatches_2010_2(versionPatchManager);
+		registerPhysicsPatches_2010_2(versionPatchManager);
+		registerCommonPatches_2011_1(versionPatchManager);
+		registerCollidePatches_2011_1(versionPatchManager);
+		registerAnimationPatches_2011_1(versionPatchManager);
+		registerPhysicsPatches_2011_1(versionPatchManager);
+		registerCommonPatches_2011_2(versionPatchManager);
+		registerCollidePatches_2011_2(versionPatchManager);
+		registerAnimationPatches_2011_2(versionPatchManager);
+		registerPhysicsPatches_2011_2(versionPatchManager);
+		registerCommonPatches_2011_3(versionPatchManager);
+		registerCollidePatches_2011_3(versionPatchManager);
+		registerAnimationPatches_2011_3(versionPatchManager);
+		registerPhysicsPatches_2011_3(versionPatchManager);
+		registerCommonPatches_2012_1(versionPatchManager);
+		registerCollidePatches_2012_1(versionPatchManager);
+		registerAnimationPatches_2012_1(versionPatchManager);
+		registerPhysicsPatches_2012_1(versionPatchManager);
+	}
+
+	internal static void RegisterFeatures() {
+		hkFeature_serializeDeprecatedPre700();
+		if (*(int*)((byte*)rj + 16) > 0)
+		{
+			ClearVersionPatches(rj);
+		}
+		RegisterVersionPatches();
+		hkpHeightFieldAgent_registerSelf();
+		hkpSimulation_registerSelf();
+		hkpContinuousSimulation_registerSelf();
+		hkpMultiThreadedSimulation_registerSelf();
+		hkpAccurateInertiaTensorComputer_registerSelf();
+		hkp3AxisSweep_registerSelf();
+		hkpTreeBroadPhase_registerSelf();
+		hkpSampledHeightField_registerAllRayCastFunctions();
+	}
+
+	internal static void RegisterFirstExitHandler() {
+		_atexit_m((delegate*<void>)&wa);
+	}
+
+	internal static void RegisterSecondExitHandler() {
+		_atexit_m((delegate*<void>)&wc);
+	}
+
+	internal static hkSerializeUtil.LoadOptions* LoadOptionsConstruct(hkSerializeUtil.LoadOptions* a, hkSerializeUtil.LoadOptionBits b) {
+		*(int*)a = (int)b;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = 0;
+		return a;
+	}
+
+	internal static hkMemoryRouter* GetThreadMemoryRouter(bp* a) {
+		return (hkMemoryRouter*)TlsGetValue((uint)(*(int*)a));
+	}
+
+	internal static cg* ArrayConstruct(cg* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static cm* ArrayConstruct(cm* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static cn* ArrayConstruct(cn* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static co* ArrayConstruct(co* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static bk* ArrayConstruct(bk* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static cp* ArrayConstruct(cp* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static cq* ArrayConstruct(cq* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static cr* ArrayConstruct(cr* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static da* ArrayConstruct(da* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static de* ArrayConstruct(de* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static dy* ArrayConstruct(dy* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static dz* ArrayConstruct(dz* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static ea* ArrayConstruct(ea* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static eb* ArrayConstruct(eb* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static ec* ArrayConstruct(ec* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static hkVersionPatchManager* GetVersionPatchManager() {
+		return rj;
+	}
+
+	internal static eh* ArrayConstruct(eh* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static ei* ArrayConstruct(ei* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static em* IntValueConstruct(em* a, int s) {
+		*(int*)a = s;
+		return a;
+	}
+
+	[SpecialName]
+	internal static fz* RefPtrCopyConstruct(fz* a, fz* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(fz* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static void RefPtrSet(fz* a, hkReferencedObject* e) {
+		if (e != null)
+		{
+			AddReference(e);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = (int)e;
+	}
+
+	internal static hkReferencedObject* RefPtrGet(fz* a) {
+		return (hkReferencedObject*)(*(int*)a);
+	}
+
+	internal static hkReferencedObject* RefPtrArrow(fz* a) {
+		return (hkReferencedObject*)(*(int*)a);
+	}
+
+	internal static hkVector4* MatrixGetColumn0(hkMatrix3* a) {
+		return (hkVector4*)a;
+	}
+
+	internal static hkVector4* MatrixGetColumn1(hkMatrix3* a) {
+		return (hkVector4*)((byte*)a + 16);
+	}
+
+	internal static hkVector4* MatrixGetColumn2(hkMatrix3* a) {
+		return (hkVector4*)((byte*)a + 32);
+	}
+
+	internal static hkVector4* TransformGetColumn0(hkTransform* a) {
+		return (hkVector4*)a;
+	}
+
+	internal static hkVector4* TransformGetColumn1(hkTransform* a) {
+		return (hkVector4*)((byte*)a + 16);
+	}
+
+	internal static hkVector4* TransformGetColumn2(hkTransform* a) {
+		return (hkVector4*)((byte*)a + 32);
+	}
+
+	internal static hkVector4* TransformGetTranslation(hkTransform* a) {
+		return (hkVector4*)((byte*)a + 48);
+	}
+
+	internal static void TransformSetColumn0(hkTransform* a, hkVector4* v) {
+		Vector4Assign((hkVector4*)a, v);
+	}
+
+	internal static void TransformSetColumn1(hkTransform* a, hkVector4* v) {
+		Vector4Assign((hkVector4*)((byte*)a + 16), v);
+	}
+
+	internal static void TransformSetColumn2(hkTransform* a, hkVector4* v) {
+		Vector4Assign((hkVector4*)((byte*)a + 32), v);
+	}
+
+	internal static void TransformSetTranslation(hkTransform* a, hkVector4* v) {
+		Vector4Assign((hkVector4*)((byte*)a + 48), v);
+	}
+
+	internal static gc* ArrayConstruct(gc* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(gc* a) {
+	}
+
+	internal static void RefPtrDestruct(ge* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static er* ArrayConstruct(er* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(er* a) {
+	}
+
+	internal static short* ArrayGetItem(er* a, int i) {
+		return (short*)(i * 2 + *(int*)a);
+	}
+
+	internal static short* ArrayGetItemConst(er* a, int i) {
+		return (short*)(i * 2 + *(int*)a);
+	}
+
+	internal static es* ArrayConstruct(es* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(es* a) {
+	}
+
+	internal static hkaBone* ArrayGetItem(es* a, int i) {
+		return (hkaBone*)(i * 8 + *(int*)a);
+	}
+
+	internal static int ArrayGetSize(es* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static et* ArrayConstruct(et* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(et* a) {
+	}
+
+	internal static hkQsTransform* ArrayGetItem(et* a, int i) {
+		return (hkQsTransform*)(i * 48 + *(int*)a);
+	}
+
+	internal static hkResult* ArrayReserveExact(et* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
+		{
+			ArrayReserveNative(b, alloc, (void*)a, n, 48);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static hkQsTransform* ArrayBegin(et* a) {
+		return (hkQsTransform*)(*(int*)a);
+	}
+
+	internal static eu* ArrayConstruct(eu* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(eu* a) {
+	}
+
+	internal static hkResult* ArrayReserveExact(eu* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
+		{
+			ArrayReserveNative(b, alloc, (void*)a, n, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static float* ArrayBegin(eu* a) {
+		return (float*)(*(int*)a);
+	}
+
+	internal static ev* ArrayConstruct(ev* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(ev* a) {
+	}
+
+	internal static int ArrayGetSize(ev* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static ew* ArrayConstruct(ew* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(ew* a) {
+	}
+
+	internal static int ArrayGetSize(ew* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static ex* ArrayConstruct(ex* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(ex* a) {
+	}
+
+	internal static int ArrayGetSize(ex* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	[SpecialName]
+	internal static gf* RefPtrCopyConstruct(gf* a, gf* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(gf* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static hkaAnimation* RefPtrGet(gf* a) {
+		return (hkaAnimation*)(*(int*)a);
+	}
+
+	internal static fd* ArrayConstruct(fd* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(fd* a) {
+	}
+
+	internal static fg* ArrayConstruct(fg* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(fg* a) {
+	}
+
+	internal static void ArrayClear(fg* a) {
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveExact(fg* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
+		{
+			ArrayReserveNative(b, alloc, (void*)a, n, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static hkaSkeleton* RefPtrGet(gm* a) {
+		return (hkaSkeleton*)(*(int*)a);
+	}
+
+	internal static fp* ArrayConstruct(fp* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(fp* a) {
+	}
+
+	internal static gm* ArrayGetItem(fp* a, int i) {
+		return (gm*)(i * 4 + *(int*)a);
+	}
+
+	internal static fq* ArrayConstruct(fq* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(fq* a) {
+	}
+
+	internal static gf* ArrayGetItem(fq* a, int i) {
+		return (gf*)(i * 4 + *(int*)a);
+	}
+
+	internal static fr* ArrayConstruct(fr* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(fr* a) {
+	}
+
+	internal static gn* ArrayGetItem(fr* a, int i) {
+		return (gn*)(i * 4 + *(int*)a);
+	}
+
+	internal static fs* ArrayConstruct(fs* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(fs* a) {
+	}
+
+	internal static ft* ArrayConstruct(ft* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(ft* a) {
+	}
+
+	internal static int ArrayGetSize(gr* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static gt* ArrayConstruct(gt* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(gt* a) {
+	}
+
+	internal static hkaSkeleton** ArrayGetItem(gt* a, int i) {
+		return (hkaSkeleton**)(i * 4 + *(int*)a);
+	}
+
+	internal static int ArrayGetSize(gt* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static gu* ArrayConstruct(gu* a) {
+		*(int*)a = 0;
+		*(int*)((byte*)a + 4) = 0;
+		*(int*)((byte*)a + 8) = int.MinValue;
+		return a;
+	}
+
+	internal static void ArrayDestruct(gu* a) {
+	}
+
+	internal static hkaAnimatedSkeleton** ArrayGetItem(gu* a, int i) {
+		return (hkaAnimatedSkeleton**)(i * 4 + *(int*)a);
+	}
+
+	internal static int ArrayGetSize(gu* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static hkaAnimationBinding* RefPtrGet(gn* a) {
+		return (hkaAnimationBinding*)(*(int*)a);
+	}
+
+	internal static hkVector4* MatrixGetColumn3(hkMatrix3* a) {
+		return (hkVector4*)((byte*)a + 48);
+	}
+
+	internal static void MatrixSetColumn0(hkMatrix3* a, hkVector4* c) {
+		Vector4Assign((hkVector4*)a, c);
+	}
+
+	internal static void MatrixSetColumn1(hkMatrix3* a, hkVector4* c) {
+		Vector4Assign((hkVector4*)((byte*)a + 16), c);
+	}
+
+	internal static void MatrixSetColumn2(hkMatrix3* a, hkVector4* c) {
+		Vector4Assign((hkVector4*)((byte*)a + 32), c);
+	}
+
+	internal static void MatrixSetColumn3(hkMatrix3* a, hkVector4* c) {
+		Vector4Assign((hkVector4*)((byte*)a + 48), c);
+	}
+
+	internal static int ArrayGetCapacity(et* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(et* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 48);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void ConstructItems(hkQsTransform* t, int n, ap __unnamed002) {
+	}
+
+	internal static void DestructItems(hkQsTransform* t, int n, ap __unnamed002) {
+	}
+
+	internal static int ArrayGetCapacity(eu* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(eu* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void DestructItems(float* t, int n, ap __unnamed002) {
+	}
+
+	internal static void ConstructItems(float* t, int n, float* tcopy, ap __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				*(float*)((byte*)t + k * 4) = *tcopy;
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static hkaAnimation* RefPtrArrow(gf* a) {
+		return (hkaAnimation*)(*(int*)a);
+	}
+
+	internal static int ArrayGetCapacity(fg* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(fg* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void ConstructItems(uint* t, int n, ap __unnamed002) {
+	}
+
+	internal static void DestructItems(uint* t, int n, ap __unnamed002) {
+	}
+
+	internal static hkaSkeleton* RefPtrArrow(gm* a) {
+		return (hkaSkeleton*)(*(int*)a);
+	}
+
+	internal static int ArrayGetCapacity(gt* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(gt* a) {
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static void ConstructItems(hkaSkeleton** t, int n, hkaSkeleton** tcopy, ap __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				*(int*)((byte*)t + k * 4) = *(int*)tcopy;
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetCapacity(gu* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(gu* a) {
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static void ConstructItems(hkaAnimatedSkeleton** t, int n, hkaAnimatedSkeleton** tcopy, ap __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				*(int*)((byte*)t + k * 4) = *(int*)tcopy;
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static ib* RefPtrConstruct(ib* a) {
+		*(int*)a = 0;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(ib* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static hkObjectResource* RefPtrGet(ib* a) {
+		return (hkObjectResource*)(*(int*)a);
+	}
+
+	internal static void RefPtrSet(ib* a, hkObjectResource* e) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u && !((int)old == (int)e))
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = (int)e;
+	}
+
+	internal static hkObjectResource* RefPtrArrow(ib* a) {
+		return (hkObjectResource*)(*(int*)a);
+	}
+
+	internal static hkaAnimationBinding* RefPtrArrow(gn* a) {
+		return (hkaAnimationBinding*)(*(int*)a);
+	}
+
+	internal static hkBuiltinTypeRegistry* GetBuiltinTypeRegistry() {
+		return sg;
+	}
+
+	internal static int ArrayGetSize(gc* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(gc* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(gc* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 12);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(hkRootLevelContainer.NamedVariant* dst, hkRootLevelContainer.NamedVariant* src, int n) {
+		if (0 < n)
+		{
+			hkRootLevelContainer.NamedVariant* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				NamedVariantAssign(end, (hkRootLevelContainer.NamedVariant*)((byte*)end + srcOffset));
+				end = (hkRootLevelContainer.NamedVariant*)((byte*)end + 12);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void ConstructItems(hkRootLevelContainer.NamedVariant* t, int n, hkRootLevelContainer.NamedVariant* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				hkRootLevelContainer.NamedVariant* item = (hkRootLevelContainer.NamedVariant*)((byte*)t + k * 12);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						ait(item, (hkRootLevelContainer.NamedVariant*)((byte*)tcopy + k * 12));
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 12));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetSize(er* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(er* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(er* a) {
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static void CopyItems(short* dst, short* src, int n) {
+		if (0 < n)
+		{
+			short* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				*end = *(short*)((byte*)end + srcOffset);
+				end = (short*)((byte*)end + 2);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static int ArrayGetCapacity(es* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(es* a) {
+		var k = *(int*)((byte*)a + 4);
+		hkaBone* items = (hkaBone*)(*(int*)a);
+		var index = k - 1;
+		if (index >= 0)
+		{
+			var item = (hkaBone*)((byte*)items + index * 8);
+			do
+			{
+				StringPtrDestruct((hkStringPtr*)item);
+				index = index - 1;
+				item = (hkaBone*)((byte*)item - 8);
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(es* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 8);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void DestructItems(hkaBone* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			var item = (hkaBone*)((byte*)t + index * 8);
+			do
+			{
+				StringPtrDestruct((hkStringPtr*)item);
+				index = index - 1;
+				item = (hkaBone*)((byte*)item - 8);
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static int ArrayGetSize(et* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static void ArrayClear(et* a) {
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static int ArrayGetSize(eu* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static void ArrayClear(eu* a) {
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static void CopyItems(float* dst, float* src, int n) {
+		if (0 < n)
+		{
+			float* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				*end = *(float*)((byte*)end + srcOffset);
+				end = (float*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static int ArrayGetCapacity(ev* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(ev* a) {
+		hkStringPtr* items = (hkStringPtr*)(*(int*)a);
+		var index = *(int*)((byte*)a + 4) - 1;
+		if (index >= 0)
+		{
+			var item = (hkStringPtr*)((byte*)items + index * 4);
+			do
+			{
+				StringPtrDestruct(item);
+				index = index - 1;
+				item = (hkStringPtr*)((byte*)item - 4);
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(ev* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(hkStringPtr* dst, hkStringPtr* src, int n) {
+		if (0 < n)
+		{
+			hkStringPtr* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				StringPtrAssign(end, (hkStringPtr*)((byte*)end + srcOffset));
+				end = (hkStringPtr*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(hkStringPtr* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			var item = (hkStringPtr*)((byte*)t + index * 4);
+			do
+			{
+				StringPtrDestruct(item);
+				index = index - 1;
+				item = (hkStringPtr*)((byte*)item - 4);
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static void ConstructItems(hkStringPtr* t, int n, hkStringPtr* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				hkStringPtr* item = (hkStringPtr*)((byte*)t + k * 4);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						StringPtrConstruct(item, (hkStringPtr*)((byte*)tcopy + k * 4));
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 4));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetCapacity(ew* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(ew* a) {
+		var count = *(int*)((byte*)a + 4);
+		hkaSkeleton.LocalFrameOnBone* items = (hkaSkeleton.LocalFrameOnBone*)(*(int*)a);
+		var index = count - 1;
+		if (index >= 0)
+		{
+			var item = (hkaSkeleton.LocalFrameOnBone*)((byte*)items + index * 8);
+			do
+			{
+				uint old = (uint)(*(int*)item);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)item = 0;
+				index = index - 1;
+				item = (hkaSkeleton.LocalFrameOnBone*)((byte*)item - 8);
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(ew* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 8);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(hkaSkeleton.LocalFrameOnBone* dst, hkaSkeleton.LocalFrameOnBone* src, int n) {
+		if (0 < n)
+		{
+			hkaSkeleton.LocalFrameOnBone* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				int value = *(int*)((byte*)end + srcOffset);
+				if (value != 0)
+				{
+					AddReference((hkReferencedObject*)value);
+				}
+				uint old = (uint)(*(int*)end);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)end = *(int*)((byte*)end + srcOffset);
+				*(short*)((byte*)end + 4) = *(short*)((byte*)end + srcOffset + 4);
+				end = (hkaSkeleton.LocalFrameOnBone*)((byte*)end + 8);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(hkaSkeleton.LocalFrameOnBone* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			var item = (hkaSkeleton.LocalFrameOnBone*)((byte*)t + index * 8);
+			do
+			{
+				uint old = (uint)(*(int*)item);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)item = 0;
+				index = index - 1;
+				item = (hkaSkeleton.LocalFrameOnBone*)((byte*)item - 8);
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static int ArrayGetCapacity(ex* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(ex* a) {
+		var count = *(int*)((byte*)a + 4);
+		hkaSkeleton.Partition* items = (hkaSkeleton.Partition*)(*(int*)a);
+		var index = count - 1;
+		if (index >= 0)
+		{
+			var item = (hkaSkeleton.Partition*)((byte*)items + index * 8);
+			do
+			{
+				StringPtrDestruct((hkStringPtr*)item);
+				index = index - 1;
+				item = (hkaSkeleton.Partition*)((byte*)item - 8);
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(ex* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 8);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(hkaSkeleton.Partition* dst, hkaSkeleton.Partition* src, int n) {
+		if (0 < n)
+		{
+			hkaSkeleton.Partition* end = src;
+			hkaSkeleton.Partition* dsti = (hkaSkeleton.Partition*)((byte*)dst + 4);
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				StringPtrAssign((hkStringPtr*)((byte*)dsti - 4), (hkStringPtr*)end);
+				*(short*)dsti = *(short*)((byte*)dsti + srcOffset);
+				*(short*)((byte*)dsti + 2) = *(short*)((byte*)end + 6);
+				end = (hkaSkeleton.Partition*)((byte*)end + 8);
+				dsti = (hkaSkeleton.Partition*)((byte*)dsti + 8);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(hkaSkeleton.Partition* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			var item = (hkaSkeleton.Partition*)((byte*)t + index * 8);
+			do
+			{
+				StringPtrDestruct((hkStringPtr*)item);
+				index = index - 1;
+				item = (hkaSkeleton.Partition*)((byte*)item - 8);
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static int ArrayGetCapacity(fd* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static int ArrayGetSize(fp* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(fp* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(fp* a) {
+		int items = *(int*)a;
+		var index = *(int*)((byte*)a + 4) - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)(items + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)(items + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(fp* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(gm* dst, gm* src, int n) {
+		if (0 < n)
+		{
+			gm* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				int value = *(int*)((byte*)end + srcOffset);
+				if (value != 0)
+				{
+					AddReference((hkReferencedObject*)value);
+				}
+				uint old = (uint)(*(int*)end);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)end = *(int*)((byte*)end + srcOffset);
+				end = (gm*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(gm* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)((byte*)t + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)((byte*)t + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static void ConstructItems(gm* t, int n, gm* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				gm* item = (gm*)((byte*)t + k * 4);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						uint value = (uint)(*(int*)((byte*)tcopy + k * 4));
+						if (value != 0u)
+						{
+							AddReference((hkReferencedObject*)value);
+						}
+						*(int*)item = *(int*)((byte*)tcopy + k * 4);
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 4));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetSize(fq* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(fq* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(fq* a) {
+		int items = *(int*)a;
+		var index = *(int*)((byte*)a + 4) - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)(items + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)(items + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(fq* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(gf* dst, gf* src, int n) {
+		if (0 < n)
+		{
+			gf* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				int value = *(int*)((byte*)end + srcOffset);
+				if (value != 0)
+				{
+					AddReference((hkReferencedObject*)value);
+				}
+				uint old = (uint)(*(int*)end);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)end = *(int*)((byte*)end + srcOffset);
+				end = (gf*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(gf* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)((byte*)t + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)((byte*)t + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static void ConstructItems(gf* t, int n, gf* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				gf* item = (gf*)((byte*)t + k * 4);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						uint value = (uint)(*(int*)((byte*)tcopy + k * 4));
+						if (value != 0u)
+						{
+							AddReference((hkReferencedObject*)value);
+						}
+						*(int*)item = *(int*)((byte*)tcopy + k * 4);
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 4));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetSize(fr* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(fr* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(fr* a) {
+		int items = *(int*)a;
+		var index = *(int*)((byte*)a + 4) - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)(items + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)(items + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(fr* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(gn* dst, gn* src, int n) {
+		if (0 < n)
+		{
+			gn* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				int value = *(int*)((byte*)end + srcOffset);
+				if (value != 0)
+				{
+					AddReference((hkReferencedObject*)value);
+				}
+				uint old = (uint)(*(int*)end);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)end = *(int*)((byte*)end + srcOffset);
+				end = (gn*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(gn* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)((byte*)t + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)((byte*)t + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static void ConstructItems(gn* t, int n, gn* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				gn* item = (gn*)((byte*)t + k * 4);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						uint value = (uint)(*(int*)((byte*)tcopy + k * 4));
+						if (value != 0u)
+						{
+							AddReference((hkReferencedObject*)value);
+						}
+						*(int*)item = *(int*)((byte*)tcopy + k * 4);
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 4));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetSize(fs* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(fs* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(fs* a) {
+		int items = *(int*)a;
+		var index = *(int*)((byte*)a + 4) - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)(items + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)(items + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(fs* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(ig* dst, ig* src, int n) {
+		if (0 < n)
+		{
+			ig* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				int value = *(int*)((byte*)end + srcOffset);
+				if (value != 0)
+				{
+					AddReference((hkReferencedObject*)value);
+				}
+				uint old = (uint)(*(int*)end);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)end = *(int*)((byte*)end + srcOffset);
+				end = (ig*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(ig* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)((byte*)t + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)((byte*)t + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static void ConstructItems(ig* t, int n, ig* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				ig* item = (ig*)((byte*)t + k * 4);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						uint value = (uint)(*(int*)((byte*)tcopy + k * 4));
+						if (value != 0u)
+						{
+							AddReference((hkReferencedObject*)value);
+						}
+						*(int*)item = *(int*)((byte*)tcopy + k * 4);
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 4));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static int ArrayGetSize(ft* a) {
+		return *(int*)((byte*)a + 4);
+	}
+
+	internal static int ArrayGetCapacity(ft* a) {
+		return *(int*)((byte*)a + 8) & 1073741823;
+	}
+
+	internal static void ArrayClear(ft* a) {
+		int items = *(int*)a;
+		var index = *(int*)((byte*)a + 4) - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)(items + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)(items + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+		*(int*)((byte*)a + 4) = 0;
+	}
+
+	internal static hkResult* ArrayReserveGrowing(ft* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
+		if (m_limit < n)
+		{
+			int newNum;
+			if (n < (m_limit << 1))
+			{
+				newNum = m_limit << 1;
+			}
+			else
+			{
+				newNum = n;
+			}
+			ArrayReserveNative(b, alloc, (void*)a, newNum, 4);
+			return b;
+		}
+		*(int*)b = 0;
+		return b;
+	}
+
+	internal static void CopyItems(ih* dst, ih* src, int n) {
+		if (0 < n)
+		{
+			ih* end = dst;
+			int srcOffset = (int)((byte*)src - (byte*)dst);
+			var k = n;
+			do
+			{
+				int value = *(int*)((byte*)end + srcOffset);
+				if (value != 0)
+				{
+					AddReference((hkReferencedObject*)value);
+				}
+				uint old = (uint)(*(int*)end);
+				if (old != 0u)
+				{
+					RemoveReference((hkReferencedObject*)old);
+				}
+				*(int*)end = *(int*)((byte*)end + srcOffset);
+				end = (ih*)((byte*)end + 4);
+				k--;
+			}
+			while (k > 0);
+		}
+	}
+
+	internal static void DestructItems(ih* t, int n, aq __unnamed002) {
+		var index = n - 1;
+		if (index >= 0)
+		{
+			do
+			{
+				int item = *(int*)((byte*)t + index * 4);
+				if (item != 0)
+				{
+					RemoveReference((hkReferencedObject*)item);
+				}
+				*(int*)((byte*)t + index * 4) = 0;
+				index = index - 1;
+			}
+			while (index >= 0);
+		}
+	}
+
+	internal static void ConstructItems(ih* t, int n, ih* tcopy, aq __unnamed003) {
+		var k = 0;
+		if (0 < n)
+		{
+			do
+			{
+				ih* item = (ih*)((byte*)t + k * 4);
+				var constructed = false;
+				try
+				{
+					if (item != null)
+					{
+						uint value = (uint)(*(int*)((byte*)tcopy + k * 4));
+						if (value != 0u)
+						{
+							AddReference((hkReferencedObject*)value);
+						}
+						*(int*)item = *(int*)((byte*)tcopy + k * 4);
+					}
+					constructed = true;
+				}
+				finally
+				{
+					if (!constructed)
+					{
+						delete((void*)item, (hkPlacementNewArg*)((byte*)t + k * 4));
+					}
+				}
+				k = k + 1;
+			}
+			while (k < n);
+		}
+	}
+
+	internal static void DestructItems(hkaSkeleton** t, int n, ap __unnamed002) {
+	}
+
+	internal static void DestructItems(hkaAnimatedSkeleton** t, int n, ap __unnamed002) {
+	}
+
+	internal static hkObjectResource* RefPtrValue(ib* a) {
+		return (hkObjectResource*)(*(int*)a);
+	}
+
+	internal static hkRootLevelContainer.NamedVariant* NamedVariantAssign(hkRootLevelContainer.NamedVariant* a, hkRootLevelContainer.NamedVariant* b) {
+		StringPtrAssign((hkStringPtr*)a, (hkStringPtr*)b);
+		StringPtrAssign((hkStringPtr*)((byte*)a + 4), (hkStringPtr*)((byte*)b + 4));
+		hkRefVariant* source = (hkRefVariant*)((byte*)b + 8);
+		hkRefVariant* target = (hkRefVariant*)((byte*)a + 8);
+		if (target != source)
+		{
+			hkReferencedObject* value = (hkReferencedObject*)(*(int*)source);
+			if (value != null)
+			{
+				AddReference(value);
+			}
+			uint old = (uint)(*(int*)target);
+			if (old != 0u)
+			{
+				RemoveReference((hkReferencedObject*)old);
+			}
+			*(int*)target = (int)value;
+		}
+		return a;
+	}
+
+	internal static hkaSkeleton.LocalFrameOnBone* LocalFrameOnBoneAssign(hkaSkeleton.LocalFrameOnBone* a, hkaSkeleton.LocalFrameOnBone* b) {
+		uint value = (uint)(*(int*)b);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)b;
+		*(short*)((byte*)a + 4) = *(short*)((byte*)b + 4);
+		return a;
+	}
+
+	internal static hkaSkeleton.Partition* PartitionAssign(hkaSkeleton.Partition* a, hkaSkeleton.Partition* b) {
+		StringPtrAssign((hkStringPtr*)a, (hkStringPtr*)b);
+		*(short*)((byte*)a + 4) = *(short*)((byte*)b + 4);
+		*(short*)((byte*)a + 6) = *(short*)((byte*)b + 6);
+		return a;
+	}
+
+	internal static void* RefPtrDestructAndReturn(gm* a, uint b) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+		return (void*)a;
+	}
+
+	internal static void* RefPtrDestructAndReturn(gf* a, uint b) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+		return (void*)a;
+	}
+
+	internal static void* RefPtrDestructAndReturn(gn* a, uint b) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+		return (void*)a;
+	}
+
+	internal static void* RefPtrDestructAndReturn(ig* a, uint b) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+		return (void*)a;
+	}
+
+	internal static void* RefPtrDestructAndReturn(ih* a, uint b) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+		return (void*)a;
+	}
+
+	internal static void BoneDestruct(hkaBone* a) {
+		StringPtrDestruct((hkStringPtr*)a);
+	}
+
+	internal static void LocalFrameOnBoneDestruct(hkaSkeleton.LocalFrameOnBone* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static void PartitionDestruct(hkaSkeleton.Partition* a) {
+		StringPtrDestruct((hkStringPtr*)a);
+	}
+
+	internal static void EmptyDelete1(void* a, uint b) {
+	}
+
+	internal static void EmptyDelete2(void* a, uint b) {
+	}
+
+	internal static void EmptyDelete3(void* a, uint b) {
+	}
+
+	internal static void EmptyDelete4(void* a, uint b) {
+	}
+
+	internal static void EmptyDelete5(void* a, uint b) {
+	}
+
+	internal static void DestructItems(short* t, int n, ap __unnamed002) {
+	}
+
+	[SpecialName]
+	internal static gm* RefPtrCopyConstruct(gm* a, gm* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(gm* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static void RefPtrAssign(gm* a, gm* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)rp;
+	}
+
+	internal static void RefPtrAssign(gf* a, gf* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)rp;
+	}
+
+	[SpecialName]
+	internal static gn* RefPtrCopyConstruct(gn* a, gn* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(gn* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static void RefPtrAssign(gn* a, gn* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)rp;
+	}
+
+	[SpecialName]
+	internal static ig* RefPtrCopyConstruct(ig* a, ig* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(ig* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static void RefPtrAssign(ig* a, ig* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)rp;
+	}
+
+	[SpecialName]
+	internal static ih* RefPtrCopyConstruct(ih* a, ih* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrDestruct(ih* a) {
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = 0;
+	}
+
+	internal static void RefPtrAssign(ih* a, ih* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)rp;
+	}
+
+	[SpecialName]
+	internal static ge* RefPtrCopyConstruct(ge* a, ge* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		*(int*)a = *(int*)rp;
+		return a;
+	}
+
+	internal static void RefPtrAssign(ge* a, ge* rp) {
+		uint value = (uint)(*(int*)rp);
+		if (value != 0u)
+		{
+			AddReference((hkReferencedObject*)value);
+		}
+		uint old = (uint)(*(int*)a);
+		if (old != 0u)
+		{
+			RemoveReference((hkReferencedObject*)old);
+		}
+		*(int*)a = *(int*)rp;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool IsDllMainReasonSet() {
+		int result;
+		if (__native_dllmain_reason == uint.MaxValue)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result != 0;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool IsProcessAttach() {
+		return __native_dllmain_reason == 1u;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool IsProcessDetach() {
+		return __native_dllmain_reason == 0u;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool IsVcclritReasonSet() {
+		int result;
+		if (__native_vcclrit_reason == uint.MaxValue)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result != 0;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool IsSafeToInitialize() {
+		bool dllMainReasonSet = __native_dllmain_reason != uint.MaxValue;
+		if (!dllMainReasonSet)
+		{
+			return true;
+		}
+		bool vcclritReasonSet = __native_vcclrit_reason != uint.MaxValue;
+		if (vcclritReasonSet)
+		{
+			return true;
+		}
+		return !(__native_dllmain_reason == 1u) && !(__native_dllmain_reason == 0u);
+	}
+
+	internal static int KeepAliveCallback(void* cookie) {
+		GC.KeepAlive((object)int.MaxValue);
+		return 0;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool NeedsInitialization() {
+		int result;
+		if (ako() && !oh || akp() && !oj && __native_startup_state == default(__enative_startup_state))
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result != 0;
+	}
+
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool ReadInitializedState() {
+		return oi;
+	}
+
+	internal static void ResetExitEnabled() {
+		exitEnabled = 0;
+	}
+	internal static void ResetExitStarted() {
+		exitStarted = 0;
+	}
+	internal static void ResetInitializedFlag() {
+		initializedFlag = false;
+	}
+	internal static void ResetThirdProgressState() {
+		thirdProgressState = default(f.Progress.State);
+	}
+	internal static void ResetSecondProgressState() {
+		secondProgressState = default(f.Progress.State);
+	}
+	internal static void ResetFourthProgressState() {
+		fourthProgressState = default(f.Progress.State);
+	}
+	internal static void ResetFirstProgressState() {
+		firstProgressState = default(f.Progress.State);
+	}
+
+	internal static void InitializeDefaultAppDomain(f.LanguageSupport* arg) {
+		GcRootSetTarget((lh*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		aks();
+	}
+
+	[DebuggerStepThrough]
+	internal static void RegisterUnloadEvents(f.LanguageSupport* arg) {
+		GcRootSetTarget((lh*)arg, "The C++ module failed to load during registration for the unload events.\n");
+		anu(new EventHandler(OnDomainUnload));
+	}
+
+	internal static void RunAppExitCallbacks() {
+		_app_exit_callback();
+	}
+
+	internal static int CleanupOnExit(void* cookie) {
+		_exit_callback();
+		oh = false;
+		if (ou)
+		{
+			_cexit();
+			__native_startup_state = default(__enative_startup_state);
+			ou = false;
+		}
+		oj = false;
+		return 0;
+	}
+
+	[PrePrepareMethod]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal static void OnDomainUnload(object source, EventArgs arguments) {
+		if (exitEnabled != 0 && Interlocked.Exchange(ref exitStarted, 1) == 0)
+		{
+			bool executeExitCode = Interlocked.Decrement(ref ok) == 0;
+			_app_exit_callback();
+			if (executeExitCode)
+			{
+				alj();
+			}
+		}
+	}
+
+	[DebuggerStepThrough]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal static void CleanupAfterFailure(f.LanguageSupport* arg, Exception innerException) {
+		try
+		{
+			bool executeExitCode = Interlocked.Decrement(ref ok) == 0;
+			RunAppExitCallbacks();
+			if (executeExitCode)
+			{
+				alj();
+			}
+		}
+		catch (Exception e)
+		{
+			ant(innerException, e);
+		}
+		catch
+		{
+			ant(innerException, null);
+		}
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[DebuggerStepThrough]
+	internal static void Initialize(f.LanguageSupport* info) {
+		bool incremented = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			GcRootSetTarget((lh*)info, "The C++ module failed to load.\n");
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try {
+			}
+			finally
+			{
+				Interlocked.Increment(ref ok);
+				incremented = true;
+			}
+
+			alg(info);
+		}
+		catch (Exception e)
+		{
+			if (incremented)
+			{
+				CleanupAfterFailure(info, e);
+			}
+			anr(GcRootGetTarget((lh*)info), e);
+		}
+		catch
+		{
+			if (incremented)
+			{
+				CleanupAfterFailure(info, null);
+			}
+			anr(GcRootGetTarget((lh*)info), (Exception)null);
+		}
+	}
+
+	internal static f.LanguageSupport* LanguageSupportConstruct(f.LanguageSupport* arg) {
+		GcRootConstruct((lh*)arg);
+		return arg;
+	}
+
+	internal static void LanguageSupportDestruct(f.LanguageSupport* arg) {
+		GcRootDestruct((lh*)arg);
+	}
+
+	[DebuggerStepThrough]
+	internal static lh* GcRootConstruct(lh* arg) {
+		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
+		*(int*)arg = (int)handle.ToPointer();
+		return arg;
+	}
+
+	[DebuggerStepThrough]
+	internal static void GcRootDestruct(lh* arg) {
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
+		handle.Free();
+		*(int*)arg = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal static lh* GcRootSetTarget(lh* arg, string t) {
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
+		handle.Target = t;
+		return arg;
+	}
+
+	internal static string GcRootGetTarget(lh* arg) {
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
+		return (string)handle.Target;
+	}
+
+	[DebuggerStepThrough]
+	internal static ValueType GetLockHandle() {
+		if (lockHandle != null)
+		{
+			return (ValueType)GCHandle.FromIntPtr(new IntPtr(lockHandle));
+		}
+		return null;
+	}
+
+	[DebuggerStepThrough]
+	internal static void SetLockObject(object value) {
+		lockHandle = null;
+		alw(value);
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool IsLockInitialized() {
+		return alx() != null;
+	}
+
+	[DebuggerStepThrough]
+	internal static void AddLockReference() {
+		if (!IsLockInitialized())
+		{
+			object value = new object();
+			lockHandle = null;
+			alw(value);
+			lockCount = 0;
+		}
+		lockCount = lockCount + 1;
+	}
+
+	[DebuggerStepThrough]
+	internal static void RemoveLockReference() {
+		lockCount = lockCount - 1;
+		if (lockCount == 0)
+		{
+			aly();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static void EnterLock() {
+		Monitor.Enter(alx());
+	}
+
+	[DebuggerStepThrough]
+	internal static void ExitLock() {
+		Monitor.Exit(alx());
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool TryEnterLock() {
+		bool lhrResult = false;
+		if (IsLockInitialized())
+		{
+			Monitor.Enter(alx());
+			lhrResult = true;
+		}
+		return lhrResult;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool TryExitLock() {
+		bool lhrResult = false;
+		if (IsLockInitialized())
+		{
+			Monitor.Exit(alx());
+			lhrResult = true;
+		}
+		return lhrResult;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs (UnmanagedType.U1)]
+	internal static bool InitializeLock() {
+		AddLockReference();
+		return IsLockInitialized();
+	}
+
+	[DebuggerStepThrough]
+	internal static void ReleaseLockReference() {
+		lockCount = lockCount - 1;
+		if (lockCount == 0)
+		{
+			aly();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static int _initatexit_m() {
+		int result = 0;
+		if (InitializeLock())
+		{
+			IntPtr ptr = Marshal.AllocHGlobal(128);
+			oz = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			pa = oz;
+			oy = 32u;
+			result = 1;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal static int _initatexit_app_domain() {
+		if (InitializeLock())
+		{
+			IntPtr ptr = Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32u;
+		}
+		return 1;
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle GetThisModuleHandle() {
+		return typeof(f.ThisModule).Module.ModuleHandle;
+	}
+
+	[DebuggerStepThrough]
+	internal static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken) {
+		ModuleHandle module = GetThisModuleHandle();
+		RuntimeMethodHandle method = module.ResolveMethodHandle((int)(void*)methodToken);
+		IntPtr pointer = method.GetFunctionPointer();
+		return (delegate*<void*>)pointer.ToPointer();
+	}
+
+}
+}
