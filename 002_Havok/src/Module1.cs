@@ -262,7 +262,7 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	public extern static hkQsTransform* PoseGetBoneTransform(hkaPose* p0, int p1);
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
+	[DllImport("kernel32.dll", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void* LocalAlloc(uint p0, uint p1) ;
@@ -271,7 +271,7 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void hkpMultiThreadedSimulation_registerSelf();
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void delete(void* p0);
@@ -368,7 +368,7 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	public extern static sbyte* ClassGetName(hkClass* p0);
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
+	[DllImport("kernel32.dll", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void* TlsGetValue(uint p0) ;
@@ -393,7 +393,7 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void* _getFiberPtrId();
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void _amsg_exit(int value) ;
@@ -402,62 +402,62 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void __security_init_cookie();
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
+	[DllImport("kernel32.dll", SetLastError=true, CallingConvention=CallingConvention.StdCall)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void Sleep(uint p0) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("Havok.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void anr(string message, Exception innerException) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("Havok.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void anr(string message) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("Havok.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void ans() ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("Havok.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void ant(Exception innerException, Exception exception) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("Havok.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void anu(EventHandler h) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void _cexit() ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void terminate() ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static int __FrameUnwindFilter(_EXCEPTION_POINTERS* info) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void* _encode_pointer(void* ptr) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void* _decode_pointer(void* ptr) ;
 
-	[DllImport("", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+	[DllImport("MSVCR100.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
 	[MethodImplAttribute(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void* _encoded_null() ;

@@ -1,0 +1,97 @@
+// Stand-in for Module1's other half: the statics and native functions that Module1.cs uses but does not hold.
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+namespace Havok
+{
+
+internal unsafe partial class Module1 {
+
+	[FixedAddressValueType]
+	internal static hkVersionPatchManager* rj;
+	[FixedAddressValueType]
+	internal static hkBuiltinTypeRegistry* sg;
+	[FixedAddressValueType]
+	internal static bool oh;
+	[FixedAddressValueType]
+	internal static bool oi;
+	[FixedAddressValueType]
+	internal static bool oj;
+	[FixedAddressValueType]
+	internal static int ok;
+	[FixedAddressValueType]
+	internal static bool ou;
+	[FixedAddressValueType]
+	internal static uint oy;
+	[FixedAddressValueType]
+	internal static delegate*<void>* oz;
+	[FixedAddressValueType]
+	internal static delegate*<void>* pa;
+	[FixedAddressValueType]
+	internal static uint __native_dllmain_reason;
+	[FixedAddressValueType]
+	internal static uint __native_vcclrit_reason;
+	[FixedAddressValueType]
+	internal static __enative_startup_state __native_startup_state;
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void wa();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void wc();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static int _atexit_m(delegate*<void> p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static hkRootLevelContainer.NamedVariant* ait(hkRootLevelContainer.NamedVariant* p0, hkRootLevelContainer.NamedVariant* p1);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	[return: MarshalAs (UnmanagedType.U1)]
+	public extern static bool ako();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	[return: MarshalAs (UnmanagedType.U1)]
+	public extern static bool akp();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void aks();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void alg(f.LanguageSupport* p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void alj();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void alw(object p0);
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static object alx();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void aly();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void _app_exit_callback();
+
+	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static void _exit_callback();
+
+}
+}

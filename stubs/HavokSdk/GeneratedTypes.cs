@@ -1,0 +1,70 @@
+// Stand-in for the native side's opaque compiler-generated types that 002_Havok's Module1 names:
+// the short-named template instances (arrays, ref pointers, type tags), the C runtime's start-up
+// types and the compiler's intrinsic and Win32 structures. Module1 only uses them through pointers.
+namespace Havok
+{
+
+internal struct ap { }
+internal struct aq { }
+internal struct bk { }
+internal struct bp { }
+internal struct cg { }
+internal struct cm { }
+internal struct cn { }
+internal struct co { }
+internal struct cp { }
+internal struct cq { }
+internal struct cr { }
+internal struct da { }
+internal struct de { }
+internal struct dy { }
+internal struct dz { }
+internal struct ea { }
+internal struct eb { }
+internal struct ec { }
+internal struct eh { }
+internal struct ei { }
+internal struct em { }
+internal struct er { }
+internal struct es { }
+internal struct et { }
+internal struct eu { }
+internal struct ev { }
+internal struct ew { }
+internal struct ex { }
+internal struct fd { }
+internal struct fg { }
+internal struct fp { }
+internal struct fq { }
+internal struct fr { }
+internal struct fs { }
+internal struct ft { }
+internal struct fz { }
+internal struct gc { }
+internal struct ge { }
+internal struct gf { }
+internal struct gm { }
+internal struct gn { }
+internal struct gr { }
+internal struct gt { }
+internal struct gu { }
+internal struct ib { }
+internal struct ig { }
+internal struct ih { }
+internal struct lh { }
+internal struct __m128 { }
+internal struct _EXCEPTION_POINTERS { }
+internal enum __enative_startup_state { }
+
+}
+
+namespace Havok.f
+{
+
+internal struct LanguageSupport { }
+internal sealed class ThisModule { }
+internal static class Progress {
+	internal enum State { }
+}
+
+}
