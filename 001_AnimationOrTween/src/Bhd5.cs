@@ -217,7 +217,7 @@ public class Bhd5
                     Bhd5_EntryBase file = bucket.Entries[e];
                     byte[] data = file.Serialize();
 
-                    headerStream.Write(file.Name.GetHash());
+                    headerStream.Write(file.Hash);
                     headerStream.Write(data.Length);
                     headerStream.Write(dataPos);
 

@@ -732,7 +732,7 @@ public class Dds
 			ddsFlags |= (havePixelChanges ? DDPF.DDPF_FOURCC : DDPF.DDPF_RGB);
 			writer.Write((int)ddsFlags);
 
-			writer.Write(FourCC_DXT5);  // FourCC is stored as string
+			writer.Write(Encoding.ASCII.GetBytes(FourCC_DXT5)); // FourCC
 			writer.Write(0);            // RGBBitCount
 			writer.Write(0);            // RBitMask
 			writer.Write(0);            // GBitMask

@@ -178,7 +178,7 @@ public class EntryLookup {
         for (int i = 0; i < contents.Layout.Parts.Length; i++) {
             Msb_Parts part = contents.Layout.Parts[i];
             switch (part.Type) {
-                case Msb_Parts.PartType.MapPiece:
+                case Msb_Parts.MsbPartType.MapPiece:
                     // Only map pieces load meshes, and each model name is loaded once even when
                     // many parts share it.
                     Msb_Model model = contents.Layout.Models[part.ModelIndex];

@@ -11,7 +11,7 @@ public class ReadCommandLineArgs : MonoBehaviour
     {
         var language = "english";
 
-        string[] args = Environment.GetCommandLineArgs();
+        string[] args = System.Environment.GetCommandLineArgs();
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i].ToLower() == "-lang" && i + 1 < args.Length)

@@ -51,7 +51,7 @@ internal class TocService
   internal void TouchUserChr(string customName)
   {
     this.TouchToc();
-
+    if (!_userChrs.Contains(customName)) _userChrs.Add(customName);
     this.Flush();
   }
 
@@ -86,10 +86,12 @@ internal class TocService
   #region operations
   private void TouchToc()
   {      
+    _userChrs = System.IO.File.Exists(SourceFile) ? System.IO.File.ReadAllLines(SourceFile).Where(l => l.Length > 0).ToList() : new List<string>();
   }
 
   private void Flush()
   {      
+    System.IO.File.WriteAllLines(SourceFile, _userChrs);
   }
   #endregion
   }

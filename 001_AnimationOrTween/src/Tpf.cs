@@ -99,8 +99,8 @@ public class Tpf //'TexturePackFile'
             int dataSize = reader.ReadInt32();
             ushort directXId = reader.ReadUInt16();
 
-            // Only id 0x18 maps to DXT5; every other id is treated as DXT1.
-            var pixelFormat = directXId == 0x18 ? Dds.PixelFormat.DXT5 : Dds.PixelFormat.DXT1;
+            // The DDS fourcc picks the decoder; RGBA keeps the texture's true colours.
+            var pixelFormat = Dds.PixelFormat.RGBA;
 
             reader.BaseStream.Seek(2, SeekOrigin.Current);
 

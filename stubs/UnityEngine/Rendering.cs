@@ -1,0 +1,184 @@
+// Stand-in for the game engine's rendering types: Camera, Mesh, renderers, Material, Shader, textures, colliders.
+// They keep what is set on them; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+		public float fieldOfView { get; set; } = 60f;
+		public static Camera[] allCameras => Player.objects.Where(g => g.activeInHierarchy)
+			.SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled).ToArray();
+		public static Camera main => allCameras.FirstOrDefault(c => c.tag == "MainCamera") ?? allCameras.FirstOrDefault();
+	}
+
+	public class Collider : Component { }
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 size { get; set; } = Vector3.one;
+		public Vector3 center { get; set; }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) => new Shader { name = name };
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> props = new Dictionary<string, object>();
+		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+		public Shader shader { get; set; }
+		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+		public Color color { get => props.TryGetValue("_Color", out var c) ? (Color)c : Color.white; set => props["_Color"] = value; }
+		public void SetTexture(string name, Texture t) => props[name] = t;
+		public Texture GetTexture(string name) => props.TryGetValue(name, out var t) ? t as Texture : null;
+		public void SetVector(string name, Vector4 v) => props[name] = v;
+		public void SetFloat(string name, float v) => props[name] = v;
+		public void SetColor(string name, Color c) => props[name] = c;
+		internal IEnumerable<KeyValuePair<string, object>> Properties => props;
+	}
+
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
+
+	public class Texture : Object
+	{
+		public int width { get; protected set; }
+		public int height { get; protected set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		Color32[][] mips;
+		public TextureFormat format { get; }
+		public bool mipmap { get; }
+		public int mipmapCount => mips.Length;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			this.height = height;
+			this.format = format;
+			this.mipmap = mipmap;
+			int n = 1;
+			if (mipmap) for (int m = Math.Max(width, height); m > 1; m /= 2) n++;
+			mips = new Color32[n][];
+			for (int i = 0; i < n; i++) mips[i] = new Color32[MipW(i) * MipH(i)];
+		}
+
+		int MipW(int level) => Math.Max(1, width >> level);
+		int MipH(int level) => Math.Max(1, height >> level);
+
+		public void SetPixels32(Color32[] colors, int miplevel = 0) => Array.Copy(colors, mips[miplevel], Math.Min(colors.Length, mips[miplevel].Length));
+		public void SetPixels(Color[] colors, int miplevel = 0) => SetPixels32(colors.Select(c => (Color32)c).ToArray(), miplevel);
+		public Color32[] GetPixels32(int miplevel = 0) => (Color32[])mips[miplevel].Clone();
+		public Color[] GetPixels(int miplevel = 0) => mips[miplevel].Select(c => (Color)c).ToArray();
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel = 0)
+		{
+			int w = MipW(miplevel), h = MipH(miplevel);
+			var r = new Color[blockWidth * blockHeight];
+			for (int j = 0; j < blockHeight; j++)
+				for (int i = 0; i < blockWidth; i++)
+					r[j * blockWidth + i] = mips[miplevel][Math.Clamp(y + j, 0, h - 1) * w + Math.Clamp(x + i, 0, w - 1)];
+			return r;
+		}
+
+		// updateMipmaps: each level below 0 becomes the 2x2 box average of the level above.
+		public void Apply(bool updateMipmaps = true)
+		{
+			if (!updateMipmaps) return;
+			for (int l = 1; l < mips.Length; l++)
+			{
+				int w = MipW(l), h = MipH(l), pw = MipW(l - 1), ph = MipH(l - 1);
+				for (int y = 0; y < h; y++)
+					for (int x = 0; x < w; x++)
+					{
+						int r = 0, g = 0, b = 0, a = 0, n = 0;
+						for (int dy = 0; dy < 2; dy++)
+							for (int dx = 0; dx < 2; dx++)
+							{
+								int sx = Math.Min(x * 2 + dx, pw - 1), sy = Math.Min(y * 2 + dy, ph - 1);
+								var c = mips[l - 1][sy * pw + sx];
+								r += c.r; g += c.g; b += c.b; a += c.a; n++;
+							}
+						mips[l][y * w + x] = new Color32((byte)(r / n), (byte)(g / n), (byte)(b / n), (byte)(a / n));
+					}
+			}
+		}
+	}
+
+	public class Mesh : Object
+	{
+		readonly List<int[]> strips = new List<int[]>();
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public Vector3[] normals { get; set; } = new Vector3[0];
+		public Vector4[] tangents { get; set; } = new Vector4[0];
+		public Color32[] colors32 { get; set; } = new Color32[0];
+		public Vector2[] uv { get; set; } = new Vector2[0];
+		public Vector2[] uv2 { get; set; } = new Vector2[0];
+		public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
+		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
+		public Bounds bounds { get; set; }
+		public int vertexCount => vertices.Length;
+		public int subMeshCount
+		{
+			get => strips.Count;
+			set { while (strips.Count < value) strips.Add(new int[0]); if (strips.Count > value) strips.RemoveRange(value, strips.Count - value); }
+		}
+		public void SetTriangleStrip(int[] triangles, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); strips[submesh] = triangles; }
+		public int[] GetTriangleStrip(int submesh) => strips[submesh];
+		public void RecalculateBounds()
+		{
+			var b = new Bounds(vertices.Length > 0 ? vertices[0] : Vector3.zero, Vector3.zero);
+			foreach (var v in vertices) b.Encapsulate(v);
+			bounds = b;
+		}
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh { get; set; }
+		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public Material[] sharedMaterials { get; set; } = new Material[0];
+		public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
+		public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
+		public Material material { get => sharedMaterial; set => sharedMaterial = value; }
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh { get; set; }
+		public Transform[] bones { get; set; } = new Transform[0];
+		public Transform rootBone { get; set; }
+		public SkinQuality quality { get; set; }
+
+		// The mesh's bounds in world space through this renderer's transform.
+		public Bounds bounds
+		{
+			get
+			{
+				if (sharedMesh == null) return new Bounds(transform.position, Vector3.zero);
+				var mb = sharedMesh.bounds;
+				Vector3 mn = mb.min, mx = mb.max;
+				var b = new Bounds(transform.TransformPoint(mn), Vector3.zero);
+				for (int i = 1; i < 8; i++)
+					b.Encapsulate(transform.TransformPoint(new Vector3((i & 1) != 0 ? mx.x : mn.x, (i & 2) != 0 ? mx.y : mn.y, (i & 4) != 0 ? mx.z : mn.z)));
+				return b;
+			}
+		}
+	}
+}
