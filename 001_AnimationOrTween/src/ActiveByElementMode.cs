@@ -1,7 +1,7 @@
 using UnityEngine;
 using com.ootii.Messages;
 
-public class ActiveByElementMode : Behaviour
+public class ActiveByElementMode : MonoBehaviour
 {
     public ModeActive[] ModeActives;
 

@@ -1,13 +1,12 @@
 // Stand-in for the game engine's immediate-mode GUI (GUI, GUISkin, GUIStyle, GUIContent, Event): nothing is laid
 // out or drawn; a button answers true once, in the OnGUI pass after the host clicked its text.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
-	public enum FocusType { Passive = 2, Keyboard = 1 }
+	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7 }
+	public enum FocusType { Passive = 2 }
 
 	public class Event
 	{
@@ -29,7 +28,6 @@ namespace UnityEngine
 	{
 		public string text { get; set; }
 		public Texture image { get; set; }
-		public GUIContent() : this("", null) { }
 		public GUIContent(string text) : this(text, null) { }
 		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
 	}
@@ -37,7 +35,6 @@ namespace UnityEngine
 	public class RectOffset
 	{
 		public int left { get; set; }
-		public int right { get; set; }
 		public int top { get; set; }
 		public int bottom { get; set; }
 	}
@@ -55,26 +52,22 @@ namespace UnityEngine
 		public GUIStyleState onHover { get; set; } = new GUIStyleState();
 		public RectOffset padding { get; set; } = new RectOffset();
 		public float fixedWidth { get; set; }
-		public float fixedHeight { get; set; }
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other)
 		{
 			name = other.name;
 			normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
 			onHover = new GUIStyleState { background = other.onHover.background, textColor = other.onHover.textColor };
-			padding = new RectOffset { left = other.padding.left, right = other.padding.right, top = other.padding.top, bottom = other.padding.bottom };
+			padding = new RectOffset { left = other.padding.left, top = other.padding.top, bottom = other.padding.bottom };
 			fixedWidth = other.fixedWidth;
-			fixedHeight = other.fixedHeight;
 		}
-		// One line of text (or the fixed height) plus the padding.
-		public float CalcHeight(GUIContent content, float width) => (fixedHeight > 0 ? fixedHeight : 16f) + padding.top + padding.bottom;
+		// One line of text plus the padding.
+		public float CalcHeight(GUIContent content, float width) => 16f + padding.top + padding.bottom;
 	}
 
 	public class GUISkin : Object
 	{
 		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
-		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
-		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
 		public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
 		public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
 		public GUIStyle verticalScrollbar { get; set; } = new GUIStyle { name = "verticalscrollbar" };
@@ -82,7 +75,7 @@ namespace UnityEngine
 
 		public GUIStyle GetStyle(string styleName)
 		{
-			var s = new[] { box, button, label, textField, window, verticalScrollbar }.Concat(customStyles)
+			var s = new[] { box, textField, window, verticalScrollbar }.Concat(customStyles)
 				.FirstOrDefault(x => x != null && string.Equals(x.name, styleName, StringComparison.OrdinalIgnoreCase));
 			if (s == null) throw new ArgumentException($"Unable to find style '{styleName}' in skin '{name}'");
 			return s;
@@ -128,15 +121,14 @@ namespace UnityEngine
 		}
 
 		public static bool Button(Rect position, string text) => Clicked(text);
-		public static bool Button(Rect position, GUIContent content) => Clicked(content?.text);
-		public static bool Button(Rect position, string text, GUIStyle style) => Clicked(text);
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) => Clicked(content?.text);
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
 		public static void Box(Rect position, string text) { }
 		public static void Box(Rect position, string text, GUIStyle style) { }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { func(id); return clientRect; }
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return Window(id, clientRect, func, text, null); }
+		// A window draws with the GUI state it was opened with; what its function changes stays inside it.
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { bool e = enabled; func(id); enabled = e; return clientRect; }
 		public static void DragWindow() { }
 		public static void BringWindowToFront(int windowID) { }
 		public static void FocusWindow(int windowID) { }

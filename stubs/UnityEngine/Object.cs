@@ -4,11 +4,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	[Flags]
+	public enum HideFlags { None = 0, DontSave = 4, HideAndDontSave = 13 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Object
@@ -33,7 +33,6 @@ namespace UnityEngine
 			if (!o) return;
 			if (!Player.destroyQueue.Contains(o)) Player.destroyQueue.Add(o);
 		}
-		public static void Destroy(Object o, float t) => Destroy(o);
 		public static void DestroyImmediate(Object o) => Player.DestroyNow(o);
 		public static void DontDestroyOnLoad(Object o)
 		{
@@ -47,12 +46,9 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type t) => Player.objects.Where(g => g.activeInHierarchy)
 			.SelectMany<GameObject, Object>(g => t == typeof(GameObject) ? new Object[] { g } : g.components.Where(t.IsInstanceOfType))
 			.ToArray();
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 
 		public static Object Instantiate(Object original) => Player.Clone(original, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Player.Clone(original, tr => { tr.position = position; tr.rotation = rotation; });
-		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-
 	}
 
 	public class GameObject : Object
@@ -60,7 +56,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool active = true;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
@@ -87,18 +82,17 @@ namespace UnityEngine
 		public Component AddComponent(Type t)
 		{
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = AddComponentRaw(t);
 			if (c is Behaviour b) Player.Activate(b);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-		public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && c);
+		public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && c);
-		public Component[] GetComponents(Type t) => components.Where(c => t.IsInstanceOfType(c) && c).ToArray();
+		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+		internal Component[] GetComponents(Type t) => components.Where(t.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 
 		internal IEnumerable<GameObject> Subtree()
@@ -107,12 +101,10 @@ namespace UnityEngine
 			foreach (var ch in transform.children.ToList())
 				foreach (var g in ch.gameObject.Subtree()) yield return g;
 		}
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) =>
+		internal Component[] GetComponentsInChildren(Type t, bool includeInactive = false) =>
 			Subtree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents(t)).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-		public Component GetComponentInChildren(Type t) => GetComponentsInChildren(t).FirstOrDefault();
-		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
+		public T GetComponentInChildren<T>() => (T)(object)GetComponentsInChildren(typeof(T)).FirstOrDefault();
 
 		public void SetActive(bool value)
 		{
@@ -122,7 +114,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!activeInHierarchy) return;
@@ -130,7 +121,8 @@ namespace UnityEngine
 			foreach (var b in components.OfType<MonoBehaviour>().ToList())
 			{
 				if (!b) continue;
-				var m = Player.FindMethod(b.GetType(), methodName, true);
+				int n = value != null ? 1 : 0;
+				var m = Player.FindMethod(b.GetType(), methodName, n) ?? Player.FindMethod(b.GetType(), methodName, 1 - n);
 				if (m == null) continue;
 				found = true;
 				Player.Invoke(b, m, m.GetParameters().Length == 1 ? new[] { value } : null);
@@ -146,20 +138,10 @@ namespace UnityEngine
 		public override string name { get => go.name; set => go.name = value; }
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
-		public string tag { get => go.tag; set => go.tag = value; }
-		public Component GetComponent(Type t) => go.GetComponent(t);
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(string type) => go.GetComponent(type);
-		public Component[] GetComponents(Type t) => go.GetComponents(t);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public Component GetComponentInChildren(Type t) => go.GetComponentInChildren(t);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => go.GetComponentsInChildren(t, includeInactive);
-		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-		public void SendMessage(string methodName) => go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 	}
 
 	public class Behaviour : Component
@@ -175,17 +157,11 @@ namespace UnityEngine
 				if (value) Player.Activate(this); else Player.Deactivate(this, false);
 			}
 		}
-		public bool isActiveAndEnabled => isEnabled && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName) =>
-			StartCoroutine((IEnumerator)Player.FindMethod(GetType(), methodName, false).Invoke(this, null));
-		public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Player.coroutines) if (c.routine == routine) c.done = true; }
-		public void StopAllCoroutines() => Player.StopCoroutines(this);
 	}
 
 	public class YieldInstruction { }
@@ -210,6 +186,5 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<Behaviour> pendingActivation = new List<Behaviour>();
 		static readonly List<(AsyncOperation op, string name)> asyncLoads = new List<(AsyncOperation, string)>();
-		static readonly Dictionary<(Type, string, bool), MethodInfo> methodCache = new Dictionary<(Type, string, bool), MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		static int building, inBuild;
 		static bool inFrame;
 		static string pendingLevel;
@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get; internal set; }
 		public static IEnumerable<GameObject> Roots => objects.Where(g => g.transform.parent == null).ToList();
-		public static IEnumerable<GameObject> AllObjects() => objects.ToList();
 
 		public static void RegisterScene(string name, Action build) => scenes[name] = build;
 		public static void LoadScene(string name) => LoadLevelNow(name);
@@ -51,7 +50,8 @@ namespace UnityEngine
 			finally { inBuild--; }
 		}
 
-		static bool Idle => coroutines.Count == 0 && asyncLoads.Count == 0 && pendingLevel == null && WWW.inFlight == 0;
+		static bool Idle => coroutines.Count == 0 && asyncLoads.Count == 0 && pendingLevel == null && WWW.inFlight == 0
+			&& !behaviours.Any(b => b.onEnabled && !b.started);
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -131,7 +131,6 @@ namespace UnityEngine
 			pendingLevel = null;
 			frameCount = 0;
 			QuitRequested = false;
-			Application.loadedLevelName = "";
 			Time.Reset();
 			Input.Reset();
 			Screen.Reset();
@@ -139,26 +138,27 @@ namespace UnityEngine
 
 		// --- lifecycle ---
 
-		internal static MethodInfo FindMethod(Type type, string name, bool withArg)
+		// The instance method of that name and parameter count, private ones and those of base classes too.
+		internal static MethodInfo FindMethod(Type type, string name, int parameters)
 		{
-			if (methodCache.TryGetValue((type, name, withArg), out var m)) return m;
+			if (methodCache.TryGetValue((type, name, parameters), out var m)) return m;
 			for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				m = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-					.Where(x => x.Name == name && x.GetParameters().Length <= (withArg ? 1 : 0))
-					.OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
-			return methodCache[(type, name, withArg)] = m;
+					.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameters);
+			return methodCache[(type, name, parameters)] = m;
 		}
 
 		internal static object Invoke(object target, MethodInfo m, object[] args)
 		{
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+			catch (ArgumentException e) { Debug.LogException(e); return null; }
 		}
 
 		internal static void Call(Behaviour b, string name)
 		{
 			if (!(b is MonoBehaviour mb) || !mb) return;
-			var m = FindMethod(b.GetType(), name, false);
+			var m = FindMethod(b.GetType(), name, 0);
 			if (m != null && Invoke(b, m, null) is IEnumerator e) StartCoroutine(mb, e);
 		}
 
@@ -307,7 +307,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map)
 		{
-			var go = new GameObject(src.name) { active = src.active, tag = src.tag, layer = src.layer, hideFlags = src.hideFlags };
+			var go = new GameObject(src.name) { active = src.active, tag = src.tag, hideFlags = src.hideFlags };
 			var t = go.transform;
 			t.localPosition = src.transform.localPosition;
 			t.localRotation = src.transform.localRotation;
@@ -363,17 +363,18 @@ namespace UnityEngine
 			return op;
 		}
 
+		// Destroys the roots not kept by DontDestroyOnLoad or DontSave, then builds the scene.
 		static void LoadLevelNow(string name)
 		{
 			pendingLevel = null;
-			foreach (var g in objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToList()) DestroyNow(g);
+			foreach (var g in objects.Where(g => g.transform.parent == null && !g.keepOnLoad && (g.hideFlags & HideFlags.DontSave) == 0).ToList())
+				DestroyNow(g);
 			BuildScene(name);
 		}
 
 		static void BuildScene(string name)
 		{
 			if (!scenes.TryGetValue(name, out var build)) { Debug.LogError($"Level '{name}' couldn't be loaded because it is not registered."); return; }
-			Application.loadedLevelName = name;
 			Build(build);
 		}
 	}

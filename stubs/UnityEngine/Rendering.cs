@@ -9,10 +9,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public float fieldOfView { get; set; } = 60f;
 		public static Camera[] allCameras => Player.objects.Where(g => g.activeInHierarchy)
 			.SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled).ToArray();
-		public static Camera main => allCameras.FirstOrDefault(c => c.tag == "MainCamera") ?? allCameras.FirstOrDefault();
+		public static Camera main => allCameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? allCameras.FirstOrDefault();
 	}
 
 	public class Collider : Component { }
@@ -33,17 +32,13 @@ namespace UnityEngine
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
 		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
 		public Shader shader { get; set; }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Color color { get => props.TryGetValue("_Color", out var c) ? (Color)c : Color.white; set => props["_Color"] = value; }
 		public void SetTexture(string name, Texture t) => props[name] = t;
 		public Texture GetTexture(string name) => props.TryGetValue(name, out var t) ? t as Texture : null;
 		public void SetVector(string name, Vector4 v) => props[name] = v;
 		public void SetFloat(string name, float v) => props[name] = v;
-		public void SetColor(string name, Color c) => props[name] = c;
-		internal IEnumerable<KeyValuePair<string, object>> Properties => props;
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -54,17 +49,12 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color32[][] mips;
-		public TextureFormat format { get; }
-		public bool mipmap { get; }
-		public int mipmapCount => mips.Length;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
-			this.mipmap = mipmap;
 			int n = 1;
 			if (mipmap) for (int m = Math.Max(width, height); m > 1; m /= 2) n++;
 			mips = new Color32[n][];
@@ -75,9 +65,6 @@ namespace UnityEngine
 		int MipH(int level) => Math.Max(1, height >> level);
 
 		public void SetPixels32(Color32[] colors, int miplevel = 0) => Array.Copy(colors, mips[miplevel], Math.Min(colors.Length, mips[miplevel].Length));
-		public void SetPixels(Color[] colors, int miplevel = 0) => SetPixels32(colors.Select(c => (Color32)c).ToArray(), miplevel);
-		public Color32[] GetPixels32(int miplevel = 0) => (Color32[])mips[miplevel].Clone();
-		public Color[] GetPixels(int miplevel = 0) => mips[miplevel].Select(c => (Color)c).ToArray();
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel = 0)
 		{
 			int w = MipW(miplevel), h = MipH(miplevel);
@@ -115,7 +102,19 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		readonly List<int[]> strips = new List<int[]>();
-		public Vector3[] vertices { get; set; } = new Vector3[0];
+		Vector3[] verts = new Vector3[0];
+		// Setting the vertices recalculates the bounds, as the engine does.
+		public Vector3[] vertices
+		{
+			get => verts;
+			set
+			{
+				verts = value;
+				var b = new Bounds(value.Length > 0 ? value[0] : Vector3.zero, Vector3.zero);
+				foreach (var v in value) b.Encapsulate(v);
+				bounds = b;
+			}
+		}
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector4[] tangents { get; set; } = new Vector4[0];
 		public Color32[] colors32 { get; set; } = new Color32[0];
@@ -123,7 +122,7 @@ namespace UnityEngine
 		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
 		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
-		public Bounds bounds { get; set; }
+		public Bounds bounds { get; private set; }
 		public int vertexCount => vertices.Length;
 		public int subMeshCount
 		{
@@ -131,31 +130,19 @@ namespace UnityEngine
 			set { while (strips.Count < value) strips.Add(new int[0]); if (strips.Count > value) strips.RemoveRange(value, strips.Count - value); }
 		}
 		public void SetTriangleStrip(int[] triangles, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); strips[submesh] = triangles; }
-		public int[] GetTriangleStrip(int submesh) => strips[submesh];
-		public void RecalculateBounds()
-		{
-			var b = new Bounds(vertices.Length > 0 ? vertices[0] : Vector3.zero, Vector3.zero);
-			foreach (var v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
+		public int[] GetIndices(int submesh) => strips[submesh];
 	}
 
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled { get; set; } = true;
 		public Material[] sharedMaterials { get; set; } = new Material[0];
 		public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
-		public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
-		public Material material { get => sharedMaterial; set => sharedMaterial = value; }
 	}
-
-	public class MeshRenderer : Renderer { }
 
 	public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
 

@@ -18,9 +18,8 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
-		internal static void Advance() { deltaTime = Step; time += Step; realtimeSinceStartup += Step; frameCount++; }
-		internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0; frameCount = 0; }
+		internal static void Advance() { deltaTime = Step; time += Step; realtimeSinceStartup += Step; }
+		internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0; }
 	}
 
 	public static class Debug
@@ -43,7 +42,6 @@ namespace UnityEngine
 	{
 		public static bool isEditor => false;
 		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static string loadedLevelName { get; internal set; } = "";
 		public static void Quit() => Player.QuitRequested = true;
 		public static void LoadLevel(string name) => Player.RequestLevel(name);
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Player.RequestAdditive(name);
@@ -78,7 +76,11 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void Save() => File.WriteAllLines(loadedPath ?? Path.GetFullPath("playerprefs.txt"), Values.Select(kv => kv.Key + "=" + kv.Value));
+		static void Save()
+		{
+			var v = Values;
+			File.WriteAllLines(loadedPath, v.Select(kv => kv.Key + "=" + kv.Value));
+		}
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
@@ -101,20 +103,15 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		static readonly string[] ArtExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".dds", ".bmp" };
-
 		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path, Type type)
 		{
 			var basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-			bool wantsTexture = typeof(Texture).IsAssignableFrom(type);
-			if (!wantsTexture)
+			if (!typeof(Texture).IsAssignableFrom(type))
 				foreach (var ext in new[] { ".txt", ".bytes" })
 					if (File.Exists(basePath + ext)) return new TextAsset(File.ReadAllBytes(basePath + ext)) { name = Path.GetFileName(path) };
-			if (wantsTexture || ArtExtensions.Any(e => File.Exists(basePath + e)))
-				return new Texture2D(4, 4) { name = Path.GetFileName(path) };
-			return null;
+			// The application's art is not shipped: anything else that may be a texture loads as a blank one.
+			return type.IsAssignableFrom(typeof(Texture2D)) ? new Texture2D(4, 4) { name = Path.GetFileName(path) } : null;
 		}
 	}
 
@@ -123,17 +120,16 @@ namespace UnityEngine
 		static readonly HttpClient http = new HttpClient();
 		internal static int inFlight;
 		volatile bool done;
+		volatile float fraction;
 		byte[] data = Array.Empty<byte>();
-		public string url { get; }
 		public string error { get; private set; }
 		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
+		public float progress { get => done ? 1f : fraction; private set => fraction = value; }
 		public byte[] bytes => data;
 		public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
 
 		public WWW(string url)
 		{
-			this.url = url;
 			Interlocked.Increment(ref inFlight);
 			Task.Run(async () =>
 			{
@@ -143,9 +139,18 @@ namespace UnityEngine
 					if (uri.IsFile) data = await File.ReadAllBytesAsync(uri.LocalPath);
 					else
 					{
-						using var r = await http.GetAsync(uri);
-						data = await r.Content.ReadAsByteArrayAsync();
+						using var r = await http.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead);
 						if (!r.IsSuccessStatusCode) error = $"{(int)r.StatusCode} {r.ReasonPhrase}";
+						long total = r.Content.Headers.ContentLength ?? 0;
+						using var s = await r.Content.ReadAsStreamAsync();
+						var ms = new MemoryStream();
+						var buf = new byte[65536];
+						for (int n; (n = await s.ReadAsync(buf)) > 0;)
+						{
+							ms.Write(buf, 0, n);
+							if (total > 0) progress = (float)ms.Length / total;
+						}
+						data = ms.ToArray();
 					}
 				}
 				catch (Exception e) { error = e.Message; }
@@ -167,14 +172,9 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
+		public int tapCount { get; }
 	}
 
 	public static class Input
@@ -183,27 +183,20 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
 		internal static readonly Dictionary<KeyCode, bool> keys = new Dictionary<KeyCode, bool>();
 		internal static readonly bool[] mouse = new bool[3];
-		static Dictionary<KeyCode, bool> keysNow = new Dictionary<KeyCode, bool>(), keysLast = keysNow;
 		static bool[] mouseNow = new bool[3], mouseLast = new bool[3];
 
 		public static Vector3 mousePosition { get; internal set; }
 		public static Touch[] touches => Array.Empty<Touch>();
-		public static int touchCount => 0;
 
 		public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
 		public static bool GetButton(string name) => buttons.TryGetValue(name, out var v) && v;
-		public static bool GetKey(KeyCode key) => keysNow.GetValueOrDefault(key);
-		public static bool GetKeyDown(KeyCode key) => keysNow.GetValueOrDefault(key) && !keysLast.GetValueOrDefault(key);
-		public static bool GetKeyUp(KeyCode key) => !keysNow.GetValueOrDefault(key) && keysLast.GetValueOrDefault(key);
+		public static bool GetKey(KeyCode key) => keys.GetValueOrDefault(key);
 		public static bool GetMouseButton(int button) => mouseNow[button];
-		public static bool GetMouseButtonDown(int button) => mouseNow[button] && !mouseLast[button];
 		public static bool GetMouseButtonUp(int button) => !mouseNow[button] && mouseLast[button];
 
-		// The host's input set between frames is this frame's state; the previous frame's gives Down/Up.
+		// The host's mouse buttons set between frames are this frame's state; the previous frame's gives Up.
 		internal static void BeginFrame()
 		{
-			keysLast = keysNow;
-			keysNow = new Dictionary<KeyCode, bool>(keys);
 			mouseLast = mouseNow;
 			mouseNow = (bool[])mouse.Clone();
 		}
@@ -211,7 +204,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			axes.Clear(); buttons.Clear(); keys.Clear();
-			keysNow = keysLast = new Dictionary<KeyCode, bool>();
 			Array.Clear(mouse); mouseNow = new bool[3]; mouseLast = new bool[3];
 			mousePosition = Vector3.zero;
 		}
@@ -228,8 +220,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public readonly Type m_Type0, m_Type1, m_Type2;
+		public readonly Type m_Type0;
 		public RequireComponent(Type type) { m_Type0 = type; }
-		public RequireComponent(Type type, Type type2) { m_Type0 = type; m_Type1 = type2; }
 	}
 }

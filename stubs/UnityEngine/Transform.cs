@@ -1,5 +1,4 @@
 // Stand-in for the game engine's Transform: hierarchy, local and world pose, Euler angles, matrices.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,7 +6,7 @@ namespace UnityEngine
 {
 	public enum Space { World, Self }
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentT;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -15,45 +14,33 @@ namespace UnityEngine
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 
+		// Setting the parent keeps the world pose.
 		public Transform parent
 		{
 			get => parentT;
-			set => SetParent(value, true);
-		}
-
-		public void SetParent(Transform p) => SetParent(p, true);
-		public void SetParent(Transform p, bool worldPositionStays)
-		{
-			if (p == parentT) return;
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
-			Player.ChangeHierarchy(gameObject, () =>
+			set
 			{
-				parentT?.children.Remove(this);
-				parentT = p;
-				p?.children.Add(this);
-			});
-			if (!worldPositionStays) return;
-			position = pos;
-			rotation = rot;
-			var ps = p == null ? Vector3.one : p.lossyScale;
-			localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+				if (value == parentT) return;
+				Vector3 pos = position, scale = lossyScale;
+				Quaternion rot = rotation;
+				Player.ChangeHierarchy(gameObject, () =>
+				{
+					parentT?.children.Remove(this);
+					parentT = value;
+					value?.children.Add(this);
+					position = pos;
+					rotation = rot;
+					var ps = value == null ? Vector3.one : value.lossyScale;
+					localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+				});
+			}
 		}
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-		public Transform root => parentT == null ? this : parentT.root;
+		internal Transform root => parentT == null ? this : parentT.root;
 		public int childCount => children.Count;
 		public int GetChildCount() => children.Count;
 		public Transform GetChild(int i) => children[i];
-		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-		public Transform Find(string path)
-		{
-			Transform t = this;
-			foreach (var part in path.Split('/'))
-				if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
-			return t;
-		}
-		public bool IsChildOf(Transform p) => this == p || (parentT != null && parentT.IsChildOf(p));
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -75,18 +62,16 @@ namespace UnityEngine
 			get => parentT == null ? localRotation : parentT.rotation * localRotation;
 			set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
-		public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		internal Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
-		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
+		internal Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public void LookAt(Vector3 target) => LookAt(target, Vector3.up);
 		public void LookAt(Vector3 target, Vector3 up)
@@ -102,14 +87,7 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
 
 		public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(v) : v;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 	}
 }
