@@ -120,7 +120,12 @@ public static class Scenes
 		var browser = Go("File Browser").AddComponent(typeof(ModalDialog).Assembly.GetType("FileBrowser"));
 		browser.GetType().GetField("GuiSkin").SetValue(browser, skin);
 
-		// Placed active: the dialog hides itself when it wakes.
+		Dialog(ui);
+	}
+
+	// Each scene has the modal dialog (the update question, the save question); placed active, it hides itself when it wakes.
+	static void Dialog(GameObject ui)
+	{
 		var dialog = Go("Modal Dialog", ui);
 		Add<ModalDialog>(dialog, d =>
 		{
@@ -187,6 +192,7 @@ public static class Scenes
 		Add<RotateZ>(Go("Light Rig", scene, 0, 5), r => r.Speed = 1f);
 
 		var ui = Go("Workspace UI");
+		Dialog(ui);
 		var atlas = Add<UIAtlas>(Go("Atlas", ui));
 		foreach (var n in new[] { "button", "button_hover", "button_pressed", "button_open", "button_open_hover", "button_open_pressed" })
 			atlas.spriteList.Add(new UISpriteData { name = n, width = 120, height = n.Contains("open") ? 34 : 30 });

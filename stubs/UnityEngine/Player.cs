@@ -57,10 +57,12 @@ namespace UnityEngine
 
 		public static bool Wait(int maxFrames = 10000)
 		{
+			bool fetching = false; // a frame runs after a fetch ends, so its script reads the answer
 			for (int i = 0; i < maxFrames; i++)
 			{
-				if (Idle) return true;
-				if (WWW.inFlight > 0) Thread.Sleep(2);
+				if (Idle && !fetching) return true;
+				fetching = WWW.inFlight > 0;
+				if (fetching) Thread.Sleep(2);
 				Frame();
 			}
 			return Idle;

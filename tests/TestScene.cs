@@ -1,0 +1,19 @@
+// Finds scene objects by path, as the example's host does: names joined by '/' from a root.
+using System.Linq;
+using UnityEngine;
+
+namespace Tests;
+
+static class TestScene
+{
+    public static GameObject Find(string path)
+    {
+        GameObject found = null;
+        foreach (var part in path.Split('/'))
+        {
+            var level = found == null ? Player.Roots : Enumerable.Range(0, found.transform.childCount).Select(i => found.transform.GetChild(i).gameObject);
+            found = level.FirstOrDefault(g => g.name == part) ?? throw new System.ArgumentException("no object at " + path);
+        }
+        return found;
+    }
+}
