@@ -13,7 +13,7 @@ namespace Tests;
 public static class GameDataFixture
 {
     public static readonly string[] Animations = { "3000", "3001" };
-    const string Mtd = "N:/FRPG/data/Material/mtd/P_Dif_Spc_Bmp.mtd";
+    const string Mtd = @"N:\FRPG\data\Material\mtd\P_Dif_Spc_Bmp.mtd";
 
     static byte[] Ascii(string s) => Encoding.ASCII.GetBytes(s);
 
@@ -48,7 +48,7 @@ public static class GameDataFixture
         {
             (100, @"N:\FRPG\data\Model\chr\c2300\c2300.tpf", Tpf("c2300_a")),
             (200, @"N:\FRPG\data\Model\chr\c2300\c2300.flver",
-                Model(3, ("g_Diffuse", "N:/chr/c2300_a.tga"), ("g_Bumpmap", "N:/chr/c2300_n.tga"), ("g_Specular", "N:/parts/common_s.tga"))),
+                Model(3, ("g_Diffuse", @"N:\FRPG\data\Model\chr\tex\c2300_a.tga"), ("g_Bumpmap", @"N:\FRPG\data\Model\chr\tex\c2300_n.tga"), ("g_Specular", @"N:\FRPG\data\Model\parts\tex\common_s.tga"))),
             (800, @"N:\FRPG\data\Model\chr\c2300\c2300.chrtpfbhd", chrBhd),
         });
         byte[] anibnd = Bnd3Writer.Write(new[]
@@ -79,7 +79,7 @@ public static class GameDataFixture
             ("/chr/c2300.anibnd", anibnd, true),
             ("/chr/c2300.chrtpfbdt", chrBdt, false),
             ("/map/mapstudio/m10_01_00_00.msb", msb, false),
-            ("/map/m10_01_00_00/m1000B0A10.flver", Model(1, ("g_Diffuse", "N:/map/m10_wall.tga"), ("g_Lightmap", "N:/map/m12_lit_B0m1500.tga")), true),
+            ("/map/m10_01_00_00/m1000B0A10.flver", Model(1, ("g_Diffuse", @"N:\FRPG\data\Model\map\tex\m10_wall.tga"), ("g_Lightmap", @"N:\FRPG\data\Model\map\tex\m12_lit_B0m1500.tga")), true),
             ("/map/m10/m10_9999.tpf", Tpf("m10_metal_s", Blue), false),
             ("/map/m12/m12_9999.tpf", Tpf("m12_moss"), false),
         };
@@ -98,7 +98,7 @@ public static class GameDataFixture
             ("/obj/o0100.objbnd", Bnd3Writer.Write(new[]
             {
                 (100, @"N:\FRPG\data\Model\obj\o0100\o0100.tpf", Tpf("o0100_a")),
-                (200, @"N:\FRPG\data\Model\obj\o0100\o0100.flver", Model(1, ("g_Diffuse", "N:/obj/o0100_a.tga"), ("g_Specular", "N:/map/m10_metal_s.tga"))),
+                (200, @"N:\FRPG\data\Model\obj\o0100\o0100.flver", Model(1, ("g_Diffuse", @"N:\FRPG\data\Model\obj\tex\o0100_a.tga"), ("g_Specular", @"N:\FRPG\data\Model\map\tex\m10_metal_s.tga"))),
             }), true),
         });
         Bhd5Writer.Write(folder, "dvdbnd2", new (string, byte[], bool)[0]);

@@ -547,7 +547,7 @@ public class Flver_Material
         Flver_MaterialParameter param;
         if (!Parameters.TryGetValue(paramName, out param))
             return null;
-        return String.IsNullOrEmpty(param.Value) ? null : Path.GetFileNameWithoutExtension(param.Value);
+        return String.IsNullOrEmpty(param.Value) ? null : Path.GetFileNameWithoutExtension(param.Value.Replace('\\', '/'));
     }
 }
 public class Flver_MaterialParameter
