@@ -57,7 +57,7 @@ public class WorkspaceTests : IDisposable
 
     static GameObject Entry(int i) => Find(List + "Grid").transform.GetChild(i).gameObject;
     static string Label(GameObject go) => go.GetComponentInChildren<UILabel>().text;
-    static string[] Labels() => Enumerable.Range(0, 10).Select(i => Label(Entry(i))).ToArray();
+    static string[] Labels() => Enumerable.Range(0, 10).Select(Entry).Where(e => e.activeSelf).Select(Label).ToArray(); // the rows shown
     static void Show(string list) => Find(List + "Display").GetComponent<UIPopupList>().value = list;
 
     static void Select(string list, string name)
@@ -81,11 +81,11 @@ public class WorkspaceTests : IDisposable
         Assert.Equal(r.bounds.center.ToString(), Find("Orbit Target").transform.position.ToString());
 
     [Fact]
-    public void Browse_ListsEachKindSortedTenAtATime_PopupSwitchesList_WheelAndBarScroll()
+    public void Browse_ListsEachKindSortedTenAtATime_PopupSwitchesList_WheelAndBarScroll_ShortListShowsOnlyItsOwn()
     {
         Assert.All(new[] { 0, 1 }, i => Assert.NotEmpty(Workspace.Instance.RootArchives[i].Entries));
         var maps = new[] { "m10_01", "m12_00", "m12_01", "m14_01", "m15_01", "m16_00", "m17_00", "m18_00" }.Select(m => "Map " + m + "_00_00");
-        Assert.Equal(maps.Concat(new[] { "", "" }), Labels());
+        Assert.Equal(maps, Labels());
 
         Show("Popup_Display_Characters");
         string[] top = Labels();
@@ -107,6 +107,12 @@ public class WorkspaceTests : IDisposable
         Show("Popup_Display_Objects");
         Assert.Equal("Object o0100", Labels()[0]);
         Assert.Equal(0f, bar.value);
+
+        Show("Popup_Display_Maps"); // back to the list shorter than the rows, scrolled both ways
+        Entry(3).SendMessage("OnScroll", -1f);
+        bar.value = 0.5f;
+        Entry(3).SendMessage("OnScroll", 1f);
+        Assert.Equal(maps, Labels());
         AssertNoErrors();
     }
 

@@ -158,12 +158,12 @@ public class EntityListPopulator : MonoBehaviour
 	{
 		if (delta < 0)
 		{
-			var index = Mathf.Clamp(_topIndex + 1, 0, _allElements[_activeElementList].Count - _entryUis.Length);
+			var index = Mathf.Clamp(_topIndex + 1, 0, Mathf.Max(0, _allElements[_activeElementList].Count - _entryUis.Length));
 			SetTopIndex(index);
 		}
 		else if (delta > 0)
 		{
-			var index = Mathf.Clamp(_topIndex - 1, 0, _allElements[_activeElementList].Count - _entryUis.Length);
+			var index = Mathf.Clamp(_topIndex - 1, 0, Mathf.Max(0, _allElements[_activeElementList].Count - _entryUis.Length));
 			SetTopIndex(index);
 		}
 	}
@@ -171,6 +171,10 @@ public class EntityListPopulator : MonoBehaviour
 	private void SetTopIndex(int index)
 	{
 		_topIndex = index;
+		for (int i = 0; i < _entryUis.Length; i++)
+		{
+			_entryUis[i].gameObject.SetActive(i < _allElements[_activeElementList].Count);
+		}
 		for (int i = 0; i < _allElements[_activeElementList].Count && i < _entryUis.Length; i++)
 		{
 			var element = _allElements[_activeElementList][i + _topIndex];
@@ -201,7 +205,7 @@ public class EntityListPopulator : MonoBehaviour
 		if (!_ignoreScrollbar)
 		{
 			var index = (int)((_allElements[_activeElementList].Count - _entryUis.Length) * Scrollbar.value);
-			index = Mathf.Clamp(index, 0, _allElements[_activeElementList].Count - _entryUis.Length);
+			index = Mathf.Clamp(index, 0, Mathf.Max(0, _allElements[_activeElementList].Count - _entryUis.Length));
 			SetTopIndex(index);
 		}
 	}
