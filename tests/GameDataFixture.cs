@@ -1,6 +1,8 @@
 // A game data folder made by the writers: the four root archives holding character c2300 (mesh, textures,
-// skeleton, two animations), object o0100 and map m10_01_00_00 (layout, a map piece), and the shared
-// files their loading reads (materials, common part textures, the m10 area textures and the map's extra ones).
+// skeleton with a Tail bone the mesh lacks, two animations: 3000 moves Pelvis 6 units a second along x under
+// a Master turned a quarter about y at scale 2, 3001 stands Pelvis at y 5), object o0100 and map m10_01_00_00
+// (layout, a map piece), and the shared files their loading reads (materials, common part textures, the m10
+// area textures and the map's extra ones).
 // Each texture is one colour by its use: diffuse red, bump map green, specular blue, light map white.
 using System.Collections.Generic;
 using System.Linq;
@@ -53,9 +55,9 @@ public static class GameDataFixture
         });
         byte[] anibnd = Bnd3Writer.Write(new[]
         {
-            (3000, @"N:\FRPG\data\Model\chr\c2300\hkxwin\a00_3000.hkx", Ascii("1\n0 1 0 0 0 0 0 0 1\n1 1 6 0 0 0 0 0 1\n")),
+            (3000, @"N:\FRPG\data\Model\chr\c2300\hkxwin\a00_3000.hkx", Ascii("1\n0 1 0 0 0 0 0 0 1\n1 1 6 0 0 0 0 0 1\n0 0 0 0 0 0 0.7071068 0 0.7071068 2 2 2\n")),
             (3001, @"N:\FRPG\data\Model\chr\c2300\hkxwin\a00_3001.hkx", Ascii("1\n0 1 0 5 0 0 0 0 1\n")),
-            (1000000, @"N:\FRPG\data\Model\chr\c2300\hkxwin\c2300.hkx", Ascii("-1 Master\n0 Pelvis\n1 Spine\n")),
+            (1000000, @"N:\FRPG\data\Model\chr\c2300\hkxwin\c2300.hkx", Ascii("-1 Master\n0 Pelvis\n1 Spine\n1 Tail\n")),
             (3000000, @"N:\FRPG\data\Model\chr\c2300\taeWin\c2300.tae",
                 TaeWriter.Write("c2300.hkxwin", new[] { (3000, "a00_3000.hkxwin"), (3001, "a00_3001.hkxwin") })),
         });

@@ -10,7 +10,8 @@ namespace Tests;
 
 /// <summary>
 /// The Workspace scene on the fixture's data folder: browsing, the language's names, selecting a character, an
-/// object and a map, saving a changed element, saving the root archives (jobs 5 to 8, 10, 12, 16).
+/// object and a map, playing a character's animations, saving a changed element, saving the root archives
+/// (jobs 5 to 10, 12, 16).
 /// With FIXTURE_DATA_DIR set, the fixture is written there and kept.
 /// </summary>
 public class WorkspaceTests : IDisposable
@@ -136,7 +137,7 @@ public class WorkspaceTests : IDisposable
     }
 
     [Fact]
-    public void SelectCharacter_LoadsMeshBonesTexturesMaterialAndAnimations_FocusesIt()
+    public void SelectCharacter_LoadsMeshBonesTexturesAndMaterial_FocusesIt()
     {
         Select("Popup_Display_Characters", "Character c2300");
 
@@ -145,16 +146,49 @@ public class WorkspaceTests : IDisposable
         var r = Mesh("Scene/Entities/c2300");
         Assert.Equal(new[] { "Master", "Pelvis", "Spine" }, r.bones.Select(b => b.name));
         Assert.Equal(new[] { "c2300", "Master", "Pelvis" }, r.bones.Select(b => b.parent.name));
+        Assert.Equal(2, r.bones[1].childCount); // Spine and a bone made for the skeleton's Tail
         Assert.Equal(4, r.sharedMesh.vertexCount);
         Assert.Equal(2, r.sharedMesh.boneWeights[0].boneIndex0);
         Assert.Equal("DarkSouls/Phn_DifSpcBmp______Csd", r.sharedMaterial.shader.name);
         Assert.Equal(new[] { "diffuse", "bump", "specular" }, new[] { "_MainTex", "_BumpMap", "_SpecMap" }.Select(s => Texture(r, s)));
-
-        var animations = Find("Workspace UI/Animation/Animations").GetComponent<UIPopupList>();
-        Assert.Equal(GameDataFixture.Animations, animations.items);
-        Assert.Equal("3000", animations.value);
-        Assert.True(Find("Workspace UI/Animation/Next").activeSelf);
         AssertFocusedOn(r);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void CharacterAnimations_FirstPlaysEachFrame_NextAndPreviousWrap_PopupPicks_ButtonsOnlyWithAnimations()
+    {
+        const string anim = "Workspace UI/Animation/";
+        Assert.False(Find(anim + "Next").activeSelf);
+        Select("Popup_Display_Characters", "Character c2300");
+        var popup = Find(anim + "Animations").GetComponent<UIPopupList>();
+        Assert.Equal(GameDataFixture.Animations, popup.items);
+        Assert.Equal("3000", popup.value);
+        Assert.True(Find(anim + "Next").activeSelf && Find(anim + "Prev").activeSelf);
+
+        var bones = Mesh("Scene/Entities/c2300").bones;
+        float x = bones[1].localPosition.x;
+        Player.Frame(); // a step of 1/60 s: Pelvis moves 0.1 along x while the one-second animation loops
+        Assert.Equal((x + 0.1f) % 6f, bones[1].localPosition.x, 3);
+        Quaternion q = bones[0].localRotation;
+        Assert.Equal(new[] { 0f, 0.7071f, 0f, 0.7071f }, new[] { q.x, q.y, q.z, q.w }.Select(v => MathF.Round(v, 4)));
+        Assert.Equal(2f, bones[0].localScale.z, 4);
+
+        Click(Find(anim + "Next"));
+        Player.Frame();
+        Assert.Equal(("3001", 5f, 1f), (popup.value, bones[1].localPosition.y, bones[0].localScale.z));
+        Click(Find(anim + "Next")); // from the last to the first
+        Assert.Equal("3000", popup.value);
+        Click(Find(anim + "Prev")); // from the first to the last
+        Assert.Equal("3001", popup.value);
+        popup.value = "3000"; // the user picks it in the dropdown
+        Player.Frame();
+        Assert.Equal((0f, 2f), (bones[1].localPosition.y, bones[0].localScale.z));
+
+        Select("Popup_Display_Objects", "Object o0100"); // an object has no animations
+        Player.Frame();
+        Assert.Empty(popup.items);
+        Assert.False(Find(anim + "Next").activeSelf || Find(anim + "Prev").activeSelf);
         AssertNoErrors();
     }
 
@@ -166,7 +200,6 @@ public class WorkspaceTests : IDisposable
         var r = Mesh("Scene/Objects/o0100");
         Assert.Equal(new[] { "Master" }, r.bones.Select(b => b.name));
         Assert.Equal(new[] { "diffuse", "specular" }, new[] { "_MainTex", "_SpecMap" }.Select(s => Texture(r, s)));
-        Assert.Empty(Find("Workspace UI/Animation/Animations").GetComponent<UIPopupList>().items);
         AssertFocusedOn(r);
         AssertNoErrors();
     }
