@@ -56,8 +56,18 @@ public static class Scenes
 	static UIPopupList Popup(string name, GameObject parent, float y, params string[] items) =>
 		Add<UIPopupList>(Go(name, parent, 0, y), p => { p.items.AddRange(items); p.value = items[0]; });
 
-	static UIToggle Toggle(string name, GameObject parent, float y) =>
-		Add<UIToggle>(Go(name, parent, 0, y), t => t.value = true);
+	// A checkbox, on, with a listener for each target: a component it enables or an object it activates. The
+	// listeners come first in the scene, so they have subscribed when the checkbox announces its value in its Start.
+	static UIToggle Toggle(string name, GameObject parent, float y, params UnityEngine.Object[] targets)
+	{
+		var g = Go(name, parent, 0, y);
+		var enable = targets.OfType<Behaviour>().Select(b => Add<SetComponentEnabledCheckbox>(g, s => s.Target = b)).ToList();
+		var activate = targets.OfType<GameObject>().Select(o => Add<SetGameObjectActiveCheckbox>(g, s => s.Target = o)).ToList();
+		var toggle = Add<UIToggle>(g, t => t.value = true);
+		enable.ForEach(s => s.Checkbox = toggle);
+		activate.ForEach(s => s.Checkbox = toggle);
+		return toggle;
+	}
 
 	// A sliding panel's tween, resting hidden; pointBack makes toggles and close-all see the panel as closed.
 	static TweenPosition Slide(GameObject g, Vector3 hidden, Vector3 shown, bool pointBack)
@@ -218,24 +228,18 @@ public static class Scenes
 		var optionsTween = Slide(options, new Vector3(600, 0, 0), new Vector3(300, 0, 0), false);
 		var language = Popup("Language", options, 200, "English", "日本語");
 		var languageName = Label("Language Name", options, "", 150, 200);
-		var movingLight = Toggle("Moving Light", options, 170);
+		var movingLight = Toggle("Moving Light", options, 170, paceX, paceZ);
 		var clearMeshes = Toggle("Clear Meshes", options, 140);
 		var cameraMode = Popup("Camera Mode", options, 110, "Popup_CameraMode_Orbit", "Popup_CameraMode_WASD");
 		var sensitivity = Add<UISlider>(Go("Mouse Sensitivity", options, 0, 80));
 		var yAxis = Popup("Y Axis", options, 50, "Popup_YAxis_Normal", "Popup_YAxis_Flipped");
 		var iconOptions = Go("Icon Options", options, 0, 0);
-		var allIcons = Toggle("All Icons", iconOptions, 0);
+		var allIcons = Toggle("All Icons", iconOptions, 0, icons);
 		var iconToggles = new UIToggle[6];
 		var iconNames = new[] { "Entity Icons", "Audio Icons", "Object Icons", "Light Icons", "Particles Icons", "Other Icons" };
 		var iconRoots = new[] { ws.EntityIconsRoot, ws.AudioIconsRoot, ws.ObjectIconsRoot, ws.LightIconsRoot, ws.ParticlesIconsRoot, ws.OtherIconsRoot };
 		for (int i = 0; i < 6; i++)
-		{
-			var t = iconToggles[i] = Toggle(iconNames[i], iconOptions, -30 * (i + 1));
-			Add<SetGameObjectActiveCheckbox>(t.gameObject, s => { s.Checkbox = t; s.Target = iconRoots[i].gameObject; });
-		}
-		Add<SetGameObjectActiveCheckbox>(allIcons.gameObject, s => { s.Checkbox = allIcons; s.Target = icons; });
-		Add<SetComponentEnabledCheckbox>(movingLight.gameObject, s => { s.Checkbox = movingLight; s.Target = paceX; });
-		Add<SetComponentEnabledCheckbox>(movingLight.gameObject, s => { s.Checkbox = movingLight; s.Target = paceZ; });
+			iconToggles[i] = Toggle(iconNames[i], iconOptions, -30 * (i + 1), iconRoots[i].gameObject);
 		var about = Inactive(Go("About", options, 0, -260));
 		Label("Text", about, "Browses the game's packed data.");
 		Add<SetActiveOnClick>(Button("Close", about, 0, -30, atlas), s => { s.Target = about; s.Active = false; });

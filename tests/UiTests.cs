@@ -132,7 +132,7 @@ public class UiTests : IDisposable
     public void Options_RestoredUnderVersion_SavedOnExit_ResetToDefaults()
     {
         File.WriteAllLines(Prefs, new[] { "Version=1", "Language=日本語", "CameraMode=Popup_CameraMode_WASD", "MouseSensitivity=0.25",
-            "YAxisFlipped=Popup_YAxis_Flipped", "MovingLight=0", "EntityIcons=0" });
+            "YAxisFlipped=Popup_YAxis_Flipped", "MovingLight=0", "AllIcons=0", "EntityIcons=0" });
         Load();
         Player.Frame();
         var cam = Camera.main;
@@ -141,8 +141,10 @@ public class UiTests : IDisposable
         Assert.True(cam.GetComponent<WASDCameraController>().enabled);
         Assert.Equal(0.25f, Get<UISlider>("Workspace UI/Options/Mouse Sensitivity").value);
         Assert.False(Get<UIToggle>("Workspace UI/Options/Moving Light").value);
-        Assert.False(Get<UIToggle>("Workspace UI/Options/Icon Options/Entity Icons").value);
+        Assert.False(Get<PaceX>("Scene/Moving Light").enabled || Get<PaceRotateZ>("Scene/Moving Light").enabled);
+        Assert.False(Find("Scene/Icons").activeSelf || Find("Scene/Icons/Entity Icons").activeSelf);
         Assert.True(Get<UIToggle>("Workspace UI/Options/Icon Options/Audio Icons").value);
+        Assert.True(Find("Scene/Icons/Audio Icons").activeSelf);
 
         Click("Workspace UI/Options/Reset");
         Assert.Equal("Popup_CameraMode_Orbit", Get<UIPopupList>("Workspace UI/Options/Camera Mode").value);

@@ -30,10 +30,11 @@ public class UIScrollBar : UISlider
 {
 }
 
+// Before its Start a toggle keeps the value it is given; its Start announces the value it then holds.
 public class UIToggle : MonoBehaviour
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	bool mValue;
+	bool mValue, mStarted;
 
 	public bool value
 	{
@@ -42,8 +43,14 @@ public class UIToggle : MonoBehaviour
 		{
 			if (mValue == value) return;
 			mValue = value;
-			EventDelegate.Execute(onChange);
+			if (mStarted) EventDelegate.Execute(onChange);
 		}
+	}
+
+	void Start()
+	{
+		mStarted = true;
+		EventDelegate.Execute(onChange);
 	}
 }
 
