@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -53,12 +54,8 @@ public class StartupTests : IDisposable
 		Player.LoadScene(Scenes.StartScene);
 	}
 
-	// Runs until nothing is fetched, then lets the check see the answers.
-	static void Settle()
-	{
-		Assert.True(Player.Wait());
-		Player.Frames(2);
-	}
+	// Runs until the check has read every answer.
+	static void Settle() => Assert.True(Player.Wait());
 
 	static void Click(string path) => TestScene.Find(path).SendMessage("OnClick");
 
@@ -90,6 +87,11 @@ public class StartupTests : IDisposable
 		System.Environment.SetEnvironmentVariable("EXAMPLE_CHANGELOG_URL", Url("changelog.txt", "2.0: faster"));
 		System.Environment.SetEnvironmentVariable("EXAMPLE_UPDATE_URL", Url("location.txt", answer == "fail" ? Url(name) : Url(name, "PK-update")));
 		Start();
+		// Each fetch ends before the next command, as local files do: the version's before the first frame reads it,
+		// the changelog's and update location's before the wait.
+		Thread.Sleep(200);
+		Player.Frame();
+		Thread.Sleep(200);
 		Settle();
 		Assert.True(TestScene.Find("Start UI/Version/Changelog").activeSelf);
 		Assert.Equal("2.0: faster", TestScene.Find("Start UI/Version/Changelog/Text").GetComponent<UILabel>().text);

@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly List<Behaviour> pendingActivation = new List<Behaviour>();
 		static readonly List<(AsyncOperation op, string name)> asyncLoads = new List<(AsyncOperation, string)>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
-		static int building, inBuild;
+		static int building, inBuild, endedSeen;
 		static bool inFrame;
 		static string pendingLevel;
 		internal static int frameCount;
@@ -50,19 +50,19 @@ namespace UnityEngine
 			finally { inBuild--; }
 		}
 
+		// Nothing left to resume: no coroutine, load or fetch, and a frame has begun since the last fetch ended,
+		// so the scripts that poll a fetch have read its answer.
 		static bool Idle => coroutines.Count == 0 && asyncLoads.Count == 0 && pendingLevel == null && WWW.inFlight == 0
-			&& !behaviours.Any(b => b.onEnabled && !b.started);
+			&& WWW.ended == endedSeen && !behaviours.Any(b => b.onEnabled && !b.started);
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
 		public static bool Wait(int maxFrames = 10000)
 		{
-			bool fetching = false; // a frame runs after a fetch ends, so its script reads the answer
 			for (int i = 0; i < maxFrames; i++)
 			{
-				if (Idle && !fetching) return true;
-				fetching = WWW.inFlight > 0;
-				if (fetching) Thread.Sleep(2);
+				if (Idle) return true;
+				if (WWW.inFlight > 0) Thread.Sleep(2);
 				Frame();
 			}
 			return Idle;
@@ -74,6 +74,7 @@ namespace UnityEngine
 			try
 			{
 				frameCount++;
+				endedSeen = WWW.ended;
 				Time.Advance();
 				Input.BeginFrame();
 				foreach (var (op, name) in asyncLoads.ToList())
@@ -129,6 +130,7 @@ namespace UnityEngine
 			pendingActivation.Clear();
 			asyncLoads.Clear();
 			building = inBuild = 0;
+			endedSeen = WWW.ended;
 			clickText = null;
 			pendingLevel = null;
 			frameCount = 0;

@@ -118,7 +118,7 @@ namespace UnityEngine
 	public sealed class WWW : YieldInstruction
 	{
 		static readonly HttpClient http = new HttpClient();
-		internal static int inFlight;
+		internal static int inFlight, ended; // fetches running, and fetches ended so far
 		volatile bool done;
 		volatile float fraction;
 		byte[] data = Array.Empty<byte>();
@@ -155,6 +155,7 @@ namespace UnityEngine
 				}
 				catch (Exception e) { error = e.Message; }
 				done = true;
+				Interlocked.Increment(ref ended);
 				Interlocked.Decrement(ref inFlight);
 			});
 		}
