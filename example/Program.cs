@@ -1,4 +1,4 @@
-// The host's part that the engine's player would be: registers the two scenes, builds the start scene, then
+// The host's part that the engine's player would be: registers the two scenes, builds the first one, then
 // takes each line of standard input as the player's input (see README) and runs frames, until the
 // application quits or the input ends. Command-line arguments reach the application unchanged.
 using System;
@@ -22,7 +22,7 @@ static class Program
 	static void Main()
 	{
 		Scenes.Register();
-		Player.LoadScene(Scenes.StartScene);
+		Player.LoadScene(System.Environment.GetEnvironmentVariable("EXAMPLE_FIRST_SCENE") ?? Scenes.StartScene);
 		string line;
 		while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -71,11 +71,10 @@ static class Program
 			case "key":
 			{
 				var key = Enum.Parse<KeyCode>(args[0], true);
-				bool down = B(args[1]);
-				Player.SetKey(key, down);
-				if (KeyButtons.TryGetValue(key, out var button)) Player.SetButton(button, down);
+				if (KeyButtons.TryGetValue(key, out var button)) Player.SetButton(button, B(args[1]));
 				return;
 			}
+			case "screen": Player.SetScreenSize(int.Parse(args[0], Inv), int.Parse(args[1], Inv)); return;
 			case "axis":
 			{
 				string name = string.Join(" ", args.Take(args.Count - 1));

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -161,27 +162,37 @@ public class StartupTests : IDisposable
 		Assert.Null(global::Environment.Instance.DarkSoulsDataDir);
 	}
 
-	[Fact]
-	public async Task LanguageFromCommandLineReachesOptions()
+	// Runs the example in the test's folder with the given settings and input; its output.
+	async Task<string> Example(string input, string scene = null, params string[] args)
 	{
-		DataFolder("Version=1\nLanguage=English\n");
 		var psi = new ProcessStartInfo("dotnet") { WorkingDirectory = _dir, RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
-		foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "-lang", "jp" }) psi.ArgumentList.Add(a);
+		psi.Environment["EXAMPLE_FIRST_SCENE"] = scene;
+		foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll") }.Concat(args)) psi.ArgumentList.Add(a);
 		using var p = Process.Start(psi);
 		var output = p.StandardOutput.ReadToEndAsync();
-		p.StandardInput.Write("wait\ndump Workspace UI/Options/Language\nquit\n");
+		p.StandardInput.Write(input);
 		p.StandardInput.Close();
 		if (!p.WaitForExit(60000)) p.Kill(true);
-		Assert.Contains("UIPopupList: \"日本語\"", await output);
+		return await output;
 	}
 
 	[Fact]
-	public void WorkspaceWithoutDataFolderGoesBackToStart()
+	public async Task LanguageFromCommandLineReachesOptions_ScreenCommandFitsBackground()
 	{
-		Scenes.Register();
-		Player.LoadScene(Scenes.WorkspaceScene);
-		Player.Frame();
-		Assert.DoesNotContain(Player.Roots, g => g.name == "Workspace" || g.name == "Workspace UI" || g.name == "Main Camera");
-		Assert.NotNull(TestScene.Find("Version Check").GetComponent<VersionCheck>());
+		DataFolder("Version=1\nLanguage=English\n");
+		string output = await Example("wait\ndump Workspace UI/Options/Language\nscreen 800 600\ndump Workspace UI/Background\nquit\n", null, "-lang", "jp");
+		Assert.Contains("UIPopupList: \"日本語\"", output);
+		Assert.Contains("UIWidget: 800x600", output);
+		Assert.Contains("BoxCollider: size (800, 600, 1)", output);
+	}
+
+	[Fact]
+	public async Task WorkspaceWithoutDataFolderGoesBackToStart()
+	{
+		string[] output = (await Example("dump\nframes 1\ndump\nquit\n", Scenes.WorkspaceScene)).Split("> frames 1");
+		Assert.DoesNotContain("Version Check", output[0]); // the start scene loads after the frame
+		Assert.Contains("Version Check", output[1]);
+		Assert.DoesNotContain("Workspace UI", output[1]);
+		Assert.DoesNotContain("Main Camera", output[1]);
 	}
 }

@@ -91,7 +91,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 		internal Component[] GetComponents(Type t) => components.Where(t.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 

@@ -107,7 +107,6 @@ namespace UnityEngine
 		public static void ClickGui(string text) => clickText = text;
 		public static void SetAxis(string name, float v) => Input.axes[name] = v;
 		public static void SetButton(string name, bool down) => Input.buttons[name] = down;
-		public static void SetKey(KeyCode key, bool down) => Input.keys[key] = down;
 		public static void SetMouseButton(int button, bool down) => Input.mouse[button] = down;
 		public static void SetMousePosition(Vector3 p) => Input.mousePosition = p;
 		public static void SetScreenSize(int w, int h) { Screen.width = w; Screen.height = h; }

@@ -182,7 +182,6 @@ namespace UnityEngine
 	{
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
-		internal static readonly Dictionary<KeyCode, bool> keys = new Dictionary<KeyCode, bool>();
 		internal static readonly bool[] mouse = new bool[3];
 		static bool[] mouseNow = new bool[3], mouseLast = new bool[3];
 
@@ -191,7 +190,6 @@ namespace UnityEngine
 
 		public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
 		public static bool GetButton(string name) => buttons.TryGetValue(name, out var v) && v;
-		public static bool GetKey(KeyCode key) => keys.GetValueOrDefault(key);
 		public static bool GetMouseButton(int button) => mouseNow[button];
 		public static bool GetMouseButtonUp(int button) => !mouseNow[button] && mouseLast[button];
 
@@ -204,7 +202,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			axes.Clear(); buttons.Clear(); keys.Clear();
+			axes.Clear(); buttons.Clear();
 			Array.Clear(mouse); mouseNow = new bool[3]; mouseLast = new bool[3];
 			mousePosition = Vector3.zero;
 		}
