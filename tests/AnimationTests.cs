@@ -32,11 +32,11 @@ public class AnimationTests : IDisposable
 
     static Hkx Bytes(string text) => Hkx.FromStream(new MemoryStream(Encoding.ASCII.GetBytes(text)));
 
-    // A character root whose mesh bones lie flat under it, as a mesh can have them.
-    void BuildCharacter(Type binder)
+    // A character root with a MeshBoneBinder, whose mesh bones lie flat under it, as a mesh can have them.
+    void BuildCharacter()
     {
         _root = new GameObject("c0000");
-        if (binder != null) _root.AddComponent(binder);
+        _root.AddComponent<MeshBoneBinder>();
         GameObject Bone(string name)
         {
             var go = new GameObject(name);
@@ -46,14 +46,6 @@ public class AnimationTests : IDisposable
         (_master, _pelvis, _spine) = (Bone("Master"), Bone("Pelvis"), Bone("Spine"));
     }
 
-    void AssertSkeletonHierarchy()
-    {
-        Assert.Same(_root.transform, _master.transform.parent);
-        Assert.Same(_master.transform, _pelvis.transform.parent);
-        Assert.Same(_pelvis.transform, _spine.transform.parent);
-        Assert.Equal(2, _pelvis.transform.childCount); // Spine and a bone made for Tail
-    }
-
     [Fact]
     public void MeshBoneBinder_BindsDrivesAndUnloadsSkeleton()
     {
@@ -61,11 +53,14 @@ public class AnimationTests : IDisposable
         string path = Path.Combine(_dir, "c0000.hkx");
         File.WriteAllText(path, Skeleton);
         byte[] anim = Encoding.ASCII.GetBytes(AnimA);
-        Player.Build(() => BuildCharacter(typeof(MeshBoneBinder)));
+        Player.Build(BuildCharacter);
         var binder = _root.GetComponent<MeshBoneBinder>();
 
         binder.BindBones(path, _root);
-        AssertSkeletonHierarchy();
+        Assert.Same(_root.transform, _master.transform.parent);
+        Assert.Same(_master.transform, _pelvis.transform.parent);
+        Assert.Same(_pelvis.transform, _spine.transform.parent);
+        Assert.Equal(2, _pelvis.transform.childCount); // Spine and a bone made for Tail
         int animId = HavokDLL.LoadAnimation(binder.Skeleton, anim);
         HavokDLL.StepAnimation(animId, 0.25f);
         binder.UpdateBones(animId);

@@ -1,4 +1,4 @@
-// Finds scene objects by path, as the example's host does: names joined by '/' from a root.
+// Finds scene objects by path, as the example's host does (names joined by '/' from a root), and clicks them.
 using System.Linq;
 using UnityEngine;
 
@@ -15,5 +15,13 @@ static class TestScene
             found = level.FirstOrDefault(g => g.name == part) ?? throw new System.ArgumentException("no object at " + path);
         }
         return found;
+    }
+
+    // As the UI toolkit delivers a click.
+    public static void Click(GameObject go)
+    {
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnClick");
     }
 }

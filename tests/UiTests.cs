@@ -42,14 +42,7 @@ public class UiTests : IDisposable
 
     static T Get<T>(string path) => Find(path).GetComponent<T>();
 
-    // As the UI toolkit delivers a click.
-    static void Click(string path)
-    {
-        var go = Find(path);
-        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        go.SendMessage("OnClick");
-    }
+    static void Click(string path) => TestScene.Click(Find(path));
 
     static Vector3 Pos(string path) => Find(path).transform.localPosition;
 

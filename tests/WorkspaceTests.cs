@@ -49,13 +49,6 @@ public class WorkspaceTests : IDisposable
         Directory.Delete(_dir, true);
     }
 
-    static void Click(GameObject go)
-    {
-        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        go.SendMessage("OnClick");
-    }
-
     static GameObject Entry(int i) => Find(List + "Grid").transform.GetChild(i).gameObject;
     static string Label(GameObject go) => go.GetComponentInChildren<UILabel>().text;
     static string[] Labels() => Enumerable.Range(0, 10).Select(Entry).Where(e => e.activeSelf).Select(Label).ToArray(); // the rows shown
