@@ -233,10 +233,10 @@ public class FormatTests : IDisposable
         Assert.Throws<IOException>(() => Dds.ParseStream(junk(), Dds.PixelFormat.RGBA));
         Assert.Throws<Exception>(() => Msb.FromStream(junk()));
         Save("bad.bhd5", Blob.Ascii(new string('x', 256)));
-        Assert.Empty(Bhd5.FromFile(Path.Combine(_dir, "bad")).Entries);
+        Assert.Null(Bhd5.FromFile(Path.Combine(_dir, "bad")));
 
         string missing = Path.Combine(_dir, "missing");
-        Assert.Empty(Bhd5.FromFile(missing).Entries);
+        Assert.Null(Bhd5.FromFile(missing));
         Assert.Null(Bhd.FromFile(missing));
         Assert.Null(Tpf.FromFile(missing));
         Assert.Null(Flver.FromFile(missing));

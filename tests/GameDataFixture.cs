@@ -103,7 +103,10 @@ public static class GameDataFixture
                 (200, @"N:\FRPG\data\Model\obj\o0100\o0100.flver", Model(1, ("g_Diffuse", @"N:\FRPG\data\Model\obj\tex\o0100_a.tga"), ("g_Specular", @"N:\FRPG\data\Model\map\tex\m10_metal_s.tga"))),
             }), true),
         });
-        Bhd5Writer.Write(folder, "dvdbnd2", new (string, byte[], bool)[0]);
-        Bhd5Writer.Write(folder, "dvdbnd3", new (string, byte[], bool)[0]);
+        // Eighteen message files whose name hashes fall in two of the three tables a saved archive holds.
+        var msgs = Enumerable.Range(0, 100).Select(n => $"/msg/m{n}.fmg").Where(n => n.GetHash() % 3 < 2)
+            .GroupBy(n => n.GetHash() % 3).SelectMany(g => g.Take(9)).Select(n => (n, new byte[1], false)).ToArray();
+        Bhd5Writer.Write(folder, "dvdbnd2", msgs);
+        Bhd5Writer.Write(folder, "dvdbnd3", msgs);
     }
 }

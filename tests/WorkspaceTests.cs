@@ -272,6 +272,12 @@ public class WorkspaceTests : IDisposable
             var saved = Bhd5.FromFile(Path.Combine(_dir, folder, "dvdbnd" + i));
             Assert.Equal(Workspace.Instance.RootArchives[i].Entries.Select(e => (e.Hash, Convert.ToHexString(e.Serialize()))).OrderBy(e => e.Hash),
                 saved.Entries.Select(e => (e.Hash, Convert.ToHexString(e.Serialize()))).OrderBy(e => e.Hash));
+            // Each entry sits in the table its hash picks among the tables written.
+            byte[] h = File.ReadAllBytes(Path.Combine(_dir, folder, "dvdbnd" + i + ".bhd5"));
+            uint tables = BitConverter.ToUInt32(h, 16);
+            for (int t = 0; t < tables; t++)
+                for (int e = 0; e < BitConverter.ToInt32(h, 24 + 8 * t); e++)
+                    Assert.Equal((uint)t, BitConverter.ToUInt32(h, BitConverter.ToInt32(h, 28 + 8 * t) + 16 * e) % tables);
         }
         AssertNoErrors();
     }

@@ -110,7 +110,7 @@ public class AnimationListController : MonoBehaviour
 
     private void PlayAnimationIndex(int index)
     {
-        if (_currentAnimation.Animations.Count == 0)
+        if (index == -1 || _currentAnimation.Animations.Count == 0)
         {
             _currentIndex = -1;
             return;

@@ -20,7 +20,7 @@ public class Bhd
         Debug.Log(string.Format("Parsing {0}", bhdFilename));
         try
         {
-            using (var fileStream = new FileStream(bhdFilename, FileMode.Open))
+            using (var fileStream = new FileStream(bhdFilename, FileMode.Open, FileAccess.Read))
                 return FromStream(fileStream);
         }
         catch (FileNotFoundException)

@@ -29,8 +29,7 @@ public class Bhd5
     public static Bhd5 FromFile(string absolutePath)
     {
         var retVal = new Bhd5();
-        retVal.Deserialize(absolutePath);
-        return retVal;
+        return retVal.Deserialize(absolutePath) ? retVal : null;
     }
 
     public T GetFile<T>(string filename) where T : class
@@ -92,7 +91,7 @@ public class Bhd5
         Debug.Log(string.Format("Parsing {0}", absolutePath));
         try
         {
-            using (var bhd5FileStream = new FileStream(absolutePath + HeaderExt, FileMode.Open))
+            using (var bhd5FileStream = new FileStream(absolutePath + HeaderExt, FileMode.Open, FileAccess.Read))
             {
                 bool retVal = true;
                 try
@@ -268,7 +267,7 @@ public class Bhd5
         {
             buckets.Clear();
             maxEntryCount = 0;
-            maxHash = -1;
+            maxHash = i - 1;
             writtenHashIndexes.Clear();
 
             foreach (Bhd5_EntryBase entry in Entries)
@@ -283,7 +282,7 @@ public class Bhd5
         }
 
         // Add blank buckets
-        for (int i = 0; i < maxHash; ++i)
+        for (int i = 0; i <= maxHash; ++i)
         {
             if (writtenHashIndexes.Contains(i)) continue;
 

@@ -27,7 +27,7 @@ public class Bhd5HashLookup {
 
         var humanReadableName = parts[1];
 
-        LookupTable.Add(key, humanReadableName);
+        LookupTable[key] = humanReadableName;
       }
     }
   }

@@ -41,6 +41,11 @@ public class EntityListPopulator : MonoBehaviour
 		EventDelegate.Add(Scrollbar.onChange, HandleScrollbarChange);
 	}
 
+	public void OnDestroy()
+	{
+		MessageDispatcher.RemoveListener("LanguageSet", HandleLanguageSet);
+	}
+
 	private void HandleLanguageSet(IMessage m)
 	{
 		for (int j = 0; j < _allElements.Length; j++)

@@ -30,7 +30,7 @@ public partial class Flver
         Debug.Log(string.Format("Parsing {0}", filename));
         try
         {
-            using (FileStream stream = new FileStream(filename, FileMode.Open))
+            using (FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 return Flver.FromStream(stream);
             }

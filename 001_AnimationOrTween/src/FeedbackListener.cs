@@ -14,6 +14,11 @@ public class FeedbackListener : MonoBehaviour
         MessageDispatcher.AddListener("Feedback", HandleFeedback);
     }
 
+    public void OnDestroy()
+    {
+        MessageDispatcher.RemoveListener("Feedback", HandleFeedback);
+    }
+
     public void Update()
     {
         if (Time.time - _lastMessageTime >= FeedbackTimeout)

@@ -256,7 +256,7 @@ class FileBrowser : MonoBehaviour
     /// </summary>
     string _button1Text;
     /// <summary>
-    /// Text to show on the cancel button in the confirm message window.
+    /// Text to show on the confirm button in the confirm message window.
     /// </summary>
     string _button2Text;
     string _message;
@@ -426,9 +426,9 @@ class FileBrowser : MonoBehaviour
     /// </summary>
     void SetDefaultPath()
     {
-        _pathChar = '\\';
+        _pathChar = Path.DirectorySeparatorChar;
         _filePath = Application.dataPath;
-        _filePath = _filePath.Replace("/", "\\");
+        _filePath = _filePath.Replace('/', _pathChar);
         _filePath = _filePath.Substring(0, _filePath.LastIndexOf(_pathChar)) + _pathChar;
     }
 
@@ -918,11 +918,11 @@ class FileBrowser : MonoBehaviour
     public void SetPath(string thisPath)
     {
         _filePath = thisPath;
+        _filePath = _filePath.Replace('/', _pathChar);
         if (!_filePath.EndsWith(_pathChar.ToString()))
         {
             _filePath += _pathChar;
         }
-        _filePath = _filePath.Replace("/", "\\");
     }
 
     /// <summary>
@@ -1156,14 +1156,14 @@ class FileBrowser : MonoBehaviour
             GetCurrentFileInfo();
             yield break;
         }
-        if (_selectedFileNumber > 0 && _selectedFileNumber < _dirList.Count)
+        if (_selectedFileNumber >= 0 && _selectedFileNumber < _dirList.Count)
         {
             _filePath += _dirList[_selectedFileNumber] + _pathChar;
             GetCurrentFileInfo();
             yield break;
         }
         // don't do anything if there is no file in the box or a selected file
-        if ((_fileType != FileType.Save && _fileName == string.Empty) ||
+        if (((_fileType != FileType.Save || !AutoAddExtension) && _fileName == string.Empty) ||
             (_fileType == FileType.Save && AutoAddExtension && _fileName == AddedExtension))
         {
             yield break;
@@ -1187,6 +1187,15 @@ class FileBrowser : MonoBehaviour
                 if (file == thisFileName)
                 {
                     // show prompt
+                    _messageWindowRect = new Rect(Screen.width / 2 - MessageWindowSize.x / 2,
+                                                      Screen.height / 2 - MessageWindowSize.y / 2,
+                                                      MessageWindowSize.x, MessageWindowSize.y);
+                    _message = string.Format("\"{0}\" already exists. Do you want to replace it?", thisFileName);
+                    _messageWindowTitle = "Confirm";
+                    _messageWindowType = MessageWindowType.Confirm;
+                    _button1Text = "Cancel";
+                    _button2Text = "Replace";
+                    _showMessageWindow = true;
                     while (_showMessageWindow)
                     {
                         _fileName = thisFileName;

@@ -103,7 +103,7 @@ internal static class FileLookup
     #region Init
     static FileLookup()
     {
-        CONST_system = Environment.Instance.DarkSoulsDataDir;
+        CONST_system = "system";
         
         #region Initialize lookup tables
 

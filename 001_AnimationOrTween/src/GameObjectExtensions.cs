@@ -17,6 +17,7 @@ public static class GameObjectExtensions
         t.position = Vector3.zero;
         t.rotation = Quaternion.identity;
         t.localScale = Vector3.one;
+        Object.Destroy(instance);
 
         return t.gameObject;
     }

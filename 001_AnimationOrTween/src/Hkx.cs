@@ -33,7 +33,7 @@ public class Hkx : IDisposable {
 		try {
 			using (FileStream stream = new FileStream (
 				filename,
-				FileMode.Open)) {
+				FileMode.Open, FileAccess.Read)) {
 
 				return FromStream (stream);
 			}

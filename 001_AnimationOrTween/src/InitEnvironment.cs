@@ -60,12 +60,14 @@ public class InitEnvironment : MonoBehaviour
             if (installDir == string.Empty)
             {
                 string ValveSteamRegLocation = (string)Registry.GetValue("HKEY_CURRENT_USER\\Software\\Valve\\Steam", "SteamPath", string.Empty);
-                if (ValveSteamRegLocation == string.Empty)
+                if (string.IsNullOrEmpty(ValveSteamRegLocation))
                     ValveSteamRegLocation = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Valve\\Steam", "InstallPath", string.Empty);
-                if (ValveSteamRegLocation == string.Empty)
+                if (string.IsNullOrEmpty(ValveSteamRegLocation))
                     ValveSteamRegLocation = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Steam App 211420", "InstallLocation", string.Empty);
 
                 installDir = DirectoryOrSubContainsRequiredFiles(ValveSteamRegLocation);
+                if (installDir == string.Empty)
+                    installDir = DirectoryOrSubContainsRequiredFiles(Path.Combine(ValveSteamRegLocation, SteamSubDir, SteamGameDir));
             }
         }
         catch { installDir = string.Empty; }

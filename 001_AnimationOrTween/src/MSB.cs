@@ -27,7 +27,7 @@ public class Msb
         Debug.Log(string.Format("Parsing {0}", filename));
         try
         {
-            using (FileStream stream = new FileStream(filename, FileMode.Open))
+            using (FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 return Msb.FromStream(stream);
             }

@@ -177,6 +177,7 @@ public class MapElement : Element
                 }
             }
 
+            bool focused = false;
             for (int i = 0; i < files.Layout.Parts.Length; i++)
             {
                 Msb_Parts part = files.Layout.Parts[i];
@@ -202,9 +203,10 @@ public class MapElement : Element
 
                 Workspace.Instance.AnimationController.PopulateAnimationList(null);
 
-                if (i == 0)
+                if (!focused)
                 {
                     Workspace.Instance.FocusCameraOn(go);
+                    focused = true;
                 }
             }
         }

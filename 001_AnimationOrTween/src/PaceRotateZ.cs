@@ -12,8 +12,8 @@ public class PaceRotateZ : MonoBehaviour
 
 	void FixedUpdate ()
     {
-        transform.localRotation = Quaternion.Euler(new Vector3(transform.localRotation.x, 
-                                                               transform.localRotation.y, 
+        transform.localRotation = Quaternion.Euler(new Vector3(transform.localEulerAngles.x, 
+                                                               transform.localEulerAngles.y, 
                                                                StartAngle + Mathf.Sin(Time.time * Speed) * Sweep));
 	}
 }

@@ -15,7 +15,7 @@ public class ScrollVirtualList : MonoBehaviour
 		}
 
 		EntityListPopulator list;
-		if (!CachedLists.TryGetValue(Group, out list))
+		if (!CachedLists.TryGetValue(Group, out list) || list == null)
 		{
 			list = this.gameObject.FirstInAncestor<EntityListPopulator>();
 			CachedLists[Group] = list;

@@ -12,8 +12,8 @@ internal static class StreamExtensions
         {
             var readIn = (int) Math.Min(lengthLeft, buf.Length);
             var actualRead = src.Read(buf, 0, readIn);
-            if (actualRead == readIn)
-                lengthLeft -= readIn;
+            if (actualRead > 0)
+                lengthLeft -= actualRead;
             else
                 lengthLeft = 0;
             dest.Write(buf, 0, actualRead);

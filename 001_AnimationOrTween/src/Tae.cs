@@ -30,7 +30,7 @@ public class Tae
         Debug.Log(string.Format("Parsing {0}", filename));
         try
         {
-            using (var file = new FileStream(filename, FileMode.Open))
+            using (var file = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 return FromStream(file);
             }

@@ -98,9 +98,12 @@ public class TextureCache : UnitySingleton<TextureCache> {
     var ap = FileLookup.Lookup("obj", out rootNumber);
 
     var objBnd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bnd>(ap + objId + ".objbnd");
-    var tpf = objBnd.GetFile<Tpf>(100);
+    if (objBnd == null) return;
 
-    TextureCache.Instance.CacheTpf(tpf);
+    var tpf = objBnd.GetFile<Tpf>(100);
+    if (tpf != null) {
+      TextureCache.Instance.CacheTpf(tpf);
+    }
   }
 
   internal void CacheTexturesForMap(string zoneId) {

@@ -57,7 +57,7 @@ public class Tpf //'TexturePackFile'
         Debug.Log(string.Format("Parsing {0}", filename));
         try
         {
-            using (var file = new FileStream(filename, FileMode.Open))
+            using (var file = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 return FromStream(file);
             }

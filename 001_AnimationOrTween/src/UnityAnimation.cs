@@ -11,7 +11,7 @@ public class UnityAnimation : MonoBehaviour {
   internal Dictionary<int, Hkx> Animations;
 
   internal void SetActiveAnimation(int animationId) {
-    if (animationId != _currentAnimSkelId) {
+    if (_currentAnimSkelId == -1 || _animId2AnimSkelId[animationId] != _currentAnimSkelId) {
       int animSkelId = _animId2AnimSkelId[animationId];
       if (animSkelId == -1) {
         var anim = Animations[animationId];

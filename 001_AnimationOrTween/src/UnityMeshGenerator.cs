@@ -190,7 +190,8 @@ public class UnityMeshGenerator : MonoBehaviour {
 
     try {
       return mtd.GetMaterial(dif, bmp, bmd, spcl, lgt);
-    } catch {
+    } catch (Exception e) {
+      Debug.LogError(string.Format("Material for \"{0}\" failed: {1}", mtdName, e.Message));
       return null;
     }
   }

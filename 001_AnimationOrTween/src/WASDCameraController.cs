@@ -67,8 +67,9 @@ public class WASDCameraController : DSMODTCameraController
 			var horiz = Input.GetAxis("Mouse X") * MouseSensitivity;
 			var vert = -Input.GetAxis("Mouse Y") * MouseSensitivity * (int) CameraManager.Instance.YAxisFlipped;
 			
-			// Clamps only this frame's pitch change, not the accumulated pitch.
-			vert = ClampAngle(vert, YMinLimit, YMaxLimit);
+			// Clamps the pitch the camera turns to.
+			float pitch = transform.localEulerAngles.x > 180 ? transform.localEulerAngles.x - 360 : transform.localEulerAngles.x;
+			vert = ClampAngle(pitch + vert, YMinLimit, YMaxLimit) - pitch;
 			
 			transform.localEulerAngles += new Vector3(vert, horiz, 0);
 			
