@@ -1,6 +1,7 @@
 // A game data folder made by the writers: the four root archives holding character c2300 (mesh, textures,
 // skeleton with a Tail bone the mesh lacks, two animations: 3000 moves Pelvis 6 units a second along x under
-// a Master turned a quarter about y at scale 2, 3001 stands Pelvis at y 5), object o0100 and map m10_01_00_00
+// a Master turned a quarter about y at scale 2, 3001 stands Pelvis at y 5), objects o0100 and o1357 (a copy of
+// o0100) and map m10_01_00_00
 // (layout, a map piece), and the shared files their loading reads (materials, common part textures, the m10
 // area textures and the map's extra ones).
 // Each texture is one colour by its use: diffuse red, bump map green, specular blue, light map white.
@@ -91,17 +92,19 @@ public static class GameDataFixture
         dvdbnd0.AddRange(TextureArchive("/map/m15/m15_0003", (@"\m15_tree_04.tpf", Tpf("m15_tree_04"))));
         Bhd5Writer.Write(folder, "dvdbnd0", dvdbnd0);
 
+        byte[] o0100 = Bnd3Writer.Write(new[]
+        {
+            (100, @"N:\FRPG\data\Model\obj\o0100\o0100.tpf", Tpf("o0100_a")),
+            (200, @"N:\FRPG\data\Model\obj\o0100\o0100.flver", Model(1, ("g_Diffuse", @"N:\FRPG\data\Model\obj\tex\o0100_a.tga"), ("g_Specular", @"N:\FRPG\data\Model\map\tex\m10_metal_s.tga"))),
+        });
         byte[] mtd = MtdWriter.Write("P_Dif_Spc_Bmp.fx", new (string, object)[] { ("g_BlendMode", 0) }, new[] { "g_Diffuse", "g_Specular", "g_Bumpmap" });
         Bhd5Writer.Write(folder, "dvdbnd1", new[]
         {
             ("/mtd/Mtd.mtdbnd.dcx", Bnd3Writer.Write(new[] { (0, @"N:\FRPG\data\Material\mtd\P_Dif_Spc_Bmp.mtd", mtd) }), true),
             ("/parts/Common_Body.tpf", Tpf("common_s", Blue), false),
             ("/parts/Common_Ghost.tpf", Tpf(), false),
-            ("/obj/o0100.objbnd", Bnd3Writer.Write(new[]
-            {
-                (100, @"N:\FRPG\data\Model\obj\o0100\o0100.tpf", Tpf("o0100_a")),
-                (200, @"N:\FRPG\data\Model\obj\o0100\o0100.flver", Model(1, ("g_Diffuse", @"N:\FRPG\data\Model\obj\tex\o0100_a.tga"), ("g_Specular", @"N:\FRPG\data\Model\map\tex\m10_metal_s.tga"))),
-            }), true),
+            ("/obj/o0100.objbnd", o0100, true),
+            ("/obj/o1357.objbnd", o0100, true), // whose textures o1358, which is missing, would give
         });
         // Eighteen message files whose name hashes fall in two of the three tables a saved archive holds.
         var msgs = Enumerable.Range(0, 100).Select(n => $"/msg/m{n}.fmg").Where(n => n.GetHash() % 3 < 2)

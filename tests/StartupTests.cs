@@ -160,6 +160,22 @@ public class StartupTests : IDisposable
 		Player.Frames(10);
 		Assert.True(Player.QuitRequested);
 		Assert.Null(global::Environment.Instance.DarkSoulsDataDir);
+
+		// The browser lists a folder given with forward slashes, and asks before a save replaces a file there.
+		File.WriteAllText(Path.Combine(_dir, "a.txt"), "");
+		var browser = TestScene.Find("File Browser").GetComponent(typeof(ModalDialog).Assembly.GetType("FileBrowser"));
+		string saved = null;
+		browser.GetType().GetMethod("SetPath").Invoke(browser, new object[] { _dir + "/" });
+		browser.GetType().GetMethod("SaveFileWindow").Invoke(browser, new object[] { (Action<string>)(p => saved = p) });
+		foreach (var button in new[] { "a.txt", "Save" })
+		{
+			Player.ClickGui(button);
+			Player.Frame();
+		}
+		Assert.Null(saved);
+		Player.ClickGui("Replace");
+		Player.Frames(2);
+		Assert.Equal(Path.Combine(_dir, "a.txt"), saved);
 	}
 
 	// Runs the example in the test's folder with the given settings and input; its output.

@@ -172,6 +172,11 @@ public class UiTests : IDisposable
         Assert.Equal("", label.text);
         Player.Frames(20);
         AssertNear(new Vector3(0, -380, 0), Pos("Workspace UI/Feedback"));
+
+        UnityEngine.Object.Destroy(Find("Workspace UI/Feedback"));
+        Player.Frame();
+        Messages.SendFeedback("Loading c0000"); // the line is gone, and so is its listener
+        Assert.Equal("", label.text);
     }
 
     [Fact]
@@ -234,6 +239,12 @@ public class UiTests : IDisposable
     [Fact]
     public void ScreenFit_CameraColours_Billboard_PacingAndRotation_ModelBounds()
     {
+        // A helper that asks for the workspace before the workspace wakes keeps it.
+        Player.Build(() => { new GameObject("Camera").AddComponent<Camera>(); new GameObject("Helper").AddComponent<SetCameraBGColorAfterLoad>(); new GameObject("First").AddComponent<Workspace>(); });
+        Player.Frame();
+        Assert.Equal("First", Workspace.Instance.name);
+        Player.Reset();
+
         Load();
         Assert.Equal(new Color(0.1f, 0.1f, 0.1f, 1f), Camera.main.backgroundColor);
         Model(new Vector3(10, 0, 0), Find("Scene/Entities").transform);
@@ -250,11 +261,12 @@ public class UiTests : IDisposable
         icon.transform.parent = Workspace.Instance.EntityIconsRoot;
         var cam = Camera.main.transform;
         cam.rotation = Quaternion.Euler(20, 30, 0);
+        var light = Find("Scene/Moving Light").transform;
+        light.localEulerAngles = new Vector3(20, 30, 0); // a tilt the swing keeps
         Player.Frames(59);
         AssertNear(-cam.forward, icon.transform.forward);
-        var light = Find("Scene/Moving Light").transform;
         AssertNear(new Vector3(MathF.Sin(Time.time * 0.5f), 3, 0), light.localPosition);
-        Assert.Equal(MathF.Sin(Time.time) * 30, light.localEulerAngles.z, 3);
+        AssertNear(new Vector3(20, 30, MathF.Sin(Time.time) * 30), light.localEulerAngles, 2);
         Assert.Equal(60f, Find("Scene/Light Rig").transform.localEulerAngles.z, 3);
     }
 

@@ -33,7 +33,6 @@ public class WorkspaceTests : IDisposable
         Directory.SetCurrentDirectory(_dir);
         System.Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(_dir, "prefs.txt"));
         global::Environment.Instance.DarkSoulsDataDir = data;
-        ScrollVirtualList.CachedLists.Clear(); // a list of an earlier test's scene
         Console.SetError(_errors);
         Scenes.Register();
         Player.LoadScene(Scenes.WorkspaceScene);
@@ -107,6 +106,14 @@ public class WorkspaceTests : IDisposable
         bar.value = 0.5f;
         Entry(3).SendMessage("OnScroll", 1f);
         Assert.Equal(maps, Labels());
+
+        Player.Reset(); // the scene loaded anew scrolls its own list
+        Scenes.Register();
+        Player.LoadScene(Scenes.WorkspaceScene);
+        Player.Frame();
+        Show("Popup_Display_Characters");
+        Entry(3).SendMessage("OnScroll", -1f);
+        Assert.Equal(top.Skip(1), Labels().Take(9));
         AssertNoErrors();
     }
 
@@ -194,6 +201,8 @@ public class WorkspaceTests : IDisposable
         Assert.Equal(new[] { "Master" }, r.bones.Select(b => b.name));
         Assert.Equal(new[] { "diffuse", "specular" }, new[] { "_MainTex", "_SpecMap" }.Select(s => Texture(r, s)));
         AssertFocusedOn(r);
+        Select("Popup_Display_Objects", "Object o1357"); // it also reads o1358's textures, which the data lacks
+        Assert.Equal("diffuse", Texture(Mesh("Scene/Objects/o1357"), "_MainTex"));
         AssertNoErrors();
     }
 
