@@ -101,6 +101,13 @@ public class FormatTests : IDisposable
         Assert.True(tpf.TryGetTexture("c0000_n", out Texture2D n));
         Assert.Equal((0, 255, 0, 0), Px(n, 0, 3));
         Assert.Equal((0, 255, 0, 255), Px(n, 1, 3));
+
+        static Texture2D Decode(byte[] dds) => Dds.ParseStream(new MemoryStream(dds), Dds.PixelFormat.RGBA).Texture;
+        // DXT3: the alpha block first (4 bits, 8 for the first pixel), then blue and red ends, blue not above
+        // red yet four colours: the top row takes blue at alpha 136, then 2/3 red.
+        Texture2D dxt3 = Decode(DdsWriter.Write("DXT3", 4, 4, new byte[] { 0xF8, 255, 255, 255, 255, 255, 255, 255, 0x1F, 0, 0, 0xF8, 0x0C, 0, 0, 0 }));
+        Assert.Equal((0, 0, 255, 136), Px(dxt3, 0, 3));
+        Assert.Equal((170, 0, 85, 255), Px(dxt3, 1, 3));
     }
 
     [Fact]

@@ -470,6 +470,9 @@ public class Dds
 	/// </summary>
 	private static void DecompressBlockDXT3(int x, int y, int width, int height, BinaryReader reader, Dds_Level level, PixelFormat format)
 	{
+		// alpha
+		ulong alpha = reader.ReadUInt64();
+
 		// get 565 as rgb
 		ushort color1 = reader.ReadUInt16();
 		ushort color2 = reader.ReadUInt16();
@@ -489,8 +492,6 @@ public class Dds
 		c = (color2 & 0x001F) * 255 + 16;
 		byte b1 = (byte)((c / 32 + c) / 32);
 
-		// alpha
-		ulong alpha = reader.ReadUInt64();
 		// pixel color
 		uint code = reader.ReadUInt32();
 
@@ -499,44 +500,23 @@ public class Dds
 			for (int i = 0; i < Math.Min(4, width); i++)
 			{
 				Color32 c0 = Color.clear;
-				byte alphaValue = (byte)((alpha >> (4 * (4 * j + i))) & 0x0F);
+				byte alphaValue = (byte)(((alpha >> (4 * (4 * j + i))) & 0x0F) * 17);
 				uint positionCode = (code >> (2 * (4 * j + i))) & 0x03;
 
-				if (color1 > color2)
+				switch (positionCode)
 				{
-					switch (positionCode)
-					{
-						case 0:
-							c0 = PackRGBA(r0, g0, b0, alphaValue, format);
-							break;
-						case 1:
-							c0 = PackRGBA(r1, g1, b1, alphaValue, format);
-							break;
-						case 2:
-							c0 = PackRGBA((byte)((2 * r0 + r1) / 3), (byte)((2 * g0 + g1) / 3), (byte)((2 * b0 + b1) / 3), alphaValue, format);
-							break;
-						case 3:
-							c0 = PackRGBA((byte)((r0 + 2 * r1) / 3), (byte)((g0 + 2 * g1) / 3), (byte)((b0 + 2 * b1) / 3), alphaValue, format);
-							break;
-					}
-				}
-				else
-				{
-					switch (positionCode)
-					{
-						case 0:
-							c0 = PackRGBA(r0, g0, b0, 0xFF, format);
-							break;
-						case 1:
-							c0 = PackRGBA(r1, g1, b1, 0xFF, format);
-							break;
-						case 2:
-							c0 = PackRGBA((byte)((r0 + r1) / 2), (byte)((g0 + g1) / 2), (byte)((b0 + b1) / 2), 0xFF, format);
-							break;
-						case 3:
-							c0 = PackRGBA(0, 0, 0, 0, format);
-							break;
-					}
+					case 0:
+						c0 = PackRGBA(r0, g0, b0, alphaValue, format);
+						break;
+					case 1:
+						c0 = PackRGBA(r1, g1, b1, alphaValue, format);
+						break;
+					case 2:
+						c0 = PackRGBA((byte)((2 * r0 + r1) / 3), (byte)((2 * g0 + g1) / 3), (byte)((2 * b0 + b1) / 3), alphaValue, format);
+						break;
+					case 3:
+						c0 = PackRGBA((byte)((r0 + 2 * r1) / 3), (byte)((g0 + 2 * g1) / 3), (byte)((b0 + 2 * b1) / 3), alphaValue, format);
+						break;
 				}
 
 				if (x + i < width && y + j < height)

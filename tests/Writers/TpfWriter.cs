@@ -25,7 +25,7 @@ public static class TpfWriter
     }
 }
 
-/// <summary>A one-level DDS of "DXT1" (8-byte blocks) or "DXT5" (16-byte blocks).</summary>
+/// <summary>A one-level DDS of "DXT1" (8-byte blocks), "DXT3" or "DXT5" (16-byte blocks).</summary>
 public static class DdsWriter
 {
     public static byte[] Write(string fourcc, int width, int height, byte[] blocks)
