@@ -103,11 +103,20 @@ public class FormatTests : IDisposable
         Assert.Equal((0, 255, 0, 255), Px(n, 1, 3));
 
         static Texture2D Decode(byte[] dds) => Dds.ParseStream(new MemoryStream(dds), Dds.PixelFormat.RGBA).Texture;
-        // DXT3: the alpha block first (4 bits, 8 for the first pixel), then blue and red ends, blue not above
-        // red yet four colours: the top row takes blue at alpha 136, then 2/3 red.
-        Texture2D dxt3 = Decode(DdsWriter.Write("DXT3", 4, 4, new byte[] { 0xF8, 255, 255, 255, 255, 255, 255, 255, 0x1F, 0, 0, 0xF8, 0x0C, 0, 0, 0 }));
+        // DXT3, six wide (two blocks a row): the alpha block first (4 bits, 8 for the first pixel), then blue and
+        // red ends, blue not above red yet four colours: the top row takes blue at alpha 136, then 2/3 red.
+        byte[] b3 = { 0xF8, 255, 255, 255, 255, 255, 255, 255, 0x1F, 0, 0, 0xF8, 0x0C, 0, 0, 0 };
+        Texture2D dxt3 = Decode(DdsWriter.Write("DXT3", 6, 4, b3.Concat(b3).ToArray()));
         Assert.Equal((0, 0, 255, 136), Px(dxt3, 0, 3));
         Assert.Equal((170, 0, 85, 255), Px(dxt3, 1, 3));
+        // Sides not multiples of four take whole blocks; levels halve rounding down (5, 2, 1) as the texture's:
+        // DXT1 red but for the last level's top row, blue.
+        Assert.Equal((0, 255, 0, 255), Px(Decode(DdsWriter.Solid("DXT5", 4, 6, 0x07E0)), 3, 5));
+        byte[] red = { 0x00, 0xF8, 0x00, 0xF8, 0, 0, 0, 0 }, blueTop = { 0x00, 0xF8, 0x1F, 0x00, 0x55, 0, 0, 0 };
+        Texture2D mips = Decode(DdsWriter.Write("DXT1", 5, 5, Enumerable.Repeat(red, 5).Append(blueTop).SelectMany(b => b).ToArray(), 3));
+        Assert.Equal((255, 0, 0, 255), Px(mips, 4, 4));
+        Color32 last = mips.GetPixels(0, 0, 1, 1, 2)[0];
+        Assert.Equal((0, 0, 255, 255), (last.r, last.g, last.b, last.a));
     }
 
     [Fact]

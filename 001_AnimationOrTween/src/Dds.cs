@@ -235,7 +235,7 @@ public class Dds
 					
  			    for (int level = 0; level < mipMapCount; level++)
 			    {
-					int size = (int)(Math.Max(1f, width / 4f) * Math.Max(1f, height / 4f) * blockSize);
+					int size = (int)((width + 3) / 4 * ((height + 3) / 4) * blockSize);
 					byte[] data = reader.ReadBytes(size);
 
 					using (MemoryStream msData = new MemoryStream(data))
@@ -256,8 +256,8 @@ public class Dds
 								DecompressBlockDXT1(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
-					width = Math.Max(1, (uint)Math.Ceiling(width / 2f));
-					height = Math.Max(1, (uint)Math.Ceiling(height / 2f));
+					width = Math.Max(1, width / 2);
+					height = Math.Max(1, height / 2);
 				}
 			}
             else if (fourccStr == FourCC_DXT2)
@@ -268,7 +268,7 @@ public class Dds
 			{
 			    for (int level = 0; level < mipMapCount; level++)
 				{	
-					int size = (int)(Math.Max(1, width / 4) * Math.Max(1, height / 4) * blockSize);
+					int size = (int)((width + 3) / 4 * ((height + 3) / 4) * blockSize);
 
 					byte[] data = reader.ReadBytes(size);
 
@@ -302,7 +302,7 @@ public class Dds
 			{
 			    for (int level = 0; level < mipMapCount; level++)
 			    {
-					int size = (int)(Math.Max(1, width / 4) * Math.Max(1, height / 4) * blockSize);
+					int size = (int)((width + 3) / 4 * ((height + 3) / 4) * blockSize);
 					byte[] data = reader.ReadBytes(size);
 
 					using (MemoryStream msData = new MemoryStream(data))

@@ -25,10 +25,10 @@ public static class TpfWriter
     }
 }
 
-/// <summary>A one-level DDS of "DXT1" (8-byte blocks), "DXT3" or "DXT5" (16-byte blocks).</summary>
+/// <summary>A DDS of "DXT1" (8-byte blocks), "DXT3" or "DXT5" (16-byte blocks); blocks hold every level, the largest first.</summary>
 public static class DdsWriter
 {
-    public static byte[] Write(string fourcc, int width, int height, byte[] blocks)
+    public static byte[] Write(string fourcc, int width, int height, byte[] blocks, int mips = 1)
     {
         var b = new Blob();
         b.W.Write(Blob.Ascii("DDS "));
@@ -38,7 +38,7 @@ public static class DdsWriter
         b.W.Write(width);
         b.W.Write(blocks.Length);
         b.W.Write(0); // depth
-        b.W.Write(1); // mip levels
+        b.W.Write(mips); // mip levels
         b.W.Write(new byte[44]);
         b.W.Write(32);
         b.W.Write(4); // fourcc flag
