@@ -115,8 +115,21 @@ public class FormatTests : IDisposable
         byte[] red = { 0x00, 0xF8, 0x00, 0xF8, 0, 0, 0, 0 }, blueTop = { 0x00, 0xF8, 0x1F, 0x00, 0x55, 0, 0, 0 };
         Texture2D mips = Decode(DdsWriter.Write("DXT1", 5, 5, Enumerable.Repeat(red, 5).Append(blueTop).SelectMany(b => b).ToArray(), 3));
         Assert.Equal((255, 0, 0, 255), Px(mips, 4, 4));
-        Color32 last = mips.GetPixels(0, 0, 1, 1, 2)[0];
-        Assert.Equal((0, 0, 255, 255), (last.r, last.g, last.b, last.a));
+        Assert.Equal((0, 0, 255, 255), Last(mips));
+        // No fourcc: the masks say which byte holds each channel (B, G, R, A here); each level is read at its
+        // own size; with no alpha mask (24 bits) the pixels are opaque.
+        uint[] bgra = { 0xFF0000, 0xFF00, 0xFF, 0xFF000000 };
+        byte[] levels = Enumerable.Repeat(new byte[] { 0x10, 0x20, 0x30, 0x40 }, 20).SelectMany(b => b).Concat(new byte[] { 1, 2, 3, 4 }).ToArray();
+        Texture2D raw = Decode(DdsWriter.Write(null, 4, 4, levels, 3, 32, bgra));
+        Assert.Equal((0x30, 0x20, 0x10, 0x40), Px(raw, 0, 0));
+        Assert.Equal((3, 2, 1, 4), Last(raw));
+        Assert.Equal((3, 2, 1, 255), Px(Decode(DdsWriter.Write(null, 1, 1, new byte[] { 1, 2, 3 }, 1, 24, bgra[..3])), 0, 0));
+
+        static (byte, byte, byte, byte) Last(Texture2D t)
+        {
+            Color32 c = t.GetPixels(0, 0, 1, 1, 2)[0]; // the third level's
+            return (c.r, c.g, c.b, c.a);
+        }
     }
 
     [Fact]

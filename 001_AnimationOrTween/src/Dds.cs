@@ -355,17 +355,19 @@ public class Dds
 
 						int bit32 = 0;
 						for (int bit = 0; bit < sizeInByte; bit++)
-							bit32 |= ((data[index + bit] & bitMasks[bit]) << ((32 - (bit + 1) * 8) & 31));
+							for (int k = 0; k < 4; k++)	// channel k takes the bits its mask picks from this byte
+								bit32 |= ((data[index + bit] & (bitMasks[k] >> (bit * 8))) << (24 - k * 8));
 						byte r = (byte)(bit32 >> 24);
 						byte g = (byte)((bit32 >> 16) & 0xFF);
 						byte b = (byte)((bit32 >>  8) & 0xFF);
-						byte a = (byte)((bit32 >>  0) & 0xFF);
+						byte a = aBitMask == 0 ? (byte)255 : (byte)((bit32 >>  0) & 0xFF);
 
 						l.Pixels[(height - 1 - i) * (int)width + j] = new Color32(r, g, b, a);
 					}
 
 					width = Math.Max(1, width / 2);
 					height = Math.Max(1, height / 2);
+					stride = (int) (width * height * sizeInByte);
 				}
 			}
 

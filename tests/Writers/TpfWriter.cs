@@ -25,10 +25,11 @@ public static class TpfWriter
     }
 }
 
-/// <summary>A DDS of "DXT1" (8-byte blocks), "DXT3" or "DXT5" (16-byte blocks); blocks hold every level, the largest first.</summary>
+/// <summary>A DDS of "DXT1" (8-byte blocks), "DXT3" or "DXT5" (16-byte blocks), or with no fourcc of pixels
+/// bits wide whose channels the R, G, B, A masks pick; blocks hold every level, the largest first.</summary>
 public static class DdsWriter
 {
-    public static byte[] Write(string fourcc, int width, int height, byte[] blocks, int mips = 1)
+    public static byte[] Write(string fourcc, int width, int height, byte[] blocks, int mips = 1, int bits = 0, params uint[] masks)
     {
         var b = new Blob();
         b.W.Write(Blob.Ascii("DDS "));
@@ -41,9 +42,11 @@ public static class DdsWriter
         b.W.Write(mips); // mip levels
         b.W.Write(new byte[44]);
         b.W.Write(32);
-        b.W.Write(4); // fourcc flag
-        b.W.Write(Blob.Ascii(fourcc));
-        b.W.Write(new byte[20]); // bit count and masks
+        b.W.Write(fourcc != null ? 4 : 0x40); // fourcc flag, or RGB
+        b.W.Write(fourcc != null ? Blob.Ascii(fourcc) : new byte[4]);
+        b.W.Write(bits);
+        for (int i = 0; i < 4; i++)
+            b.W.Write(i < masks.Length ? masks[i] : 0u);
         b.W.Write(0x1000); // caps
         b.W.Write(new byte[16]);
         b.W.Write(blocks);
