@@ -247,6 +247,16 @@ public class FormatTests : IDisposable
         Assert.Equal((8, 4), (back.width, back.height));
         Assert.Equal((255, 0, 0, 255), Px(back, 0, 0));
         Assert.Equal((0, 0, 255, 255), Px(back, 7, 3));
+
+        // Six high: blocks run down from the top, the lowest reaching below the texture. Its first pixel is an end
+        // colour (black); the top row's alpha 0 stays in the top row.
+        var odd = new Texture2D(4, 6, TextureFormat.RGBA32, false);
+        odd.SetPixels32(Enumerable.Range(0, 24).Select(i => i == 0 ? new Color32(0, 0, 0, 255) : new Color32(255, 255, 255, (byte)(i < 20 ? 255 : 0))).ToArray(), 0);
+        size = Dds.GetSerializingBytes(odd, Dds.PixelFormat.RGBA, out data);
+        back = Dds.ParseStream(new MemoryStream(data, 0, size), Dds.PixelFormat.RGBA).Texture;
+        Assert.Equal((0, 0, 0, 255), Px(back, 0, 0));
+        Assert.Equal((255, 255, 255, 255), Px(back, 1, 0));
+        Assert.Equal((255, 255, 255, 0), Px(back, 0, 5));
     }
 
     [Fact]

@@ -762,7 +762,8 @@ public class Dds
 
 						ushort unityDxtFormatWorkAround = format == PixelFormat._U_V ? (ushort)24 : (ushort)5;
 					    try {
-						  Pixel32[] subBlock = texture.GetPixels (x * 4, y * 4, 4, 4).ToPixel32 ();
+						  // blocks run down from the top row, so with a height not a multiple of 4 the lowest reach below it
+						  Pixel32[] subBlock = texture.GetPixels (x * 4, y * 4 + height - yBlockCount * 4, 4, 4).ToPixel32 ();
 						  CompressBlockDXT5 (x * 4, y * 4, width, height, unityDxtFormatWorkAround, subBlock, writer);
 					    }
 					    catch {
@@ -907,7 +908,7 @@ public class Dds
 		// Currently Nvidia's algorithm. There are many options for DXT5 encoding.
 		for (int i = 0; i < 16; i++)
 		{
-			int a = pixels[i].A * 7 + amod;
+			int a = pixels[i ^ 12].A * 7 + amod;	// rows from the top, as the colour indices are written
 
 			// signed math because a or b may be < 0 !
 			int t = (a >= ap3) ? -1 : 0;
@@ -1202,9 +1203,9 @@ public class Dds
 	private static uint MatchColorsBlock(Pixel32[] pixels, byte[][] color /* 4 * 4 */)
 	{
 		uint mask = 0;
-		int kb = pixels[0].R - color[1][0];
-		int kg = pixels[0].G - color[1][1];
-		int kr = pixels[0].B - color[1][2];
+		int kb = color[0][0] - color[1][0];
+		int kg = color[0][1] - color[1][1];
+		int kr = color[0][2] - color[1][2];
 
 		int[] values = new int[16];
 		for (int i = 0; i < 16; ++i)
