@@ -126,7 +126,7 @@ public class Dds
 	{
 		Debug.Log (String.Format("Parsing {0}", filename));
 		try {
-			using (FileStream fileStream = new FileStream (filename, FileMode.Open))
+			using (FileStream fileStream = new FileStream (filename, FileMode.Open, FileAccess.Read))
 			{
 				return ParseStream(fileStream, format);
 			}
