@@ -101,6 +101,35 @@ public class FormatTests : IDisposable
         Assert.True(tpf.TryGetTexture("c0000_n", out Texture2D n));
         Assert.Equal((0, 255, 0, 0), Px(n, 0, 3));
         Assert.Equal((0, 255, 0, 255), Px(n, 1, 3));
+
+        static Texture2D Decode(byte[] dds) => Dds.ParseStream(new MemoryStream(dds), Dds.PixelFormat.RGBA).Texture;
+        // DXT3, six wide (two blocks a row): the alpha block first (4 bits, 8 for the first pixel), then blue and
+        // red ends, blue not above red yet four colours: the top row takes blue at alpha 136, then 2/3 red.
+        byte[] b3 = { 0xF8, 255, 255, 255, 255, 255, 255, 255, 0x1F, 0, 0, 0xF8, 0x0C, 0, 0, 0 };
+        Texture2D dxt3 = Decode(DdsWriter.Write("DXT3", 6, 4, b3.Concat(b3).ToArray()));
+        Assert.Equal((0, 0, 255, 136), Px(dxt3, 0, 3));
+        Assert.Equal((170, 0, 85, 255), Px(dxt3, 1, 3));
+        // Sides not multiples of four take whole blocks; levels halve rounding down (5, 2, 1) as the texture's:
+        // DXT1 red but for the last level's top row, blue.
+        Assert.Equal((0, 255, 0, 255), Px(Decode(DdsWriter.Solid("DXT5", 4, 6, 0x07E0)), 3, 5));
+        byte[] red = { 0x00, 0xF8, 0x00, 0xF8, 0, 0, 0, 0 }, blueTop = { 0x00, 0xF8, 0x1F, 0x00, 0x55, 0, 0, 0 };
+        Texture2D mips = Decode(DdsWriter.Write("DXT1", 5, 5, Enumerable.Repeat(red, 5).Append(blueTop).SelectMany(b => b).ToArray(), 3));
+        Assert.Equal((255, 0, 0, 255), Px(mips, 4, 4));
+        Assert.Equal((0, 0, 255, 255), Last(mips));
+        // No fourcc: the masks say which byte holds each channel (B, G, R, A here); each level is read at its
+        // own size; with no alpha mask (24 bits) the pixels are opaque.
+        uint[] bgra = { 0xFF0000, 0xFF00, 0xFF, 0xFF000000 };
+        byte[] levels = Enumerable.Repeat(new byte[] { 0x10, 0x20, 0x30, 0x40 }, 20).SelectMany(b => b).Concat(new byte[] { 1, 2, 3, 4 }).ToArray();
+        Texture2D raw = Decode(DdsWriter.Write(null, 4, 4, levels, 3, 32, bgra));
+        Assert.Equal((0x30, 0x20, 0x10, 0x40), Px(raw, 0, 0));
+        Assert.Equal((3, 2, 1, 4), Last(raw));
+        Assert.Equal((3, 2, 1, 255), Px(Decode(DdsWriter.Write(null, 1, 1, new byte[] { 1, 2, 3 }, 1, 24, bgra[..3])), 0, 0));
+
+        static (byte, byte, byte, byte) Last(Texture2D t)
+        {
+            Color32 c = t.GetPixels(0, 0, 1, 1, 2)[0]; // the third level's
+            return (c.r, c.g, c.b, c.a);
+        }
     }
 
     [Fact]
@@ -218,6 +247,16 @@ public class FormatTests : IDisposable
         Assert.Equal((8, 4), (back.width, back.height));
         Assert.Equal((255, 0, 0, 255), Px(back, 0, 0));
         Assert.Equal((0, 0, 255, 255), Px(back, 7, 3));
+
+        // Six high: blocks run down from the top, the lowest reaching below the texture. Its first pixel is an end
+        // colour (black); the top row's alpha 0 stays in the top row.
+        var odd = new Texture2D(4, 6, TextureFormat.RGBA32, false);
+        odd.SetPixels32(Enumerable.Range(0, 24).Select(i => i == 0 ? new Color32(0, 0, 0, 255) : new Color32(255, 255, 255, (byte)(i < 20 ? 255 : 0))).ToArray(), 0);
+        size = Dds.GetSerializingBytes(odd, Dds.PixelFormat.RGBA, out data);
+        back = Dds.ParseStream(new MemoryStream(data, 0, size), Dds.PixelFormat.RGBA).Texture;
+        Assert.Equal((0, 0, 0, 255), Px(back, 0, 0));
+        Assert.Equal((255, 255, 255, 255), Px(back, 1, 0));
+        Assert.Equal((255, 255, 255, 0), Px(back, 0, 5));
     }
 
     [Fact]

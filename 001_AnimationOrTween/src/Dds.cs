@@ -126,7 +126,7 @@ public class Dds
 	{
 		Debug.Log (String.Format("Parsing {0}", filename));
 		try {
-			using (FileStream fileStream = new FileStream (filename, FileMode.Open))
+			using (FileStream fileStream = new FileStream (filename, FileMode.Open, FileAccess.Read))
 			{
 				return ParseStream(fileStream, format);
 			}
@@ -235,7 +235,7 @@ public class Dds
 					
  			    for (int level = 0; level < mipMapCount; level++)
 			    {
-					int size = (int)(Math.Max(1f, width / 4f) * Math.Max(1f, height / 4f) * blockSize);
+					int size = (int)((width + 3) / 4 * ((height + 3) / 4) * blockSize);
 					byte[] data = reader.ReadBytes(size);
 
 					using (MemoryStream msData = new MemoryStream(data))
@@ -256,8 +256,8 @@ public class Dds
 								DecompressBlockDXT1(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
-					width = Math.Max(1, (uint)Math.Ceiling(width / 2f));
-					height = Math.Max(1, (uint)Math.Ceiling(height / 2f));
+					width = Math.Max(1, width / 2);
+					height = Math.Max(1, height / 2);
 				}
 			}
             else if (fourccStr == FourCC_DXT2)
@@ -268,7 +268,7 @@ public class Dds
 			{
 			    for (int level = 0; level < mipMapCount; level++)
 				{	
-					int size = (int)(Math.Max(1, width / 4) * Math.Max(1, height / 4) * blockSize);
+					int size = (int)((width + 3) / 4 * ((height + 3) / 4) * blockSize);
 
 					byte[] data = reader.ReadBytes(size);
 
@@ -302,7 +302,7 @@ public class Dds
 			{
 			    for (int level = 0; level < mipMapCount; level++)
 			    {
-					int size = (int)(Math.Max(1, width / 4) * Math.Max(1, height / 4) * blockSize);
+					int size = (int)((width + 3) / 4 * ((height + 3) / 4) * blockSize);
 					byte[] data = reader.ReadBytes(size);
 
 					using (MemoryStream msData = new MemoryStream(data))
@@ -355,17 +355,19 @@ public class Dds
 
 						int bit32 = 0;
 						for (int bit = 0; bit < sizeInByte; bit++)
-							bit32 |= ((data[index + bit] & bitMasks[bit]) << ((32 - (bit + 1) * 8) & 31));
+							for (int k = 0; k < 4; k++)	// channel k takes the bits its mask picks from this byte
+								bit32 |= ((data[index + bit] & (bitMasks[k] >> (bit * 8))) << (24 - k * 8));
 						byte r = (byte)(bit32 >> 24);
 						byte g = (byte)((bit32 >> 16) & 0xFF);
 						byte b = (byte)((bit32 >>  8) & 0xFF);
-						byte a = (byte)((bit32 >>  0) & 0xFF);
+						byte a = aBitMask == 0 ? (byte)255 : (byte)((bit32 >>  0) & 0xFF);
 
 						l.Pixels[(height - 1 - i) * (int)width + j] = new Color32(r, g, b, a);
 					}
 
 					width = Math.Max(1, width / 2);
 					height = Math.Max(1, height / 2);
+					stride = (int) (width * height * sizeInByte);
 				}
 			}
 
@@ -470,6 +472,9 @@ public class Dds
 	/// </summary>
 	private static void DecompressBlockDXT3(int x, int y, int width, int height, BinaryReader reader, Dds_Level level, PixelFormat format)
 	{
+		// alpha
+		ulong alpha = reader.ReadUInt64();
+
 		// get 565 as rgb
 		ushort color1 = reader.ReadUInt16();
 		ushort color2 = reader.ReadUInt16();
@@ -489,8 +494,6 @@ public class Dds
 		c = (color2 & 0x001F) * 255 + 16;
 		byte b1 = (byte)((c / 32 + c) / 32);
 
-		// alpha
-		ulong alpha = reader.ReadUInt64();
 		// pixel color
 		uint code = reader.ReadUInt32();
 
@@ -499,44 +502,23 @@ public class Dds
 			for (int i = 0; i < Math.Min(4, width); i++)
 			{
 				Color32 c0 = Color.clear;
-				byte alphaValue = (byte)((alpha >> (4 * (4 * j + i))) & 0x0F);
+				byte alphaValue = (byte)(((alpha >> (4 * (4 * j + i))) & 0x0F) * 17);
 				uint positionCode = (code >> (2 * (4 * j + i))) & 0x03;
 
-				if (color1 > color2)
+				switch (positionCode)
 				{
-					switch (positionCode)
-					{
-						case 0:
-							c0 = PackRGBA(r0, g0, b0, alphaValue, format);
-							break;
-						case 1:
-							c0 = PackRGBA(r1, g1, b1, alphaValue, format);
-							break;
-						case 2:
-							c0 = PackRGBA((byte)((2 * r0 + r1) / 3), (byte)((2 * g0 + g1) / 3), (byte)((2 * b0 + b1) / 3), alphaValue, format);
-							break;
-						case 3:
-							c0 = PackRGBA((byte)((r0 + 2 * r1) / 3), (byte)((g0 + 2 * g1) / 3), (byte)((b0 + 2 * b1) / 3), alphaValue, format);
-							break;
-					}
-				}
-				else
-				{
-					switch (positionCode)
-					{
-						case 0:
-							c0 = PackRGBA(r0, g0, b0, 0xFF, format);
-							break;
-						case 1:
-							c0 = PackRGBA(r1, g1, b1, 0xFF, format);
-							break;
-						case 2:
-							c0 = PackRGBA((byte)((r0 + r1) / 2), (byte)((g0 + g1) / 2), (byte)((b0 + b1) / 2), 0xFF, format);
-							break;
-						case 3:
-							c0 = PackRGBA(0, 0, 0, 0, format);
-							break;
-					}
+					case 0:
+						c0 = PackRGBA(r0, g0, b0, alphaValue, format);
+						break;
+					case 1:
+						c0 = PackRGBA(r1, g1, b1, alphaValue, format);
+						break;
+					case 2:
+						c0 = PackRGBA((byte)((2 * r0 + r1) / 3), (byte)((2 * g0 + g1) / 3), (byte)((2 * b0 + b1) / 3), alphaValue, format);
+						break;
+					case 3:
+						c0 = PackRGBA((byte)((r0 + 2 * r1) / 3), (byte)((g0 + 2 * g1) / 3), (byte)((b0 + 2 * b1) / 3), alphaValue, format);
+						break;
 				}
 
 				if (x + i < width && y + j < height)
@@ -780,7 +762,8 @@ public class Dds
 
 						ushort unityDxtFormatWorkAround = format == PixelFormat._U_V ? (ushort)24 : (ushort)5;
 					    try {
-						  Pixel32[] subBlock = texture.GetPixels (x * 4, y * 4, 4, 4).ToPixel32 ();
+						  // blocks run down from the top row, so with a height not a multiple of 4 the lowest reach below it
+						  Pixel32[] subBlock = texture.GetPixels (x * 4, y * 4 + height - yBlockCount * 4, 4, 4).ToPixel32 ();
 						  CompressBlockDXT5 (x * 4, y * 4, width, height, unityDxtFormatWorkAround, subBlock, writer);
 					    }
 					    catch {
@@ -925,7 +908,7 @@ public class Dds
 		// Currently Nvidia's algorithm. There are many options for DXT5 encoding.
 		for (int i = 0; i < 16; i++)
 		{
-			int a = pixels[i].A * 7 + amod;
+			int a = pixels[i ^ 12].A * 7 + amod;	// rows from the top, as the colour indices are written
 
 			// signed math because a or b may be < 0 !
 			int t = (a >= ap3) ? -1 : 0;
@@ -1220,9 +1203,9 @@ public class Dds
 	private static uint MatchColorsBlock(Pixel32[] pixels, byte[][] color /* 4 * 4 */)
 	{
 		uint mask = 0;
-		int kb = pixels[0].R - color[1][0];
-		int kg = pixels[0].G - color[1][1];
-		int kr = pixels[0].B - color[1][2];
+		int kb = color[0][0] - color[1][0];
+		int kg = color[0][1] - color[1][1];
+		int kr = color[0][2] - color[1][2];
 
 		int[] values = new int[16];
 		for (int i = 0; i < 16; ++i)
