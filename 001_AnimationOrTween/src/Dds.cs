@@ -762,8 +762,10 @@ public class Dds
 
 						ushort unityDxtFormatWorkAround = format == PixelFormat._U_V ? (ushort)24 : (ushort)5;
 					    try {
-						  // blocks run down from the top row, so with a height not a multiple of 4 the lowest reach below it
-						  Pixel32[] subBlock = texture.GetPixels (x * 4, y * 4 + height - yBlockCount * 4, 4, 4).ToPixel32 ();
+						  // blocks run down from the top row; a pixel past the right or bottom edge repeats the edge one
+						  Pixel32[] subBlock = new Pixel32[16];
+						  for (int i = 0; i < 16; i++)
+							subBlock[i] = texture.GetPixels (Math.Min(x * 4 + i % 4, width - 1), Math.Max(y * 4 + i / 4 + height - yBlockCount * 4, 0), 1, 1).ToPixel32 ()[0];
 						  CompressBlockDXT5 (x * 4, y * 4, width, height, unityDxtFormatWorkAround, subBlock, writer);
 					    }
 					    catch {

@@ -68,10 +68,11 @@ namespace UnityEngine
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel = 0)
 		{
 			int w = MipW(miplevel), h = MipH(miplevel);
+			if (x < 0 || y < 0 || x + blockWidth > w || y + blockHeight > h) throw new ArgumentException("Texture rectangle is out of bounds");
 			var r = new Color[blockWidth * blockHeight];
 			for (int j = 0; j < blockHeight; j++)
 				for (int i = 0; i < blockWidth; i++)
-					r[j * blockWidth + i] = mips[miplevel][Math.Clamp(y + j, 0, h - 1) * w + Math.Clamp(x + i, 0, w - 1)];
+					r[j * blockWidth + i] = mips[miplevel][(y + j) * w + x + i];
 			return r;
 		}
 
