@@ -276,7 +276,6 @@ public class Bhd5
                 Bhd5_Bucket matchingBucket = GetOrCreateBucketByIndex(lastHash, buckets);
                 matchingBucket.Entries.Add(entry);
                 maxEntryCount = Math.Max(maxEntryCount, matchingBucket.Entries.Count);
-                maxHash = Math.Max(maxHash, lastHash);
                 writtenHashIndexes.Add(lastHash);
             }
         }

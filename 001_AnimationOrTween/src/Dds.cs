@@ -763,9 +763,11 @@ public class Dds
 						ushort unityDxtFormatWorkAround = format == PixelFormat._U_V ? (ushort)24 : (ushort)5;
 					    try {
 						  // blocks run down from the top row; a pixel past the right or bottom edge repeats the edge one
+						  int left = x * 4, top = y * 4 + height - yBlockCount * 4, bottom = Math.Max(top, 0), w = Math.Min(4, width - left);
+						  Pixel32[] part = texture.GetPixels (left, bottom, w, top + 4 - bottom).ToPixel32 ();
 						  Pixel32[] subBlock = new Pixel32[16];
 						  for (int i = 0; i < 16; i++)
-							subBlock[i] = texture.GetPixels (Math.Min(x * 4 + i % 4, width - 1), Math.Max(y * 4 + i / 4 + height - yBlockCount * 4, 0), 1, 1).ToPixel32 ()[0];
+							subBlock[i] = part[(Math.Max(top + i / 4, 0) - bottom) * w + Math.Min(i % 4, w - 1)];
 						  CompressBlockDXT5 (x * 4, y * 4, width, height, unityDxtFormatWorkAround, subBlock, writer);
 					    }
 					    catch {
