@@ -1,4 +1,4 @@
-// Stand-in for the native side's opaque compiler-generated types that 002_Havok's Module1 names:
+// Stand-in for the native side's opaque compiler-generated types that Havok's Module1 names:
 // the short-named template instances (arrays, ref pointers, type tags), the C runtime's start-up
 // types and the compiler's intrinsic and Win32 structures. Module1 only uses them through pointers.
 namespace Havok

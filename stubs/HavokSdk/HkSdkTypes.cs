@@ -1,4 +1,4 @@
-// Stand-in for the native animation SDK's opaque types that 002_Havok's Module1 names: it only
+// Stand-in for the native animation SDK's opaque types that Havok's Module1 names: it only
 // handles them through pointers and byte offsets, so they carry no members of their own.
 namespace Havok
 {
