@@ -98,7 +98,7 @@ public partial class Flver
 
             ParseMaterials(ret, materialCount, reader, rootPos);
             ParseBones(ret, boneCount, reader, rootPos);
-            ParseMeshInfo2(ret, meshCount, reader, rootPos);
+            ParseMeshInfo(ret, meshCount, reader, rootPos);
             ParseFaceInfo(ret, meshCount, reader, dataOffset);
             ParseVertexInfo(ret, meshCount, reader, dataOffset);
             ParseVertexDescriptors(ret, vertexDescriptorCount, reader, rootPos);
@@ -145,9 +145,9 @@ public partial class Flver
             reader.BaseStream.Seek(0x10, SeekOrigin.Current);
         }
     }
-    private static void ParseBones(Flver ret, uint partCount, BinaryReader reader, long rootPos)
+    private static void ParseBones(Flver ret, uint boneCount, BinaryReader reader, long rootPos)
     {
-        for (int i = 0; i < partCount; i++)
+        for (int i = 0; i < boneCount; i++)
         {
             Flver_Bone bone = ret.Bones[i];
             float x = reader.ReadFloat();
@@ -162,7 +162,7 @@ public partial class Flver
             reader.BaseStream.Seek(84, SeekOrigin.Current);
         }
     }
-    private static void ParseMeshInfo2(Flver ret, uint meshCount, BinaryReader reader, long rootPos)
+    private static void ParseMeshInfo(Flver ret, uint meshCount, BinaryReader reader, long rootPos)
     {
         for (var i = 0; i < meshCount; i++)
         {
@@ -175,13 +175,13 @@ public partial class Flver
             uint boneCount = reader.ReadUInt32();
             reader.BaseStream.Seek(4, SeekOrigin.Current); // unk20
 
-            uint boneCountOffset = reader.ReadUInt32();
+            uint boneIndicesOffset = reader.ReadUInt32();
 
             CheckCount(reader, boneCount, 4);
             mesh.UsedBoneIndices = new int[boneCount];
 
             long back = reader.BaseStream.Position;
-            reader.BaseStream.Position = (int)(rootPos + boneCountOffset);
+            reader.BaseStream.Position = (int)(rootPos + boneIndicesOffset);
             for (uint j = 0; j < boneCount; j++)
                 mesh.UsedBoneIndices[j] = (int)reader.ReadUInt32();
             reader.BaseStream.Position = back;
