@@ -47,9 +47,8 @@ public class Hkx : IDisposable {
 	public static Hkx FromStream (Stream stream) {
 		using (NonClosingStreamWrapper wrapper = new NonClosingStreamWrapper (stream))
 			using (BinaryReader br = new BinaryReader(wrapper)) {
-				byte [] str = br.ReadBytes ((int)br.BaseStream.Length);
-				Hkx file = new Hkx (str);
-				return file;
+				byte [] data = br.ReadBytes ((int)br.BaseStream.Length);
+				return new Hkx (data);
 			}
 		}
 
