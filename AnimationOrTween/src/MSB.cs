@@ -115,7 +115,7 @@ public class Msb
 
                 br.BaseStream.Position = rootPos + eventOffset; // Skip to event
 
-                long rootPos2 = br.BaseStream.Position;
+                long eventPos = br.BaseStream.Position;
 
                 // Read vanilla tag thing
                 int magic = br.ReadInt32();
@@ -141,7 +141,7 @@ public class Msb
 
                 int op1Offset = br.ReadInt32();                                         // Get op1Offset + move to that address
                 long lastPos2 = br.BaseStream.Position;
-                br.BaseStream.Position = rootPos2 + op1Offset;
+                br.BaseStream.Position = eventPos + op1Offset;
 
                 evt.Op1Element0 = br.ReadInt32();
                 evt.PointIndex = br.ReadInt32();
@@ -185,7 +185,7 @@ public class Msb
                         break;
                 }
 
-                br.BaseStream.Position = rootPos2 + op2Offset;
+                br.BaseStream.Position = eventPos + op2Offset;
 
                 evt.Op2Elements = new int[op2Count];
                 for (int j = 0; j < op2Count; j++)
