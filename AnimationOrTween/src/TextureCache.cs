@@ -39,8 +39,8 @@ public class TextureCache : UnitySingleton<TextureCache> {
 
   internal void CacheTpfs(Bhd[] tpfArchives) {
     for (int i = 0; i < tpfArchives.Length; ++i) {
-      var tpf = tpfArchives[i];
-      this.CacheTpfs(tpf);
+      var tpfArchive = tpfArchives[i];
+      this.CacheTpfs(tpfArchive);
     }
   }
 
@@ -73,9 +73,9 @@ public class TextureCache : UnitySingleton<TextureCache> {
 
   internal void CacheTexturesForChrId(string chrId) {
     int rootNumber;
-    var ap = FileLookup.Lookup("chr", out rootNumber);
+    var chrDir = FileLookup.Lookup("chr", out rootNumber);
 
-    var chrBnd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bnd>(ap + chrId + ".chrbnd");
+    var chrBnd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bnd>(chrDir + chrId + ".chrbnd");
     if (chrBnd == null) return;
 
     var tpf = chrBnd.GetFile<Tpf>(100);
@@ -84,10 +84,10 @@ public class TextureCache : UnitySingleton<TextureCache> {
     }
 
     int rootNumberTpf;
-    var apTpf = FileLookup.Lookup("chrtpf", out rootNumberTpf);
+    var chrTpfDir = FileLookup.Lookup("chrtpf", out rootNumberTpf);
     var chrBhd = chrBnd.GetFile<Bhd>(800);
     if (chrBhd != null) {
-      var chrTpfBdt = Workspace.Instance.RootArchives[rootNumberTpf].GetEntry(apTpf + chrId + ".chrtpfbdt");
+      var chrTpfBdt = Workspace.Instance.RootArchives[rootNumberTpf].GetEntry(chrTpfDir + chrId + ".chrtpfbdt");
       chrBhd.PairWithBinary(chrTpfBdt);
       TextureCache.Instance.CacheTpfs(chrBhd);
     }
@@ -95,9 +95,9 @@ public class TextureCache : UnitySingleton<TextureCache> {
 
   internal void CacheTexturesForObjId(string objId) {
     int rootNumber;
-    var ap = FileLookup.Lookup("obj", out rootNumber);
+    var objDir = FileLookup.Lookup("obj", out rootNumber);
 
-    var objBnd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bnd>(ap + objId + ".objbnd");
+    var objBnd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bnd>(objDir + objId + ".objbnd");
     if (objBnd == null) return;
 
     var tpf = objBnd.GetFile<Tpf>(100);
@@ -108,22 +108,22 @@ public class TextureCache : UnitySingleton<TextureCache> {
 
   internal void CacheTexturesForMap(string zoneId) {
     int rootNumber;
-    var ap = FileLookup.Lookup("maptpf", out rootNumber);
+    var mapTpfRoot = FileLookup.Lookup("maptpf", out rootNumber);
 
-    var mapTpf = Workspace.Instance.RootArchives[rootNumber].GetFile<Tpf>(string.Format("{0}{1}/{1}_9999.tpf", ap, zoneId));
+    var mapTpf = Workspace.Instance.RootArchives[rootNumber].GetFile<Tpf>(string.Format("{0}{1}/{1}_9999.tpf", mapTpfRoot, zoneId));
     TextureCache.Instance.CacheTpf(mapTpf);
 
     for (int i = 0; i < 4; i++) {
-      var bhd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bhd>(string.Format("{0}{1}/{1}_000{2}.tpfbhd", ap, zoneId, i));
-      var bdt = Workspace.Instance.RootArchives[rootNumber].GetEntry(string.Format("{0}{1}/{1}_000{2}.tpfbdt", ap, zoneId, i));
+      var bhd = Workspace.Instance.RootArchives[rootNumber].GetFile<Bhd>(string.Format("{0}{1}/{1}_000{2}.tpfbhd", mapTpfRoot, zoneId, i));
+      var bdt = Workspace.Instance.RootArchives[rootNumber].GetEntry(string.Format("{0}{1}/{1}_000{2}.tpfbdt", mapTpfRoot, zoneId, i));
       bhd.PairWithBinary(bdt);
       TextureCache.Instance.CacheTpfs(bhd);
     }
   }
 
-  internal void MapCacheExceptionTexture(int rootArchive, string ap, params string[] textureNames) {
-    var exceptionTpf = Workspace.Instance.RootArchives[rootArchive].GetFile<Bhd>(ap + ".tpfbhd");
-    var exceptionBdt = Workspace.Instance.RootArchives[rootArchive].GetEntry(ap + ".tpfbdt");
+  internal void MapCacheExceptionTexture(int rootArchive, string archivePath, params string[] textureNames) {
+    var exceptionTpf = Workspace.Instance.RootArchives[rootArchive].GetFile<Bhd>(archivePath + ".tpfbhd");
+    var exceptionBdt = Workspace.Instance.RootArchives[rootArchive].GetEntry(archivePath + ".tpfbdt");
     exceptionTpf.PairWithBinary(exceptionBdt);
 
     for (int i = 0; i < textureNames.Length; ++i) {
