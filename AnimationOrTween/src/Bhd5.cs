@@ -257,7 +257,7 @@ public class Bhd5
     {
         var initialCap = Math.Max(1, Entries.Count / 6);
 
-        int lastHash;
+        int bucketIndex;
 
         var buckets = new System.Collections.Generic.List<Bhd5_Bucket>();
         int maxEntryCount = 0;
@@ -272,11 +272,11 @@ public class Bhd5
 
             foreach (Bhd5_EntryBase entry in Entries)
             {
-                lastHash = (int) (entry.Hash % i);
-                Bhd5_Bucket matchingBucket = GetOrCreateBucketByIndex(lastHash, buckets);
+                bucketIndex = (int) (entry.Hash % i);
+                Bhd5_Bucket matchingBucket = GetOrCreateBucketByIndex(bucketIndex, buckets);
                 matchingBucket.Entries.Add(entry);
                 maxEntryCount = Math.Max(maxEntryCount, matchingBucket.Entries.Count);
-                writtenHashIndexes.Add(lastHash);
+                writtenHashIndexes.Add(bucketIndex);
             }
         }
 
