@@ -40,8 +40,8 @@ public class EntryLookup {
         int binderArcIndex;
         string binderDir = FileLookup.Lookup ("parts", out binderArcIndex);
 
-        int chrBndTpfIndex;
-        string chrTpfDir = FileLookup.Lookup ("chrtpf", out chrBndTpfIndex);
+        int chrTpfArcIndex;
+        string chrTpfDir = FileLookup.Lookup ("chrtpf", out chrTpfArcIndex);
 
         var chrGroupBndDict = new Dictionary<int, Bnd> ();
 
@@ -78,7 +78,7 @@ public class EntryLookup {
             if (curChrGroupBhd != null) {
                 // The bdt lies outside the chrbnd, in the chrtpf directory. It is named from the
                 // same headless id and group digit, so the header and its data stay matched.
-                var curChrGroupBdt = Workspace.Instance.RootArchives[chrBndTpfIndex].GetEntry (chrTpfDir + headlessId + kvp.Key + ".chrtpfbdt");
+                var curChrGroupBdt = Workspace.Instance.RootArchives[chrTpfArcIndex].GetEntry (chrTpfDir + headlessId + kvp.Key + ".chrtpfbdt");
                 curChrGroupBhd.PairWithBinary (curChrGroupBdt);
                 contents.ChrGroupBhds.Add (curChrGroupBhd);
             }
