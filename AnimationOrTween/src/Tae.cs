@@ -88,7 +88,7 @@ public class Tae
                 int secOffset = reader.ReadInt32();
 
                 //move and read anim file data
-                long p = reader.BaseStream.Position; //save position
+                long savedPos = reader.BaseStream.Position; //save position
                 reader.BaseStream.Position = startPos + secOffset;
                 reader.BaseStream.Seek(24, SeekOrigin.Current); //move over a few ints we don't need
                 int filenameOffset = reader.ReadInt32();
@@ -114,7 +114,7 @@ public class Tae
                     ret.AnimIds2Filenames[id] = filename; //dictionary indexer doesn't throw if already existing
                 }
 
-                reader.BaseStream.Position = p; //restore position
+                reader.BaseStream.Position = savedPos; //restore position
             }
             return ret;
         }
