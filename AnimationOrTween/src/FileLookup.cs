@@ -208,19 +208,19 @@ internal static class FileLookup
     #endregion
 
     #region Public methods
-    public static string Lookup(string str, out int rootArchiveNumber)
+    public static string Lookup(string path, out int rootArchiveNumber)
     {
-        int colonIndex = str.IndexOf(':');
-        string lookup = colonIndex == -1 ? str : str.Substring(0, colonIndex);
+        int colonIndex = path.IndexOf(':');
+        string lookup = colonIndex == -1 ? path : path.Substring(0, colonIndex);
         if (_lookupTable.ContainsKey(lookup))
         {
-            if (str.Contains(":"))
+            if (path.Contains(":"))
             {
-                return str.Replace(lookup + ":/", Lookup(_lookupTable[lookup], out rootArchiveNumber));
+                return path.Replace(lookup + ":/", Lookup(_lookupTable[lookup], out rootArchiveNumber));
             }
             else
             {
-                return str.Replace(lookup, Lookup(_lookupTable[lookup], out rootArchiveNumber));
+                return path.Replace(lookup, Lookup(_lookupTable[lookup], out rootArchiveNumber));
             }
         }
         else
@@ -253,7 +253,7 @@ internal static class FileLookup
                     break;
                 }
             }
-            return str.Remove(0, str.IndexOf(':') + 1);
+            return path.Remove(0, path.IndexOf(':') + 1);
         }
     }
 
