@@ -344,7 +344,7 @@ public class Flver_VertexDescriptor
         Double = 2, // bit1 -> FUT_Double
         Both = 3    // bit0 + bit1 -> Single&&double
     };
-    internal DescriptorType GetUVDescriptorCount()
+    internal DescriptorType GetUVDescriptorTypes()
     {
         DescriptorType ret = DescriptorType.None;
         for (int i = 0; i < StreamDescriptors.Length; i++)
