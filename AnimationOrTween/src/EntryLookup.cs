@@ -50,11 +50,11 @@ public class EntryLookup {
         // When chrId ends in a digit, this loop also finds chrId's own chrbnd, so it can supply
         // group textures as well.
         for (int groupID = 0; groupID <= 9; groupID++) {
-            var enemyBnd = Workspace.Instance.RootArchives[arcIndex].GetFile<Bnd> (chrDir + headlessId + groupID + ".chrbnd");
+            var chrGroupBnd = Workspace.Instance.RootArchives[arcIndex].GetFile<Bnd> (chrDir + headlessId + groupID + ".chrbnd");
             // Missing groups come back null and are skipped; the key is the group digit, which is
             // reused below to name the matching chrtpfbdt.
-            if (enemyBnd != null)
-                chrGroupBndDict.Add (groupID, enemyBnd);
+            if (chrGroupBnd != null)
+                chrGroupBndDict.Add (groupID, chrGroupBnd);
         }
 
         int anibndArcIndex;
