@@ -9,7 +9,7 @@ public class HavokLibraryTests
 	// The bridge's natives are mixed-mode imports the runtime cannot bind, so its types are read
 	// from the built library's metadata.
 	[Fact]
-	public void PartTwoBuildsAsALibraryHoldingTheBridgeModule()
+	public void BridgeBuildsAsALibraryHoldingItsModule()
 	{
 		using (var pe = new PEReader(File.OpenRead(Path.Combine(System.AppContext.BaseDirectory, "Havok.dll"))))
 		{

@@ -7,7 +7,7 @@ using static Tests.TestScene;
 
 namespace Tests;
 
-/// <summary>The Workspace scene's UI: camera, options, feedback line, menus and scene helpers (jobs 11 to 15).</summary>
+/// <summary>The Workspace scene's UI: camera, options, feedback line, menus and scene helpers.</summary>
 public class UiTests : IDisposable
 {
     readonly string _dir = Path.Combine(Path.GetTempPath(), "ui-" + Guid.NewGuid().ToString("N"));

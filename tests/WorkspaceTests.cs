@@ -10,8 +10,7 @@ namespace Tests;
 
 /// <summary>
 /// The Workspace scene on the fixture's data folder: browsing, the language's names, selecting a character, an
-/// object and a map, playing a character's animations, saving a changed element, saving the root archives
-/// (jobs 5 to 10, 12, 16).
+/// object and a map, playing a character's animations, saving a changed element, saving the root archives.
 /// With FIXTURE_DATA_DIR set, the fixture is written there and kept.
 /// </summary>
 public class WorkspaceTests : IDisposable
