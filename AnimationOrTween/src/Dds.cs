@@ -373,7 +373,7 @@ public class Dds
 
 
 			Dds outDds = new Dds();
-			Texture2D outTexture2D = new Texture2D((int)levels[0].Width, (int)levels[0].Height, TextureFormat.RGBA32, true);
+			Texture2D outTexture2D = new Texture2D(levels[0].Width, levels[0].Height, TextureFormat.RGBA32, true);
 
 			for (int i = 0; i < levels.Length; i++) {
 				outTexture2D.SetPixels32 (levels[i].Pixels, i);
@@ -1017,7 +1017,7 @@ public class Dds
 		writer.Write((byte)((min16 >> 8) & 0xFF));
 
 		//write out mask
-		uint value = (uint)(( ((mask >> 0) & 0x3) << 24) |
+		uint value = (( ((mask >> 0) & 0x3) << 24) |
 							(((mask >> 2) & 0x3) << 26) |
 							(((mask >> 4) & 0x3) << 28) |
 							(((mask >> 6) & 0x3) << 30) |
