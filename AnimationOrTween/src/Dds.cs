@@ -1187,13 +1187,13 @@ public class Dds
 
 	private static void From16Bit(byte[] outData, ushort v)
 	{
-		int he = (v & 0xf800) >> 11;
-		int hee = (v & 0x7E0) >> 5;
-		int id = (v & 0x1F);
+		int r = (v & 0xf800) >> 11;
+		int g = (v & 0x7E0) >> 5;
+		int b = (v & 0x1F);
 
-		outData[0] = Expand5[he];
-		outData[1] = Expand6[hee];
-		outData[2] = Expand5[id];
+		outData[0] = Expand5[r];
+		outData[1] = Expand6[g];
+		outData[2] = Expand5[b];
 		outData[3] = 0;
 	}
 
