@@ -1207,17 +1207,17 @@ public class Dds
 	private static uint MatchColorsBlock(Pixel32[] pixels, byte[][] color /* 4 * 4 */)
 	{
 		uint mask = 0;
-		int kb = color[0][0] - color[1][0];
-		int kg = color[0][1] - color[1][1];
-		int kr = color[0][2] - color[1][2];
+		int dirR = color[0][0] - color[1][0];
+		int dirG = color[0][1] - color[1][1];
+		int dirB = color[0][2] - color[1][2];
 
 		int[] values = new int[16];
 		for (int i = 0; i < 16; ++i)
-			values[i] = pixels[i].R * kb + pixels[i].G * kg + pixels[i].B * kr;
+			values[i] = pixels[i].R * dirR + pixels[i].G * dirG + pixels[i].B * dirB;
 
 		int[] colorKernels = new int[4];
 		for (int v = 0; v < 4; v++)
-			colorKernels[v] = color[v][0] * kb + color[v][1] * kg + color[v][2] * kr;
+			colorKernels[v] = color[v][0] * dirR + color[v][1] * dirG + color[v][2] * dirB;
 
 		int dot4 = (colorKernels[1] + colorKernels[3]) >> 1;
 		int dot2 = (colorKernels[3] + colorKernels[2]) >> 1;
