@@ -1251,29 +1251,29 @@ public class Dds
 		// check if all pixels have the same index
 		if ((mask ^ (mask << 2)) < 4)
 		{
-			int ab = 8;
-			int ag = 8;
-			int ar = 8;
+			int avgR = 8;
+			int avgG = 8;
+			int avgB = 8;
 
 			// all the block's pixels are the same index, so average them per channel
 			for (int i = 0; i < 16; i++)
 			{
-				ab += pixels[i].R;
-				ag += pixels[i].G;
-				ar += pixels[i].B;
+				avgR += pixels[i].R;
+				avgG += pixels[i].G;
+				avgB += pixels[i].B;
 			}
 
-			ab >>= 4;
-			ag >>= 4;
-			ar >>= 4;
+			avgR >>= 4;
+			avgG >>= 4;
+			avgB >>= 4;
 
 			// DXT OMatch conversion table: highest 5/6/5 bits -> two lowest bits based 5/6/5 bits
-			max16 = (ushort)((OMatch5[ab, 0] << 11) |
-							 (OMatch6[ag, 0] << 5) |
-							  OMatch5[ar, 0]);
-			min16 = (ushort)((OMatch5[ab, 1] << 11) |
-							 (OMatch6[ag, 1] << 5) |
-							 OMatch5[ar, 1]);
+			max16 = (ushort)((OMatch5[avgR, 0] << 11) |
+							 (OMatch6[avgG, 0] << 5) |
+							  OMatch5[avgB, 0]);
+			min16 = (ushort)((OMatch5[avgR, 1] << 11) |
+							 (OMatch6[avgG, 1] << 5) |
+							 OMatch5[avgB, 1]);
 		}
 		else
 		{
@@ -1281,9 +1281,9 @@ public class Dds
 			int akg = 0;
 			int akb = 0;
 
-			int am = 0;
-			int amg = 0;
 			int amr = 0;
+			int amg = 0;
+			int amb = 0;
 
 			int ag = 0;
 			int agg = 0;
@@ -1305,16 +1305,16 @@ public class Dds
 				akg += w1 * g;
 				akb += w1 * b;
 
-				am += r;
+				amr += r;
 				amg += g;
-				amr += b;
+				amb += b;
 
 				maskpart >>= 2;
 			}
 
-			am = 3 * am - akr;
+			amr = 3 * amr - akr;
 			amg = 3 * amg - akg;
-			amr = 3 * amr - akb;
+			amb = 3 * amb - akb;
 
 			int ab = (ag >> 16) & 0xFF;
 			int aag = (ag >> 8) & 0xFF;
@@ -1323,13 +1323,13 @@ public class Dds
 			float abm = 0.36470588235294f / (ab * aag - aar * aar);
 			float mab = abm * 63.0f / 31.0f;
 
-			max16 = (ushort)(SClamp((akr * aag - am * aar) * abm + 0.5f, 0, 31) << 11);
+			max16 = (ushort)(SClamp((akr * aag - amr * aar) * abm + 0.5f, 0, 31) << 11);
 			max16 |= (ushort)(SClamp((akg * aag - amg * aar) * mab + 0.5f, 0, 63) << 5) ;
-			max16 |= (ushort)(SClamp((akb * aag - amr * aar) * abm + 0.5f, 0, 31) << 0);
+			max16 |= (ushort)(SClamp((akb * aag - amb * aar) * abm + 0.5f, 0, 31) << 0);
 			
-			min16 = (ushort)(SClamp((am * ab - akr * aar) * abm + 0.5f, 0, 31) << 11);
+			min16 = (ushort)(SClamp((amr * ab - akr * aar) * abm + 0.5f, 0, 31) << 11);
 			min16 |= (ushort)(SClamp((amg * ab - akg * aar) * mab + 0.5f, 0, 63) << 5);
-			min16 |= (ushort)(SClamp((amr * ab - akb * aar) * abm + 0.5f, 0, 31) << 0);
+			min16 |= (ushort)(SClamp((amb * ab - akb * aar) * abm + 0.5f, 0, 31) << 0);
 		} 
 
 		ushort oldMin16 = pmin16;
