@@ -1103,22 +1103,22 @@ public class Dds
 			floatCovariance[k] = covariance[k] / 255f;
 
 		// Decompose the covariance matrix with help of a eigenvectors algorithm
-		float vs = (max[0] - min[0]); 
+		float vr = (max[0] - min[0]); 
 		float vg = (max[1] - min[1]);
 		float vb = (max[2] - min[2]);
 
 		for (int i = 0; i < IterPower; i++)
 		{
-			float r = vs * floatCovariance[0] + vg * floatCovariance[1] + vb * floatCovariance[2];
-			float g = vs * floatCovariance[1] + vg * floatCovariance[3] + vb * floatCovariance[4];
-			float b = vs * floatCovariance[2] + vg * floatCovariance[4] + vb * floatCovariance[5];
-			vs = r;
+			float r = vr * floatCovariance[0] + vg * floatCovariance[1] + vb * floatCovariance[2];
+			float g = vr * floatCovariance[1] + vg * floatCovariance[3] + vb * floatCovariance[4];
+			float b = vr * floatCovariance[2] + vg * floatCovariance[4] + vb * floatCovariance[5];
+			vr = r;
 			vg = g;
 			vb = b;
 		}
 
 		// Normalize the entire covariance matrix.
-		float m = Mathf.Abs(vs);
+		float m = Mathf.Abs(vr);
 		if (Mathf.Abs(vg) > m)
 			m = Mathf.Abs(vg);
 		if (Mathf.Abs(vb) > m)
@@ -1134,7 +1134,7 @@ public class Dds
 		else
 		{
 			m = 512f / m;
-			dx = (vs * m);
+			dx = (vr * m);
 			dg = (vg * m);
 			db = (vb * m);
 
