@@ -1124,7 +1124,6 @@ public class Dds
 		if (Mathf.Abs(vb) > m)
 			m = Mathf.Abs(vb);
 
-		float dx, dg, db;
 		if (m < 4.0f)
 		{
 			rWeight = 299;
@@ -1134,13 +1133,9 @@ public class Dds
 		else
 		{
 			m = 512f / m;
-			dx = (vr * m);
-			dg = (vg * m);
-			db = (vb * m);
-
-			rWeight = (int)(dx);
-			gWeight = (int)(dg);
-			bWeight = (int)(db);
+			rWeight = (int)(vr * m);
+			gWeight = (int)(vg * m);
+			bWeight = (int)(vb * m);
 		}
 
 		Pixel32 maxPixel = new Pixel32();
