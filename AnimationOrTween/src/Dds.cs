@@ -247,12 +247,12 @@ public class Dds
 						l.Height = (int)height;
 
 						var pixelCount = width * height;
-						var colorCount = (width + 3) / 4;
+						var columnCount = (width + 3) / 4;
 						var rowCount = (height + 3) / 4;
 						l.Pixels = new Color32[pixelCount];
 							
 						for (int row = 0; row < rowCount; row++)
-							for (int col = 0; col < colorCount; col++)
+							for (int col = 0; col < columnCount; col++)
 								DecompressBlockDXT1(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
@@ -281,12 +281,12 @@ public class Dds
 						l.Height = (int)height;
 
 						var pixelCount = width * height;
-						var colorCount = (width + 3) / 4;
+						var columnCount = (width + 3) / 4;
 						var rowCount = (height + 3) / 4;
 						l.Pixels = new Color32[pixelCount];
 							
 						for (int row = 0; row < rowCount; row++)
-							for (int col = 0; col < colorCount; col++)
+							for (int col = 0; col < columnCount; col++)
 								DecompressBlockDXT3(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
@@ -314,12 +314,12 @@ public class Dds
 						l.Height = (int)height;
 
 						var pixelCount = width * height;
-						var colorCount = (width + 3) / 4;
+						var columnCount = (width + 3) / 4;
 						var rowCount = (height + 3) / 4;
 						l.Pixels = new Color32[pixelCount];
 							
 						for (int row = 0; row < rowCount; row++)
-							for (int col = 0; col < colorCount; col++)
+							for (int col = 0; col < columnCount; col++)
 								DecompressBlockDXT5(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
