@@ -335,7 +335,7 @@ public class Dds
 			{
 			    uint sizeInByte = rgbBitCount / 8;			// only 32 bit RGBA or RGB supported
 			    int[] bitMasks = {(int)rBitMask, (int)gBitMask, (int)bBitMask, (int)aBitMask};
-			    int stride = (int) (width * height * sizeInByte);
+			    int levelSize = (int) (width * height * sizeInByte);
 
 			    for (int level = 0; level < mipMapCount; level++)
 			    {
@@ -347,7 +347,7 @@ public class Dds
 					var pixelCount = width * height;
 					l.Pixels = new Color32[pixelCount];
 
-					byte[] data = reader.ReadBytes(stride);
+					byte[] data = reader.ReadBytes(levelSize);
 					for (int i = 0; i < height; i++)
 						for (int j = 0; j < width; j++)
 					{
@@ -367,7 +367,7 @@ public class Dds
 
 					width = Math.Max(1, width / 2);
 					height = Math.Max(1, height / 2);
-					stride = (int) (width * height * sizeInByte);
+					levelSize = (int) (width * height * sizeInByte);
 				}
 			}
 
