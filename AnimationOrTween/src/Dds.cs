@@ -662,7 +662,7 @@ public class Dds
 			writer.Write(124);
 
 			// set to unused flags (caps, height, width, pitch)
-			bool havePixelChanges = true;
+			bool isCompressed = true;
 			DDSD fl = 
 				DDSD.DDSD_CAPS_DONOTUSE | 
 				DDSD.DDSD_HEIGHT | 
@@ -670,7 +670,7 @@ public class Dds
 				DDSD.DDSD_PIXELFORMAT_DONOTUSE |
 				DDSD.DDSD_MIPMAPCOUNT_DONOTUSE;
 
-			fl |= (havePixelChanges ? DDSD.DDSD_LINEARSIZE : DDSD.DDSD_PITCH);
+			fl |= (isCompressed ? DDSD.DDSD_LINEARSIZE : DDSD.DDSD_PITCH);
 
 			writer.Write((int)fl);
 			writer.Write(texture.height);
@@ -711,7 +711,7 @@ public class Dds
 			// ddspf
 			writer.Write(32); // size of DDS_PIXELFORMAT
 			DDPF ddsFlags = DDPF.DDPF_ALPHAPIXELS;
-			ddsFlags |= (havePixelChanges ? DDPF.DDPF_FOURCC : DDPF.DDPF_RGB);
+			ddsFlags |= (isCompressed ? DDPF.DDPF_FOURCC : DDPF.DDPF_RGB);
 			writer.Write((int)ddsFlags);
 
 			writer.Write(Encoding.ASCII.GetBytes(FourCC_DXT5)); // FourCC
