@@ -508,10 +508,10 @@ class FileBrowser : MonoBehaviour
     /// <summary>
     /// Draws the FileBrowser window.
     /// </summary>
-    /// <param name='num'>
+    /// <param name='windowID'>
     /// Not used, but required as it's a GUI.WindowFunction.
     /// </param>
-    void DrawFileWindow(int num)
+    void DrawFileWindow(int windowID)
     {
         _mousePos = Event.current.mousePosition;
         // drives window
@@ -712,10 +712,10 @@ class FileBrowser : MonoBehaviour
     /// <summary>
     /// Draws the message window.
     /// </summary>
-    /// <param name='num'>
+    /// <param name='windowID'>
     /// Not used, but needed since this is a GUI.WindowFunction.
     /// </param>
-    void MessageWindow(int num)
+    void MessageWindow(int windowID)
     {
         GUI.Label(new Rect(FileWindowInset, _windowOffset + 10, _messageWindowRect.width - FileWindowInset * 2,
             _messageWindowRect.height - (_windowOffset + FileWindowInset + ButtonSize.y + 25)), _message);
