@@ -857,16 +857,16 @@ class FileBrowser : MonoBehaviour
                 if (FilterFiles && FilterFileExtensions.Length > 0)
                 {
                     // check for extensions
-                    bool canAddFile = true;
+                    bool noExtensionMatched = true;
                     for (int s = 0; s < FilterFileExtensions.Length; s++)
                     {
                         if (fileInfo[i].Name.EndsWith(FilterFileExtensions[s]))
                         {
-                            canAddFile = false;
+                            noExtensionMatched = false;
                             break;
                         }
                     }
-                    if (canAddFile)
+                    if (noExtensionMatched)
                     {
                         // extension not found
                         continue;
