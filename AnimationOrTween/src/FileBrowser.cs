@@ -1089,7 +1089,7 @@ class FileBrowser : MonoBehaviour
     /// <summary>
     /// Toggles whether or not to send a change window message when the FileBrowser window is moved or resized.
     /// </summary>
-    public void DentSendWindowChangeMessage()
+    public void DontSendWindowChangeMessage()
     {
         _sendChangeMessage = false;
     }
