@@ -275,7 +275,7 @@ class FileBrowser : MonoBehaviour
     Rect _messageWindowRect;
     bool _messageWindowDelay;
     bool _confirm = true;
-    System.Action<string> _delegate;
+    System.Action<string> _selectionFunction;
 
     /// <summary>
     /// The text used for the title bar of the file window.
@@ -671,7 +671,7 @@ class FileBrowser : MonoBehaviour
                     }
                 }
                 CloseFileWindow(false);
-                _delegate(_filePath);
+                _selectionFunction(_filePath);
                 return;
             } else
             {
@@ -937,7 +937,7 @@ class FileBrowser : MonoBehaviour
         {
             return;
         }
-        _delegate = openFileFunction;
+        _selectionFunction = openFileFunction;
         _showFiles = true;
         _fileType = FileType.Open;
         ShowFileWindow();
@@ -958,7 +958,7 @@ class FileBrowser : MonoBehaviour
         {
             return;
         }
-        _delegate = openFolderFunction;
+        _selectionFunction = openFolderFunction;
         _showFiles = showFiles;
         _fileType = FileType.Folder;
         ShowFileWindow();
@@ -976,7 +976,7 @@ class FileBrowser : MonoBehaviour
         {
             return;
         }
-        _delegate = saveFileFunction;
+        _selectionFunction = saveFileFunction;
         _showFiles = true;
         _fileType = FileType.Save;
         ShowFileWindow();
@@ -1213,7 +1213,7 @@ class FileBrowser : MonoBehaviour
         if (_fileType == FileType.Open || _fileType == FileType.Save)
         {
             CloseFileWindow(false);
-            _delegate(_filePath + thisFileName);
+            _selectionFunction(_filePath + thisFileName);
             if (_fileType == FileType.Save)
             {
                 GetCurrentFileInfo();
