@@ -91,7 +91,7 @@ public class Tpf //'TexturePackFile'
         }
     }
 
-    private static void ParseTextures(Tpf ret, int textureCount, BinaryReader reader, long thisPos)
+    private static void ParseTextures(Tpf ret, int textureCount, BinaryReader reader, long startPos)
     {
         for (int i = 0; i < textureCount; i++)
         {
@@ -104,13 +104,13 @@ public class Tpf //'TexturePackFile'
 
             reader.BaseStream.Seek(2, SeekOrigin.Current);
 
-            string name = reader.ReadStrFromAddress(thisPos);
+            string name = reader.ReadStrFromAddress(startPos);
             reader.BaseStream.Seek(4, SeekOrigin.Current);
 
             // The record cursor is saved and restored around the data read, so the next record
             // follows directly.
             long position = reader.BaseStream.Position;
-            reader.BaseStream.Position = thisPos + dataOffset;
+            reader.BaseStream.Position = startPos + dataOffset;
 
             byte[] DdsData = reader.ReadBytes(dataSize);
 
