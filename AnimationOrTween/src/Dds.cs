@@ -354,9 +354,9 @@ public class Dds
 						int index = (int) (i * width * sizeInByte + j * sizeInByte);
 
 						int bit32 = 0;
-						for (int bit = 0; bit < sizeInByte; bit++)
+						for (int byteIndex = 0; byteIndex < sizeInByte; byteIndex++)
 							for (int k = 0; k < 4; k++)	// channel k takes the bits its mask picks from this byte
-								bit32 |= ((data[index + bit] & (bitMasks[k] >> (bit * 8))) << (24 - k * 8));
+								bit32 |= ((data[index + byteIndex] & (bitMasks[k] >> (byteIndex * 8))) << (24 - k * 8));
 						byte r = (byte)(bit32 >> 24);
 						byte g = (byte)((bit32 >> 16) & 0xFF);
 						byte b = (byte)((bit32 >>  8) & 0xFF);
