@@ -1281,8 +1281,6 @@ public class Dds
 			int amb = 0;
 
 			int ag = 0;
-			int agg = 0;
-			int agr = 0;
 
 			uint maskpart = mask;
 
