@@ -247,12 +247,12 @@ public class Dds
 						l.Height = (int)height;
 
 						var pixelCount = width * height;
-						var colorCount = (width + 3) / 4;
+						var columnCount = (width + 3) / 4;
 						var rowCount = (height + 3) / 4;
 						l.Pixels = new Color32[pixelCount];
 							
 						for (int row = 0; row < rowCount; row++)
-							for (int col = 0; col < colorCount; col++)
+							for (int col = 0; col < columnCount; col++)
 								DecompressBlockDXT1(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
@@ -281,12 +281,12 @@ public class Dds
 						l.Height = (int)height;
 
 						var pixelCount = width * height;
-						var colorCount = (width + 3) / 4;
+						var columnCount = (width + 3) / 4;
 						var rowCount = (height + 3) / 4;
 						l.Pixels = new Color32[pixelCount];
 							
 						for (int row = 0; row < rowCount; row++)
-							for (int col = 0; col < colorCount; col++)
+							for (int col = 0; col < columnCount; col++)
 								DecompressBlockDXT3(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
@@ -314,12 +314,12 @@ public class Dds
 						l.Height = (int)height;
 
 						var pixelCount = width * height;
-						var colorCount = (width + 3) / 4;
+						var columnCount = (width + 3) / 4;
 						var rowCount = (height + 3) / 4;
 						l.Pixels = new Color32[pixelCount];
 							
 						for (int row = 0; row < rowCount; row++)
-							for (int col = 0; col < colorCount; col++)
+							for (int col = 0; col < columnCount; col++)
 								DecompressBlockDXT5(col * 4, row * 4, (int)width, (int)height, br, l, format);
 					}
 
@@ -335,7 +335,7 @@ public class Dds
 			{
 			    uint sizeInByte = rgbBitCount / 8;			// only 32 bit RGBA or RGB supported
 			    int[] bitMasks = {(int)rBitMask, (int)gBitMask, (int)bBitMask, (int)aBitMask};
-			    int stride = (int) (width * height * sizeInByte);
+			    int levelSize = (int) (width * height * sizeInByte);
 
 			    for (int level = 0; level < mipMapCount; level++)
 			    {
@@ -347,16 +347,16 @@ public class Dds
 					var pixelCount = width * height;
 					l.Pixels = new Color32[pixelCount];
 
-					byte[] data = reader.ReadBytes(stride);
+					byte[] data = reader.ReadBytes(levelSize);
 					for (int i = 0; i < height; i++)
 						for (int j = 0; j < width; j++)
 					{
 						int index = (int) (i * width * sizeInByte + j * sizeInByte);
 
 						int bit32 = 0;
-						for (int bit = 0; bit < sizeInByte; bit++)
+						for (int byteIndex = 0; byteIndex < sizeInByte; byteIndex++)
 							for (int k = 0; k < 4; k++)	// channel k takes the bits its mask picks from this byte
-								bit32 |= ((data[index + bit] & (bitMasks[k] >> (bit * 8))) << (24 - k * 8));
+								bit32 |= ((data[index + byteIndex] & (bitMasks[k] >> (byteIndex * 8))) << (24 - k * 8));
 						byte r = (byte)(bit32 >> 24);
 						byte g = (byte)((bit32 >> 16) & 0xFF);
 						byte b = (byte)((bit32 >>  8) & 0xFF);
@@ -367,13 +367,13 @@ public class Dds
 
 					width = Math.Max(1, width / 2);
 					height = Math.Max(1, height / 2);
-					stride = (int) (width * height * sizeInByte);
+					levelSize = (int) (width * height * sizeInByte);
 				}
 			}
 
 
 			Dds outDds = new Dds();
-			Texture2D outTexture2D = new Texture2D((int)levels[0].Width, (int)levels[0].Height, TextureFormat.RGBA32, true);
+			Texture2D outTexture2D = new Texture2D(levels[0].Width, levels[0].Height, TextureFormat.RGBA32, true);
 
 			for (int i = 0; i < levels.Length; i++) {
 				outTexture2D.SetPixels32 (levels[i].Pixels, i);
@@ -662,7 +662,7 @@ public class Dds
 			writer.Write(124);
 
 			// set to unused flags (caps, height, width, pitch)
-			bool havePixelChanges = true;
+			bool isCompressed = true;
 			DDSD fl = 
 				DDSD.DDSD_CAPS_DONOTUSE | 
 				DDSD.DDSD_HEIGHT | 
@@ -670,7 +670,7 @@ public class Dds
 				DDSD.DDSD_PIXELFORMAT_DONOTUSE |
 				DDSD.DDSD_MIPMAPCOUNT_DONOTUSE;
 
-			fl |= (havePixelChanges ? DDSD.DDSD_LINEARSIZE : DDSD.DDSD_PITCH);
+			fl |= (isCompressed ? DDSD.DDSD_LINEARSIZE : DDSD.DDSD_PITCH);
 
 			writer.Write((int)fl);
 			writer.Write(texture.height);
@@ -711,7 +711,7 @@ public class Dds
 			// ddspf
 			writer.Write(32); // size of DDS_PIXELFORMAT
 			DDPF ddsFlags = DDPF.DDPF_ALPHAPIXELS;
-			ddsFlags |= (havePixelChanges ? DDPF.DDPF_FOURCC : DDPF.DDPF_RGB);
+			ddsFlags |= (isCompressed ? DDPF.DDPF_FOURCC : DDPF.DDPF_RGB);
 			writer.Write((int)ddsFlags);
 
 			writer.Write(Encoding.ASCII.GetBytes(FourCC_DXT5)); // FourCC
@@ -1017,7 +1017,7 @@ public class Dds
 		writer.Write((byte)((min16 >> 8) & 0xFF));
 
 		//write out mask
-		uint value = (uint)(( ((mask >> 0) & 0x3) << 24) |
+		uint value = (( ((mask >> 0) & 0x3) << 24) |
 							(((mask >> 2) & 0x3) << 26) |
 							(((mask >> 4) & 0x3) << 28) |
 							(((mask >> 6) & 0x3) << 30) |
@@ -1103,28 +1103,27 @@ public class Dds
 			floatCovariance[k] = covariance[k] / 255f;
 
 		// Decompose the covariance matrix with help of a eigenvectors algorithm
-		float vs = (max[0] - min[0]); 
+		float vr = (max[0] - min[0]); 
 		float vg = (max[1] - min[1]);
 		float vb = (max[2] - min[2]);
 
 		for (int i = 0; i < IterPower; i++)
 		{
-			float r = vs * floatCovariance[0] + vg * floatCovariance[1] + vb * floatCovariance[2];
-			float g = vs * floatCovariance[1] + vg * floatCovariance[3] + vb * floatCovariance[4];
-			float b = vs * floatCovariance[2] + vg * floatCovariance[4] + vb * floatCovariance[5];
-			vs = r;
+			float r = vr * floatCovariance[0] + vg * floatCovariance[1] + vb * floatCovariance[2];
+			float g = vr * floatCovariance[1] + vg * floatCovariance[3] + vb * floatCovariance[4];
+			float b = vr * floatCovariance[2] + vg * floatCovariance[4] + vb * floatCovariance[5];
+			vr = r;
 			vg = g;
 			vb = b;
 		}
 
 		// Normalize the entire covariance matrix.
-		float m = Mathf.Abs(vs);
+		float m = Mathf.Abs(vr);
 		if (Mathf.Abs(vg) > m)
 			m = Mathf.Abs(vg);
 		if (Mathf.Abs(vb) > m)
 			m = Mathf.Abs(vb);
 
-		float dx, dg, db;
 		if (m < 4.0f)
 		{
 			rWeight = 299;
@@ -1134,13 +1133,9 @@ public class Dds
 		else
 		{
 			m = 512f / m;
-			dx = (vs * m);
-			dg = (vg * m);
-			db = (vb * m);
-
-			rWeight = (int)(dx);
-			gWeight = (int)(dg);
-			bWeight = (int)(db);
+			rWeight = (int)(vr * m);
+			gWeight = (int)(vg * m);
+			bWeight = (int)(vb * m);
 		}
 
 		Pixel32 maxPixel = new Pixel32();
@@ -1187,13 +1182,13 @@ public class Dds
 
 	private static void From16Bit(byte[] outData, ushort v)
 	{
-		int he = (v & 0xf800) >> 11;
-		int hee = (v & 0x7E0) >> 5;
-		int id = (v & 0x1F);
+		int r = (v & 0xf800) >> 11;
+		int g = (v & 0x7E0) >> 5;
+		int b = (v & 0x1F);
 
-		outData[0] = Expand5[he];
-		outData[1] = Expand6[hee];
-		outData[2] = Expand5[id];
+		outData[0] = Expand5[r];
+		outData[1] = Expand6[g];
+		outData[2] = Expand5[b];
 		outData[3] = 0;
 	}
 
@@ -1207,17 +1202,17 @@ public class Dds
 	private static uint MatchColorsBlock(Pixel32[] pixels, byte[][] color /* 4 * 4 */)
 	{
 		uint mask = 0;
-		int kb = color[0][0] - color[1][0];
-		int kg = color[0][1] - color[1][1];
-		int kr = color[0][2] - color[1][2];
+		int dirR = color[0][0] - color[1][0];
+		int dirG = color[0][1] - color[1][1];
+		int dirB = color[0][2] - color[1][2];
 
 		int[] values = new int[16];
 		for (int i = 0; i < 16; ++i)
-			values[i] = pixels[i].R * kb + pixels[i].G * kg + pixels[i].B * kr;
+			values[i] = pixels[i].R * dirR + pixels[i].G * dirG + pixels[i].B * dirB;
 
 		int[] colorKernels = new int[4];
 		for (int v = 0; v < 4; v++)
-			colorKernels[v] = color[v][0] * kb + color[v][1] * kg + color[v][2] * kr;
+			colorKernels[v] = color[v][0] * dirR + color[v][1] * dirG + color[v][2] * dirB;
 
 		int dot4 = (colorKernels[1] + colorKernels[3]) >> 1;
 		int dot2 = (colorKernels[3] + colorKernels[2]) >> 1;
@@ -1251,29 +1246,29 @@ public class Dds
 		// check if all pixels have the same index
 		if ((mask ^ (mask << 2)) < 4)
 		{
-			int ab = 8;
-			int ag = 8;
-			int ar = 8;
+			int avgR = 8;
+			int avgG = 8;
+			int avgB = 8;
 
 			// all the block's pixels are the same index, so average them per channel
 			for (int i = 0; i < 16; i++)
 			{
-				ab += pixels[i].R;
-				ag += pixels[i].G;
-				ar += pixels[i].B;
+				avgR += pixels[i].R;
+				avgG += pixels[i].G;
+				avgB += pixels[i].B;
 			}
 
-			ab >>= 4;
-			ag >>= 4;
-			ar >>= 4;
+			avgR >>= 4;
+			avgG >>= 4;
+			avgB >>= 4;
 
 			// DXT OMatch conversion table: highest 5/6/5 bits -> two lowest bits based 5/6/5 bits
-			max16 = (ushort)((OMatch5[ab, 0] << 11) |
-							 (OMatch6[ag, 0] << 5) |
-							  OMatch5[ar, 0]);
-			min16 = (ushort)((OMatch5[ab, 1] << 11) |
-							 (OMatch6[ag, 1] << 5) |
-							 OMatch5[ar, 1]);
+			max16 = (ushort)((OMatch5[avgR, 0] << 11) |
+							 (OMatch6[avgG, 0] << 5) |
+							  OMatch5[avgB, 0]);
+			min16 = (ushort)((OMatch5[avgR, 1] << 11) |
+							 (OMatch6[avgG, 1] << 5) |
+							 OMatch5[avgB, 1]);
 		}
 		else
 		{
@@ -1281,13 +1276,11 @@ public class Dds
 			int akg = 0;
 			int akb = 0;
 
-			int am = 0;
-			int amg = 0;
 			int amr = 0;
+			int amg = 0;
+			int amb = 0;
 
 			int ag = 0;
-			int agg = 0;
-			int agr = 0;
 
 			uint maskpart = mask;
 
@@ -1305,16 +1298,16 @@ public class Dds
 				akg += w1 * g;
 				akb += w1 * b;
 
-				am += r;
+				amr += r;
 				amg += g;
-				amr += b;
+				amb += b;
 
 				maskpart >>= 2;
 			}
 
-			am = 3 * am - akr;
+			amr = 3 * amr - akr;
 			amg = 3 * amg - akg;
-			amr = 3 * amr - akb;
+			amb = 3 * amb - akb;
 
 			int ab = (ag >> 16) & 0xFF;
 			int aag = (ag >> 8) & 0xFF;
@@ -1323,13 +1316,13 @@ public class Dds
 			float abm = 0.36470588235294f / (ab * aag - aar * aar);
 			float mab = abm * 63.0f / 31.0f;
 
-			max16 = (ushort)(SClamp((akr * aag - am * aar) * abm + 0.5f, 0, 31) << 11);
+			max16 = (ushort)(SClamp((akr * aag - amr * aar) * abm + 0.5f, 0, 31) << 11);
 			max16 |= (ushort)(SClamp((akg * aag - amg * aar) * mab + 0.5f, 0, 63) << 5) ;
-			max16 |= (ushort)(SClamp((akb * aag - amr * aar) * abm + 0.5f, 0, 31) << 0);
+			max16 |= (ushort)(SClamp((akb * aag - amb * aar) * abm + 0.5f, 0, 31) << 0);
 			
-			min16 = (ushort)(SClamp((am * ab - akr * aar) * abm + 0.5f, 0, 31) << 11);
+			min16 = (ushort)(SClamp((amr * ab - akr * aar) * abm + 0.5f, 0, 31) << 11);
 			min16 |= (ushort)(SClamp((amg * ab - akg * aar) * mab + 0.5f, 0, 63) << 5);
-			min16 |= (ushort)(SClamp((amr * ab - akb * aar) * abm + 0.5f, 0, 31) << 0);
+			min16 |= (ushort)(SClamp((amb * ab - akb * aar) * abm + 0.5f, 0, 31) << 0);
 		} 
 
 		ushort oldMin16 = pmin16;

@@ -275,7 +275,7 @@ class FileBrowser : MonoBehaviour
     Rect _messageWindowRect;
     bool _messageWindowDelay;
     bool _confirm = true;
-    System.Action<string> _delegate;
+    System.Action<string> _selectionFunction;
 
     /// <summary>
     /// The text used for the title bar of the file window.
@@ -508,10 +508,10 @@ class FileBrowser : MonoBehaviour
     /// <summary>
     /// Draws the FileBrowser window.
     /// </summary>
-    /// <param name='num'>
+    /// <param name='windowID'>
     /// Not used, but required as it's a GUI.WindowFunction.
     /// </param>
-    void DrawFileWindow(int num)
+    void DrawFileWindow(int windowID)
     {
         _mousePos = Event.current.mousePosition;
         // drives window
@@ -671,7 +671,7 @@ class FileBrowser : MonoBehaviour
                     }
                 }
                 CloseFileWindow(false);
-                _delegate(_filePath);
+                _selectionFunction(_filePath);
                 return;
             } else
             {
@@ -712,10 +712,10 @@ class FileBrowser : MonoBehaviour
     /// <summary>
     /// Draws the message window.
     /// </summary>
-    /// <param name='num'>
+    /// <param name='windowID'>
     /// Not used, but needed since this is a GUI.WindowFunction.
     /// </param>
-    void MessageWindow(int num)
+    void MessageWindow(int windowID)
     {
         GUI.Label(new Rect(FileWindowInset, _windowOffset + 10, _messageWindowRect.width - FileWindowInset * 2,
             _messageWindowRect.height - (_windowOffset + FileWindowInset + ButtonSize.y + 25)), _message);
@@ -857,16 +857,16 @@ class FileBrowser : MonoBehaviour
                 if (FilterFiles && FilterFileExtensions.Length > 0)
                 {
                     // check for extensions
-                    bool canAddFile = true;
+                    bool noExtensionMatched = true;
                     for (int s = 0; s < FilterFileExtensions.Length; s++)
                     {
                         if (fileInfo[i].Name.EndsWith(FilterFileExtensions[s]))
                         {
-                            canAddFile = false;
+                            noExtensionMatched = false;
                             break;
                         }
                     }
-                    if (canAddFile)
+                    if (noExtensionMatched)
                     {
                         // extension not found
                         continue;
@@ -937,7 +937,7 @@ class FileBrowser : MonoBehaviour
         {
             return;
         }
-        _delegate = openFileFunction;
+        _selectionFunction = openFileFunction;
         _showFiles = true;
         _fileType = FileType.Open;
         ShowFileWindow();
@@ -958,7 +958,7 @@ class FileBrowser : MonoBehaviour
         {
             return;
         }
-        _delegate = openFolderFunction;
+        _selectionFunction = openFolderFunction;
         _showFiles = showFiles;
         _fileType = FileType.Folder;
         ShowFileWindow();
@@ -976,7 +976,7 @@ class FileBrowser : MonoBehaviour
         {
             return;
         }
-        _delegate = saveFileFunction;
+        _selectionFunction = saveFileFunction;
         _showFiles = true;
         _fileType = FileType.Save;
         ShowFileWindow();
@@ -1089,7 +1089,7 @@ class FileBrowser : MonoBehaviour
     /// <summary>
     /// Toggles whether or not to send a change window message when the FileBrowser window is moved or resized.
     /// </summary>
-    public void DentSendWindowChangeMessage()
+    public void DontSendWindowChangeMessage()
     {
         _sendChangeMessage = false;
     }
@@ -1213,7 +1213,7 @@ class FileBrowser : MonoBehaviour
         if (_fileType == FileType.Open || _fileType == FileType.Save)
         {
             CloseFileWindow(false);
-            _delegate(_filePath + thisFileName);
+            _selectionFunction(_filePath + thisFileName);
             if (_fileType == FileType.Save)
             {
                 GetCurrentFileInfo();
