@@ -8,8 +8,8 @@ public class NoEnvironmentCheck : MonoBehaviour
     {
         if (string.IsNullOrEmpty(Environment.Instance.DarkSoulsDataDir))
         {
-            Object[] arr = FindObjectsOfType(typeof(GameObject));
-            foreach (Object o in arr) DestroyImmediate(o);
+            Object[] allGameObjects = FindObjectsOfType(typeof(GameObject));
+            foreach (Object o in allGameObjects) DestroyImmediate(o);
             Application.LoadLevel(LevelName);
         }
     }
