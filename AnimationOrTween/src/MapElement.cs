@@ -144,34 +144,34 @@ public class MapElement : Element
 
             for (int i = 0; i < files.Layout.Events.Length; i++)
             {
-                Msb_Event eventz = files.Layout.Events[i];
-                if (eventz.PointIndex == -1)
+                Msb_Event msbEvent = files.Layout.Events[i];
+                if (msbEvent.PointIndex == -1)
                 {
                     continue;
                 }
-                switch (eventz.Type)
+                switch (msbEvent.Type)
                 {
                     case Msb_Event.EventType.Audio:
-                        GameObject soundIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.AudioIconTemplate, files.Layout.Points[eventz.PointIndex].Pos, Quaternion.identity);
-                        soundIcon.name = string.Format("Audio: {0}", eventz.Name);
+                        GameObject soundIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.AudioIconTemplate, files.Layout.Points[msbEvent.PointIndex].Pos, Quaternion.identity);
+                        soundIcon.name = string.Format("Audio: {0}", msbEvent.Name);
                         soundIcon.transform.parent = Workspace.Instance.AudioIconsRoot;
                         break;
 
                     case Msb_Event.EventType.Particles:
-                        GameObject particlesIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.ParticlesIconTemplate, files.Layout.Points[eventz.PointIndex].Pos, Quaternion.identity);
-                        particlesIcon.name = string.Format("Particles: {0}", eventz.Name);
+                        GameObject particlesIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.ParticlesIconTemplate, files.Layout.Points[msbEvent.PointIndex].Pos, Quaternion.identity);
+                        particlesIcon.name = string.Format("Particles: {0}", msbEvent.Name);
                         particlesIcon.transform.parent = Workspace.Instance.ParticlesIconsRoot;
                         break;
 
                     case Msb_Event.EventType.PointLight:
-                        GameObject lightIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.LightIconTemplate, files.Layout.Points[eventz.PointIndex].Pos, Quaternion.identity);
-                        lightIcon.name = string.Format("Light: {0}", eventz.Name);
+                        GameObject lightIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.LightIconTemplate, files.Layout.Points[msbEvent.PointIndex].Pos, Quaternion.identity);
+                        lightIcon.name = string.Format("Light: {0}", msbEvent.Name);
                         lightIcon.transform.parent = Workspace.Instance.LightIconsRoot;
                         break;
 
                     default:
-                        GameObject otherIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.OtherIconTemplate, files.Layout.Points[eventz.PointIndex].Pos, Quaternion.identity);
-                        otherIcon.name = string.Format("Other: {0}", eventz.Name);
+                        GameObject otherIcon = (GameObject)UnityEngine.Object.Instantiate(Workspace.Instance.OtherIconTemplate, files.Layout.Points[msbEvent.PointIndex].Pos, Quaternion.identity);
+                        otherIcon.name = string.Format("Other: {0}", msbEvent.Name);
                         otherIcon.transform.parent = Workspace.Instance.OtherIconsRoot;
                         break;
                 }
