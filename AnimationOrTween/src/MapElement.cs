@@ -5,7 +5,7 @@ using System.IO;
 
 public class MapElement : Element
 {
-    private int _tcrc;
+    private int _textureCacheRefs;
     public MapElement(string path, string displayName) : base(path, displayName) {}
 
     internal override void Select(Action<Element> elementLoadCompleteCallback)
@@ -217,17 +217,17 @@ public class MapElement : Element
         }
     }
 
-    int _textureCacheRefCount { set { _tcrc = value; } }
+    int _textureCacheRefCount { set { _textureCacheRefs = value; } }
 
     void IncrementTextureCache()
     {
-        _textureCacheRefCount = _tcrc + 1;
+        _textureCacheRefCount = _textureCacheRefs + 1;
     }
 
     void DecrementTextureCache()
     {
-        _textureCacheRefCount = _tcrc - 1;
-        if (_tcrc == 0) 
+        _textureCacheRefCount = _textureCacheRefs - 1;
+        if (_textureCacheRefs == 0) 
         {
             TextureCache.Instance.ClearCache();
         }
