@@ -51,8 +51,7 @@ public class VersionCheck : MonoBehaviour
 
                 if (string.IsNullOrEmpty(_changelog.error))
                 {
-                    string cl = _changelog.text;
-                    Changelog.text = cl;
+                    Changelog.text = _changelog.text;
 
                     for (int i = 0; i < ShowForChangelog.Length; i++)
                     {
