@@ -62,9 +62,7 @@ public class EditorCameraController : DSMODTCameraController
 	{
 		if (!Target)
 		{
-			GameObject go;
-			go = new GameObject("Camera Target (Orbit)");
-			Target = go.transform;
+			Target = new GameObject("Camera Target (Orbit)").transform;
 		}
 
 		Distance = Vector3.Distance(transform.position, Target.position);

@@ -47,9 +47,7 @@ public class WASDCameraController : DSMODTCameraController
 	{
 		if (!Target)
 		{
-			GameObject go;
-			go = new GameObject("Camera Target (WASD)");
-			Target = go.transform;
+			Target = new GameObject("Camera Target (WASD)").transform;
 		}
 
 		// Starting the target at the camera keeps the first LateUpdate from moving it.
