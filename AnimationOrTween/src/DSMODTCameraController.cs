@@ -6,9 +6,9 @@ public abstract class DSMODTCameraController : MonoBehaviour
 
     protected Vector3 _lastFocus;
 
-    internal void FocusOn(GameObject gameObject)
+    internal void FocusOn(GameObject target)
     {
-        var renderer = gameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+        var renderer = target.GetComponentInChildren<SkinnedMeshRenderer>();
         _lastFocus = renderer.bounds.center;
 
         Refocus();
