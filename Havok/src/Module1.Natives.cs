@@ -9,7 +9,7 @@ namespace Havok
 internal unsafe partial class Module1 {
 
 	[FixedAddressValueType]
-	internal static hkVersionPatchManager* rj;
+	internal static hkVersionPatchManager* versionPatchManagerInstance;
 	[FixedAddressValueType]
 	internal static hkBuiltinTypeRegistry* sg;
 	[FixedAddressValueType]

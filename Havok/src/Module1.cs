@@ -665,7 +665,7 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void RegisterVersionPatches() {
-		hkVersionPatchManager* versionPatchManager = rj;
+		hkVersionPatchManager* versionPatchManager = versionPatchManagerInstance;
 		registerCommonPatches_Legacy(versionPatchManager);
 		registerCollidePatches_Legacy(versionPatchManager);
 		registerAnimationPatches_Legacy(versionPatchManager);
@@ -710,9 +710,9 @@ internal unsafe partial class Module1 {
 
 	internal static void RegisterFeatures() {
 		hkFeature_serializeDeprecatedPre700();
-		if (*(int*)((byte*)rj + 16) > 0)
+		if (*(int*)((byte*)versionPatchManagerInstance + 16) > 0)
 		{
-			ClearVersionPatches(rj);
+			ClearVersionPatches(versionPatchManagerInstance);
 		}
 		RegisterVersionPatches();
 		hkpHeightFieldAgent_registerSelf();
@@ -850,7 +850,7 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkVersionPatchManager* GetVersionPatchManager() {
-		return rj;
+		return versionPatchManagerInstance;
 	}
 
 	internal static eh* ArrayConstruct(eh* a) {
