@@ -11,7 +11,7 @@ internal unsafe partial class Module1 {
 	[FixedAddressValueType]
 	internal static hkVersionPatchManager* versionPatchManagerInstance;
 	[FixedAddressValueType]
-	internal static hkBuiltinTypeRegistry* sg;
+	internal static hkBuiltinTypeRegistry* builtinTypeRegistryInstance;
 	[FixedAddressValueType]
 	internal static bool oh;
 	[FixedAddressValueType]

@@ -1480,7 +1480,7 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkBuiltinTypeRegistry* GetBuiltinTypeRegistry() {
-		return sg;
+		return builtinTypeRegistryInstance;
 	}
 
 	internal static int ArrayGetSize(gc* a) {
