@@ -23,11 +23,11 @@ internal unsafe partial class Module1 {
 	[FixedAddressValueType]
 	internal static bool ou;
 	[FixedAddressValueType]
-	internal static uint oy;
+	internal static uint __exit_list_size_m;
 	[FixedAddressValueType]
-	internal static delegate*<void>* oz;
+	internal static delegate*<void>* __onexitbegin_m;
 	[FixedAddressValueType]
-	internal static delegate*<void>* pa;
+	internal static delegate*<void>* __onexitend_m;
 	[FixedAddressValueType]
 	internal static uint __native_dllmain_reason;
 	[FixedAddressValueType]

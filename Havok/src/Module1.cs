@@ -3227,9 +3227,9 @@ internal unsafe partial class Module1 {
 		if (InitializeLock())
 		{
 			IntPtr ptr = Marshal.AllocHGlobal(128);
-			oz = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
-			pa = oz;
-			oy = 32u;
+			__onexitbegin_m = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32u;
 			result = 1;
 		}
 		return result;
