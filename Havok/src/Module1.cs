@@ -3141,13 +3141,13 @@ internal unsafe partial class Module1 {
 	[DebuggerStepThrough]
 	internal static void SetLockObject(object value) {
 		lockHandle = null;
-		alw(value);
+		StoreLockObject(value);
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool IsLockInitialized() {
-		return alx() != null;
+		return GetLockObject() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -3156,7 +3156,7 @@ internal unsafe partial class Module1 {
 		{
 			object value = new object();
 			lockHandle = null;
-			alw(value);
+			StoreLockObject(value);
 			lockCount = 0;
 		}
 		lockCount = lockCount + 1;
@@ -3167,18 +3167,18 @@ internal unsafe partial class Module1 {
 		lockCount = lockCount - 1;
 		if (lockCount == 0)
 		{
-			aly();
+			FreeLockObject();
 		}
 	}
 
 	[DebuggerStepThrough]
 	internal static void EnterLock() {
-		Monitor.Enter(alx());
+		Monitor.Enter(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	internal static void ExitLock() {
-		Monitor.Exit(alx());
+		Monitor.Exit(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
@@ -3187,7 +3187,7 @@ internal unsafe partial class Module1 {
 		bool lhrResult = false;
 		if (IsLockInitialized())
 		{
-			Monitor.Enter(alx());
+			Monitor.Enter(GetLockObject());
 			lhrResult = true;
 		}
 		return lhrResult;
@@ -3199,7 +3199,7 @@ internal unsafe partial class Module1 {
 		bool lhrResult = false;
 		if (IsLockInitialized())
 		{
-			Monitor.Exit(alx());
+			Monitor.Exit(GetLockObject());
 			lhrResult = true;
 		}
 		return lhrResult;
@@ -3217,7 +3217,7 @@ internal unsafe partial class Module1 {
 		lockCount = lockCount - 1;
 		if (lockCount == 0)
 		{
-			aly();
+			FreeLockObject();
 		}
 	}
 
