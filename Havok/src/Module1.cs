@@ -726,11 +726,11 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void RegisterFirstExitHandler() {
-		_atexit_m((delegate*<void>)&wa);
+		_atexit_m((delegate*<void>)&FirstExitHandler);
 	}
 
 	internal static void RegisterSecondExitHandler() {
-		_atexit_m((delegate*<void>)&wc);
+		_atexit_m((delegate*<void>)&SecondExitHandler);
 	}
 
 	internal static hkSerializeUtil.LoadOptions* LoadOptionsConstruct(hkSerializeUtil.LoadOptions* a, hkSerializeUtil.LoadOptionBits b) {
