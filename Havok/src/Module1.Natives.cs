@@ -49,7 +49,7 @@ internal unsafe partial class Module1 {
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static hkRootLevelContainer.NamedVariant* ait(hkRootLevelContainer.NamedVariant* p0, hkRootLevelContainer.NamedVariant* p1);
+	public extern static hkRootLevelContainer.NamedVariant* NamedVariantCopyConstruct(hkRootLevelContainer.NamedVariant* p0, hkRootLevelContainer.NamedVariant* p1);
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]

@@ -1539,7 +1539,7 @@ internal unsafe partial class Module1 {
 				{
 					if (item != null)
 					{
-						ait(item, (hkRootLevelContainer.NamedVariant*)((byte*)tcopy + k * 12));
+						NamedVariantCopyConstruct(item, (hkRootLevelContainer.NamedVariant*)((byte*)tcopy + k * 12));
 					}
 					constructed = true;
 				}
