@@ -13,15 +13,15 @@ internal unsafe partial class Module1 {
 	[FixedAddressValueType]
 	internal static hkBuiltinTypeRegistry* builtinTypeRegistryInstance;
 	[FixedAddressValueType]
-	internal static bool oh;
+	internal static bool initializedPerProcess;
 	[FixedAddressValueType]
 	internal static bool oi;
 	[FixedAddressValueType]
-	internal static bool oj;
+	internal static bool initializedNative;
 	[FixedAddressValueType]
 	internal static int ok;
 	[FixedAddressValueType]
-	internal static bool ou;
+	internal static bool ownsNativeStartup;
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_m;
 	[FixedAddressValueType]
@@ -54,12 +54,12 @@ internal unsafe partial class Module1 {
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs (UnmanagedType.U1)]
-	public extern static bool ako();
+	public extern static bool HasPerProcessInitialization();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs (UnmanagedType.U1)]
-	public extern static bool akp();
+	public extern static bool HasNativeInitialization();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]

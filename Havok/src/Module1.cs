@@ -2955,7 +2955,7 @@ internal unsafe partial class Module1 {
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool NeedsInitialization() {
 		int result;
-		if (ako() && !oh || akp() && !oj && __native_startup_state == default(__enative_startup_state))
+		if (HasPerProcessInitialization() && !initializedPerProcess || HasNativeInitialization() && !initializedNative && __native_startup_state == default(__enative_startup_state))
 		{
 			result = 1;
 		}
@@ -3010,14 +3010,14 @@ internal unsafe partial class Module1 {
 
 	internal static int CleanupOnExit(void* cookie) {
 		_exit_callback();
-		oh = false;
-		if (ou)
+		initializedPerProcess = false;
+		if (ownsNativeStartup)
 		{
 			_cexit();
 			__native_startup_state = default(__enative_startup_state);
-			ou = false;
+			ownsNativeStartup = false;
 		}
-		oj = false;
+		initializedNative = false;
 		return 0;
 	}
 
