@@ -19,7 +19,7 @@ internal unsafe partial class Module1 {
 	[FixedAddressValueType]
 	internal static bool initializedNative;
 	[FixedAddressValueType]
-	internal static int ok;
+	internal static int appDomainCount;
 	[FixedAddressValueType]
 	internal static bool ownsNativeStartup;
 	[FixedAddressValueType]

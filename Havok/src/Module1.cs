@@ -3026,7 +3026,7 @@ internal unsafe partial class Module1 {
 	internal static void OnDomainUnload(object source, EventArgs arguments) {
 		if (exitEnabled != 0 && Interlocked.Exchange(ref exitStarted, 1) == 0)
 		{
-			bool executeExitCode = Interlocked.Decrement(ref ok) == 0;
+			bool executeExitCode = Interlocked.Decrement(ref appDomainCount) == 0;
 			_app_exit_callback();
 			if (executeExitCode)
 			{
@@ -3040,7 +3040,7 @@ internal unsafe partial class Module1 {
 	internal static void CleanupAfterFailure(f.LanguageSupport* arg, Exception innerException) {
 		try
 		{
-			bool executeExitCode = Interlocked.Decrement(ref ok) == 0;
+			bool executeExitCode = Interlocked.Decrement(ref appDomainCount) == 0;
 			RunAppExitCallbacks();
 			if (executeExitCode)
 			{
@@ -3070,7 +3070,7 @@ internal unsafe partial class Module1 {
 			}
 			finally
 			{
-				Interlocked.Increment(ref ok);
+				Interlocked.Increment(ref appDomainCount);
 				incremented = true;
 			}
 
