@@ -63,11 +63,11 @@ internal unsafe partial class Module1 {
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void aks();
+	public extern static void InitializeDefaultAppDomainCore();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void alg(f.LanguageSupport* p0);
+	public extern static void InitializeCore(f.LanguageSupport* p0);
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]

@@ -2995,7 +2995,7 @@ internal unsafe partial class Module1 {
 
 	internal static void InitializeDefaultAppDomain(f.LanguageSupport* arg) {
 		GcRootSetTarget((lh*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		aks();
+		InitializeDefaultAppDomainCore();
 	}
 
 	[DebuggerStepThrough]
@@ -3074,7 +3074,7 @@ internal unsafe partial class Module1 {
 				incremented = true;
 			}
 
-			alg(info);
+			InitializeCore(info);
 		}
 		catch (Exception e)
 		{
