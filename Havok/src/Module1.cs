@@ -3030,7 +3030,7 @@ internal unsafe partial class Module1 {
 			_app_exit_callback();
 			if (executeExitCode)
 			{
-				alj();
+				ExecuteExitCode();
 			}
 		}
 	}
@@ -3044,7 +3044,7 @@ internal unsafe partial class Module1 {
 			RunAppExitCallbacks();
 			if (executeExitCode)
 			{
-				alj();
+				ExecuteExitCode();
 			}
 		}
 		catch (Exception e)
