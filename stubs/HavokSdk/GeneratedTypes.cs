@@ -4,8 +4,8 @@
 namespace Havok
 {
 
-internal struct ap { }
-internal struct aq { }
+internal struct PodTypeTag { }
+internal struct NonPodTypeTag { }
 internal struct bk { }
 internal struct bp { }
 internal struct cg { }
