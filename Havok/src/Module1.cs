@@ -976,57 +976,57 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static er* ArrayConstruct(er* a) {
+	internal static ShortArray* ArrayConstruct(ShortArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(er* a) {
+	internal static void ArrayDestruct(ShortArray* a) {
 	}
 
-	internal static short* ArrayGetItem(er* a, int i) {
+	internal static short* ArrayGetItem(ShortArray* a, int i) {
 		return (short*)(i * 2 + *(int*)a);
 	}
 
-	internal static short* ArrayGetItemConst(er* a, int i) {
+	internal static short* ArrayGetItemConst(ShortArray* a, int i) {
 		return (short*)(i * 2 + *(int*)a);
 	}
 
-	internal static es* ArrayConstruct(es* a) {
+	internal static BoneArray* ArrayConstruct(BoneArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(es* a) {
+	internal static void ArrayDestruct(BoneArray* a) {
 	}
 
-	internal static hkaBone* ArrayGetItem(es* a, int i) {
+	internal static hkaBone* ArrayGetItem(BoneArray* a, int i) {
 		return (hkaBone*)(i * 8 + *(int*)a);
 	}
 
-	internal static int ArrayGetSize(es* a) {
+	internal static int ArrayGetSize(BoneArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static et* ArrayConstruct(et* a) {
+	internal static QsTransformArray* ArrayConstruct(QsTransformArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(et* a) {
+	internal static void ArrayDestruct(QsTransformArray* a) {
 	}
 
-	internal static hkQsTransform* ArrayGetItem(et* a, int i) {
+	internal static hkQsTransform* ArrayGetItem(QsTransformArray* a, int i) {
 		return (hkQsTransform*)(i * 48 + *(int*)a);
 	}
 
-	internal static hkResult* ArrayReserveExact(et* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveExact(QsTransformArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
 		{
 			ArrayReserveNative(b, alloc, (void*)a, n, 48);
@@ -1036,21 +1036,21 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static hkQsTransform* ArrayBegin(et* a) {
+	internal static hkQsTransform* ArrayBegin(QsTransformArray* a) {
 		return (hkQsTransform*)(*(int*)a);
 	}
 
-	internal static eu* ArrayConstruct(eu* a) {
+	internal static FloatArray* ArrayConstruct(FloatArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(eu* a) {
+	internal static void ArrayDestruct(FloatArray* a) {
 	}
 
-	internal static hkResult* ArrayReserveExact(eu* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveExact(FloatArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
 		{
 			ArrayReserveNative(b, alloc, (void*)a, n, 4);
@@ -1060,49 +1060,49 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static float* ArrayBegin(eu* a) {
+	internal static float* ArrayBegin(FloatArray* a) {
 		return (float*)(*(int*)a);
 	}
 
-	internal static ev* ArrayConstruct(ev* a) {
+	internal static StringPtrArray* ArrayConstruct(StringPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(ev* a) {
+	internal static void ArrayDestruct(StringPtrArray* a) {
 	}
 
-	internal static int ArrayGetSize(ev* a) {
+	internal static int ArrayGetSize(StringPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static ew* ArrayConstruct(ew* a) {
+	internal static LocalFrameOnBoneArray* ArrayConstruct(LocalFrameOnBoneArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(ew* a) {
+	internal static void ArrayDestruct(LocalFrameOnBoneArray* a) {
 	}
 
-	internal static int ArrayGetSize(ew* a) {
+	internal static int ArrayGetSize(LocalFrameOnBoneArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static ex* ArrayConstruct(ex* a) {
+	internal static PartitionArray* ArrayConstruct(PartitionArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(ex* a) {
+	internal static void ArrayDestruct(PartitionArray* a) {
 	}
 
-	internal static int ArrayGetSize(ex* a) {
+	internal static int ArrayGetSize(PartitionArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
@@ -1234,39 +1234,39 @@ internal unsafe partial class Module1 {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static gt* ArrayConstruct(gt* a) {
+	internal static SkeletonPointerArray* ArrayConstruct(SkeletonPointerArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(gt* a) {
+	internal static void ArrayDestruct(SkeletonPointerArray* a) {
 	}
 
-	internal static hkaSkeleton** ArrayGetItem(gt* a, int i) {
+	internal static hkaSkeleton** ArrayGetItem(SkeletonPointerArray* a, int i) {
 		return (hkaSkeleton**)(i * 4 + *(int*)a);
 	}
 
-	internal static int ArrayGetSize(gt* a) {
+	internal static int ArrayGetSize(SkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static gu* ArrayConstruct(gu* a) {
+	internal static AnimatedSkeletonPointerArray* ArrayConstruct(AnimatedSkeletonPointerArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(gu* a) {
+	internal static void ArrayDestruct(AnimatedSkeletonPointerArray* a) {
 	}
 
-	internal static hkaAnimatedSkeleton** ArrayGetItem(gu* a, int i) {
+	internal static hkaAnimatedSkeleton** ArrayGetItem(AnimatedSkeletonPointerArray* a, int i) {
 		return (hkaAnimatedSkeleton**)(i * 4 + *(int*)a);
 	}
 
-	internal static int ArrayGetSize(gu* a) {
+	internal static int ArrayGetSize(AnimatedSkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
@@ -1294,11 +1294,11 @@ internal unsafe partial class Module1 {
 		Vector4Assign((hkVector4*)((byte*)a + 48), c);
 	}
 
-	internal static int ArrayGetCapacity(et* a) {
+	internal static int ArrayGetCapacity(QsTransformArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(et* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(QsTransformArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -1324,11 +1324,11 @@ internal unsafe partial class Module1 {
 	internal static void DestructItems(hkQsTransform* t, int n, PodTypeTag __unnamed002) {
 	}
 
-	internal static int ArrayGetCapacity(eu* a) {
+	internal static int ArrayGetCapacity(FloatArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(eu* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(FloatArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -1402,11 +1402,11 @@ internal unsafe partial class Module1 {
 		return (hkaSkeleton*)(*(int*)a);
 	}
 
-	internal static int ArrayGetCapacity(gt* a) {
+	internal static int ArrayGetCapacity(SkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(gt* a) {
+	internal static void ArrayClear(SkeletonPointerArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
@@ -1423,11 +1423,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(gu* a) {
+	internal static int ArrayGetCapacity(AnimatedSkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(gu* a) {
+	internal static void ArrayClear(AnimatedSkeletonPointerArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
@@ -1556,15 +1556,15 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(er* a) {
+	internal static int ArrayGetSize(ShortArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(er* a) {
+	internal static int ArrayGetCapacity(ShortArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(er* a) {
+	internal static void ArrayClear(ShortArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
@@ -1584,11 +1584,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(es* a) {
+	internal static int ArrayGetCapacity(BoneArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(es* a) {
+	internal static void ArrayClear(BoneArray* a) {
 		var k = *(int*)((byte*)a + 4);
 		hkaBone* items = (hkaBone*)(*(int*)a);
 		var index = k - 1;
@@ -1606,7 +1606,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(es* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(BoneArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -1641,19 +1641,19 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(et* a) {
+	internal static int ArrayGetSize(QsTransformArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static void ArrayClear(et* a) {
+	internal static void ArrayClear(QsTransformArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static int ArrayGetSize(eu* a) {
+	internal static int ArrayGetSize(FloatArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static void ArrayClear(eu* a) {
+	internal static void ArrayClear(FloatArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
@@ -1673,11 +1673,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(ev* a) {
+	internal static int ArrayGetCapacity(StringPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(ev* a) {
+	internal static void ArrayClear(StringPtrArray* a) {
 		hkStringPtr* items = (hkStringPtr*)(*(int*)a);
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -1694,7 +1694,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(ev* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(StringPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -1774,11 +1774,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(ew* a) {
+	internal static int ArrayGetCapacity(LocalFrameOnBoneArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(ew* a) {
+	internal static void ArrayClear(LocalFrameOnBoneArray* a) {
 		var count = *(int*)((byte*)a + 4);
 		hkaSkeleton.LocalFrameOnBone* items = (hkaSkeleton.LocalFrameOnBone*)(*(int*)a);
 		var index = count - 1;
@@ -1801,7 +1801,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(ew* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(LocalFrameOnBoneArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -1868,11 +1868,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(ex* a) {
+	internal static int ArrayGetCapacity(PartitionArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(ex* a) {
+	internal static void ArrayClear(PartitionArray* a) {
 		var count = *(int*)((byte*)a + 4);
 		hkaSkeleton.Partition* items = (hkaSkeleton.Partition*)(*(int*)a);
 		var index = count - 1;
@@ -1890,7 +1890,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(ex* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(PartitionArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
