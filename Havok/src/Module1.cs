@@ -873,7 +873,7 @@ internal unsafe partial class Module1 {
 	}
 
 	[SpecialName]
-	internal static fz* RefPtrCopyConstruct(fz* a, fz* rp) {
+	internal static ReferencedObjectRefPtr* RefPtrCopyConstruct(ReferencedObjectRefPtr* a, ReferencedObjectRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -883,7 +883,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(fz* a) {
+	internal static void RefPtrDestruct(ReferencedObjectRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -892,7 +892,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static void RefPtrSet(fz* a, hkReferencedObject* e) {
+	internal static void RefPtrSet(ReferencedObjectRefPtr* a, hkReferencedObject* e) {
 		if (e != null)
 		{
 			AddReference(e);
@@ -905,11 +905,11 @@ internal unsafe partial class Module1 {
 		*(int*)a = (int)e;
 	}
 
-	internal static hkReferencedObject* RefPtrGet(fz* a) {
+	internal static hkReferencedObject* RefPtrGet(ReferencedObjectRefPtr* a) {
 		return (hkReferencedObject*)(*(int*)a);
 	}
 
-	internal static hkReferencedObject* RefPtrArrow(fz* a) {
+	internal static hkReferencedObject* RefPtrArrow(ReferencedObjectRefPtr* a) {
 		return (hkReferencedObject*)(*(int*)a);
 	}
 
@@ -1107,7 +1107,7 @@ internal unsafe partial class Module1 {
 	}
 
 	[SpecialName]
-	internal static gf* RefPtrCopyConstruct(gf* a, gf* rp) {
+	internal static AnimationRefPtr* RefPtrCopyConstruct(AnimationRefPtr* a, AnimationRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -1117,7 +1117,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(gf* a) {
+	internal static void RefPtrDestruct(AnimationRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -1126,7 +1126,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static hkaAnimation* RefPtrGet(gf* a) {
+	internal static hkaAnimation* RefPtrGet(AnimationRefPtr* a) {
 		return (hkaAnimation*)(*(int*)a);
 	}
 
@@ -1164,7 +1164,7 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static hkaSkeleton* RefPtrGet(gm* a) {
+	internal static hkaSkeleton* RefPtrGet(SkeletonRefPtr* a) {
 		return (hkaSkeleton*)(*(int*)a);
 	}
 
@@ -1178,8 +1178,8 @@ internal unsafe partial class Module1 {
 	internal static void ArrayDestruct(fp* a) {
 	}
 
-	internal static gm* ArrayGetItem(fp* a, int i) {
-		return (gm*)(i * 4 + *(int*)a);
+	internal static SkeletonRefPtr* ArrayGetItem(fp* a, int i) {
+		return (SkeletonRefPtr*)(i * 4 + *(int*)a);
 	}
 
 	internal static fq* ArrayConstruct(fq* a) {
@@ -1192,8 +1192,8 @@ internal unsafe partial class Module1 {
 	internal static void ArrayDestruct(fq* a) {
 	}
 
-	internal static gf* ArrayGetItem(fq* a, int i) {
-		return (gf*)(i * 4 + *(int*)a);
+	internal static AnimationRefPtr* ArrayGetItem(fq* a, int i) {
+		return (AnimationRefPtr*)(i * 4 + *(int*)a);
 	}
 
 	internal static fr* ArrayConstruct(fr* a) {
@@ -1206,8 +1206,8 @@ internal unsafe partial class Module1 {
 	internal static void ArrayDestruct(fr* a) {
 	}
 
-	internal static gn* ArrayGetItem(fr* a, int i) {
-		return (gn*)(i * 4 + *(int*)a);
+	internal static AnimationBindingRefPtr* ArrayGetItem(fr* a, int i) {
+		return (AnimationBindingRefPtr*)(i * 4 + *(int*)a);
 	}
 
 	internal static fs* ArrayConstruct(fs* a) {
@@ -1270,7 +1270,7 @@ internal unsafe partial class Module1 {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static hkaAnimationBinding* RefPtrGet(gn* a) {
+	internal static hkaAnimationBinding* RefPtrGet(AnimationBindingRefPtr* a) {
 		return (hkaAnimationBinding*)(*(int*)a);
 	}
 
@@ -1364,7 +1364,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static hkaAnimation* RefPtrArrow(gf* a) {
+	internal static hkaAnimation* RefPtrArrow(AnimationRefPtr* a) {
 		return (hkaAnimation*)(*(int*)a);
 	}
 
@@ -1398,7 +1398,7 @@ internal unsafe partial class Module1 {
 	internal static void DestructItems(uint* t, int n, PodTypeTag __unnamed002) {
 	}
 
-	internal static hkaSkeleton* RefPtrArrow(gm* a) {
+	internal static hkaSkeleton* RefPtrArrow(SkeletonRefPtr* a) {
 		return (hkaSkeleton*)(*(int*)a);
 	}
 
@@ -1444,12 +1444,12 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static ib* RefPtrConstruct(ib* a) {
+	internal static ObjectResourceRefPtr* RefPtrConstruct(ObjectResourceRefPtr* a) {
 		*(int*)a = 0;
 		return a;
 	}
 
-	internal static void RefPtrDestruct(ib* a) {
+	internal static void RefPtrDestruct(ObjectResourceRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -1458,11 +1458,11 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static hkObjectResource* RefPtrGet(ib* a) {
+	internal static hkObjectResource* RefPtrGet(ObjectResourceRefPtr* a) {
 		return (hkObjectResource*)(*(int*)a);
 	}
 
-	internal static void RefPtrSet(ib* a, hkObjectResource* e) {
+	internal static void RefPtrSet(ObjectResourceRefPtr* a, hkObjectResource* e) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u && !((int)old == (int)e))
 		{
@@ -1471,11 +1471,11 @@ internal unsafe partial class Module1 {
 		*(int*)a = (int)e;
 	}
 
-	internal static hkObjectResource* RefPtrArrow(ib* a) {
+	internal static hkObjectResource* RefPtrArrow(ObjectResourceRefPtr* a) {
 		return (hkObjectResource*)(*(int*)a);
 	}
 
-	internal static hkaAnimationBinding* RefPtrArrow(gn* a) {
+	internal static hkaAnimationBinding* RefPtrArrow(AnimationBindingRefPtr* a) {
 		return (hkaAnimationBinding*)(*(int*)a);
 	}
 
@@ -1997,10 +1997,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void CopyItems(gm* dst, gm* src, int n) {
+	internal static void CopyItems(SkeletonRefPtr* dst, SkeletonRefPtr* src, int n) {
 		if (0 < n)
 		{
-			gm* end = dst;
+			SkeletonRefPtr* end = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
@@ -2016,14 +2016,14 @@ internal unsafe partial class Module1 {
 					RemoveReference((hkReferencedObject*)old);
 				}
 				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (gm*)((byte*)end + 4);
+				end = (SkeletonRefPtr*)((byte*)end + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(gm* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(SkeletonRefPtr* t, int n, NonPodTypeTag __unnamed002) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2041,13 +2041,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(gm* t, int n, gm* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(SkeletonRefPtr* t, int n, SkeletonRefPtr* tcopy, NonPodTypeTag __unnamed003) {
 		var k = 0;
 		if (0 < n)
 		{
 			do
 			{
-				gm* item = (gm*)((byte*)t + k * 4);
+				SkeletonRefPtr* item = (SkeletonRefPtr*)((byte*)t + k * 4);
 				var constructed = false;
 				try
 				{
@@ -2123,10 +2123,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void CopyItems(gf* dst, gf* src, int n) {
+	internal static void CopyItems(AnimationRefPtr* dst, AnimationRefPtr* src, int n) {
 		if (0 < n)
 		{
-			gf* end = dst;
+			AnimationRefPtr* end = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
@@ -2142,14 +2142,14 @@ internal unsafe partial class Module1 {
 					RemoveReference((hkReferencedObject*)old);
 				}
 				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (gf*)((byte*)end + 4);
+				end = (AnimationRefPtr*)((byte*)end + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(gf* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(AnimationRefPtr* t, int n, NonPodTypeTag __unnamed002) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2167,13 +2167,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(gf* t, int n, gf* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(AnimationRefPtr* t, int n, AnimationRefPtr* tcopy, NonPodTypeTag __unnamed003) {
 		var k = 0;
 		if (0 < n)
 		{
 			do
 			{
-				gf* item = (gf*)((byte*)t + k * 4);
+				AnimationRefPtr* item = (AnimationRefPtr*)((byte*)t + k * 4);
 				var constructed = false;
 				try
 				{
@@ -2249,10 +2249,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void CopyItems(gn* dst, gn* src, int n) {
+	internal static void CopyItems(AnimationBindingRefPtr* dst, AnimationBindingRefPtr* src, int n) {
 		if (0 < n)
 		{
-			gn* end = dst;
+			AnimationBindingRefPtr* end = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
@@ -2268,14 +2268,14 @@ internal unsafe partial class Module1 {
 					RemoveReference((hkReferencedObject*)old);
 				}
 				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (gn*)((byte*)end + 4);
+				end = (AnimationBindingRefPtr*)((byte*)end + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(gn* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(AnimationBindingRefPtr* t, int n, NonPodTypeTag __unnamed002) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2293,13 +2293,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(gn* t, int n, gn* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(AnimationBindingRefPtr* t, int n, AnimationBindingRefPtr* tcopy, NonPodTypeTag __unnamed003) {
 		var k = 0;
 		if (0 < n)
 		{
 			do
 			{
-				gn* item = (gn*)((byte*)t + k * 4);
+				AnimationBindingRefPtr* item = (AnimationBindingRefPtr*)((byte*)t + k * 4);
 				var constructed = false;
 				try
 				{
@@ -2585,7 +2585,7 @@ internal unsafe partial class Module1 {
 	internal static void DestructItems(hkaAnimatedSkeleton** t, int n, PodTypeTag __unnamed002) {
 	}
 
-	internal static hkObjectResource* RefPtrValue(ib* a) {
+	internal static hkObjectResource* RefPtrValue(ObjectResourceRefPtr* a) {
 		return (hkObjectResource*)(*(int*)a);
 	}
 
@@ -2634,7 +2634,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void* RefPtrDestructAndReturn(gm* a, uint b) {
+	internal static void* RefPtrDestructAndReturn(SkeletonRefPtr* a, uint b) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2644,7 +2644,7 @@ internal unsafe partial class Module1 {
 		return (void*)a;
 	}
 
-	internal static void* RefPtrDestructAndReturn(gf* a, uint b) {
+	internal static void* RefPtrDestructAndReturn(AnimationRefPtr* a, uint b) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2654,7 +2654,7 @@ internal unsafe partial class Module1 {
 		return (void*)a;
 	}
 
-	internal static void* RefPtrDestructAndReturn(gn* a, uint b) {
+	internal static void* RefPtrDestructAndReturn(AnimationBindingRefPtr* a, uint b) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2720,7 +2720,7 @@ internal unsafe partial class Module1 {
 	}
 
 	[SpecialName]
-	internal static gm* RefPtrCopyConstruct(gm* a, gm* rp) {
+	internal static SkeletonRefPtr* RefPtrCopyConstruct(SkeletonRefPtr* a, SkeletonRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2730,7 +2730,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(gm* a) {
+	internal static void RefPtrDestruct(SkeletonRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2739,7 +2739,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static void RefPtrAssign(gm* a, gm* rp) {
+	internal static void RefPtrAssign(SkeletonRefPtr* a, SkeletonRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2753,7 +2753,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = *(int*)rp;
 	}
 
-	internal static void RefPtrAssign(gf* a, gf* rp) {
+	internal static void RefPtrAssign(AnimationRefPtr* a, AnimationRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2768,7 +2768,7 @@ internal unsafe partial class Module1 {
 	}
 
 	[SpecialName]
-	internal static gn* RefPtrCopyConstruct(gn* a, gn* rp) {
+	internal static AnimationBindingRefPtr* RefPtrCopyConstruct(AnimationBindingRefPtr* a, AnimationBindingRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2778,7 +2778,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(gn* a) {
+	internal static void RefPtrDestruct(AnimationBindingRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2787,7 +2787,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static void RefPtrAssign(gn* a, gn* rp) {
+	internal static void RefPtrAssign(AnimationBindingRefPtr* a, AnimationBindingRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
