@@ -1168,45 +1168,45 @@ internal unsafe partial class Module1 {
 		return (hkaSkeleton*)(*(int*)a);
 	}
 
-	internal static fp* ArrayConstruct(fp* a) {
+	internal static SkeletonRefPtrArray* ArrayConstruct(SkeletonRefPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(fp* a) {
+	internal static void ArrayDestruct(SkeletonRefPtrArray* a) {
 	}
 
-	internal static SkeletonRefPtr* ArrayGetItem(fp* a, int i) {
+	internal static SkeletonRefPtr* ArrayGetItem(SkeletonRefPtrArray* a, int i) {
 		return (SkeletonRefPtr*)(i * 4 + *(int*)a);
 	}
 
-	internal static fq* ArrayConstruct(fq* a) {
+	internal static AnimationRefPtrArray* ArrayConstruct(AnimationRefPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(fq* a) {
+	internal static void ArrayDestruct(AnimationRefPtrArray* a) {
 	}
 
-	internal static AnimationRefPtr* ArrayGetItem(fq* a, int i) {
+	internal static AnimationRefPtr* ArrayGetItem(AnimationRefPtrArray* a, int i) {
 		return (AnimationRefPtr*)(i * 4 + *(int*)a);
 	}
 
-	internal static fr* ArrayConstruct(fr* a) {
+	internal static AnimationBindingRefPtrArray* ArrayConstruct(AnimationBindingRefPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(fr* a) {
+	internal static void ArrayDestruct(AnimationBindingRefPtrArray* a) {
 	}
 
-	internal static AnimationBindingRefPtr* ArrayGetItem(fr* a, int i) {
+	internal static AnimationBindingRefPtr* ArrayGetItem(AnimationBindingRefPtrArray* a, int i) {
 		return (AnimationBindingRefPtr*)(i * 4 + *(int*)a);
 	}
 
@@ -1949,15 +1949,15 @@ internal unsafe partial class Module1 {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static int ArrayGetSize(fp* a) {
+	internal static int ArrayGetSize(SkeletonRefPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(fp* a) {
+	internal static int ArrayGetCapacity(SkeletonRefPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(fp* a) {
+	internal static void ArrayClear(SkeletonRefPtrArray* a) {
 		int items = *(int*)a;
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -1977,7 +1977,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(fp* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(SkeletonRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -2075,15 +2075,15 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(fq* a) {
+	internal static int ArrayGetSize(AnimationRefPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(fq* a) {
+	internal static int ArrayGetCapacity(AnimationRefPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(fq* a) {
+	internal static void ArrayClear(AnimationRefPtrArray* a) {
 		int items = *(int*)a;
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -2103,7 +2103,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(fq* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(AnimationRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{
@@ -2201,15 +2201,15 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(fr* a) {
+	internal static int ArrayGetSize(AnimationBindingRefPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(fr* a) {
+	internal static int ArrayGetCapacity(AnimationBindingRefPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(fr* a) {
+	internal static void ArrayClear(AnimationBindingRefPtrArray* a) {
 		int items = *(int*)a;
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -2229,7 +2229,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(fr* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveGrowing(AnimationBindingRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
 		if (m_limit < n)
 		{

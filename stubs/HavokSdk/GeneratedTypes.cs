@@ -34,9 +34,9 @@ internal struct LocalFrameOnBoneArray { }
 internal struct PartitionArray { }
 internal struct fd { }
 internal struct fg { }
-internal struct fp { }
-internal struct fq { }
-internal struct fr { }
+internal struct SkeletonRefPtrArray { }
+internal struct AnimationRefPtrArray { }
+internal struct AnimationBindingRefPtrArray { }
 internal struct fs { }
 internal struct ft { }
 internal struct ReferencedObjectRefPtr { }
