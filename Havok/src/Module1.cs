@@ -740,7 +740,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static hkMemoryRouter* GetThreadMemoryRouter(bp* a) {
+	internal static hkMemoryRouter* GetThreadMemoryRouter(MemoryRouterThreadLocal* a) {
 		return (hkMemoryRouter*)TlsGetValue((uint)(*(int*)a));
 	}
 

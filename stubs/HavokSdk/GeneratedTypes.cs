@@ -7,7 +7,7 @@ namespace Havok
 internal struct PodTypeTag { }
 internal struct NonPodTypeTag { }
 internal struct bk { }
-internal struct bp { }
+internal struct MemoryRouterThreadLocal { }
 internal struct cg { }
 internal struct cm { }
 internal struct cn { }
