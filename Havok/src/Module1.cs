@@ -2994,13 +2994,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void InitializeDefaultAppDomain(f.LanguageSupport* arg) {
-		GcRootSetTarget((lh*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		GcRootSetTarget((StringGcRoot*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		InitializeDefaultAppDomainCore();
 	}
 
 	[DebuggerStepThrough]
 	internal static void RegisterUnloadEvents(f.LanguageSupport* arg) {
-		GcRootSetTarget((lh*)arg, "The C++ module failed to load during registration for the unload events.\n");
+		GcRootSetTarget((StringGcRoot*)arg, "The C++ module failed to load during registration for the unload events.\n");
 		anu(new EventHandler(OnDomainUnload));
 	}
 
@@ -3064,7 +3064,7 @@ internal unsafe partial class Module1 {
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			GcRootSetTarget((lh*)info, "The C++ module failed to load.\n");
+			GcRootSetTarget((StringGcRoot*)info, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try {
 			}
@@ -3082,7 +3082,7 @@ internal unsafe partial class Module1 {
 			{
 				CleanupAfterFailure(info, e);
 			}
-			anr(GcRootGetTarget((lh*)info), e);
+			anr(GcRootGetTarget((StringGcRoot*)info), e);
 		}
 		catch
 		{
@@ -3090,41 +3090,41 @@ internal unsafe partial class Module1 {
 			{
 				CleanupAfterFailure(info, null);
 			}
-			anr(GcRootGetTarget((lh*)info), (Exception)null);
+			anr(GcRootGetTarget((StringGcRoot*)info), (Exception)null);
 		}
 	}
 
 	internal static f.LanguageSupport* LanguageSupportConstruct(f.LanguageSupport* arg) {
-		GcRootConstruct((lh*)arg);
+		GcRootConstruct((StringGcRoot*)arg);
 		return arg;
 	}
 
 	internal static void LanguageSupportDestruct(f.LanguageSupport* arg) {
-		GcRootDestruct((lh*)arg);
+		GcRootDestruct((StringGcRoot*)arg);
 	}
 
 	[DebuggerStepThrough]
-	internal static lh* GcRootConstruct(lh* arg) {
+	internal static StringGcRoot* GcRootConstruct(StringGcRoot* arg) {
 		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
 		*(int*)arg = (int)handle.ToPointer();
 		return arg;
 	}
 
 	[DebuggerStepThrough]
-	internal static void GcRootDestruct(lh* arg) {
+	internal static void GcRootDestruct(StringGcRoot* arg) {
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
 		handle.Free();
 		*(int*)arg = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal static lh* GcRootSetTarget(lh* arg, string t) {
+	internal static StringGcRoot* GcRootSetTarget(StringGcRoot* arg, string t) {
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
 		handle.Target = t;
 		return arg;
 	}
 
-	internal static string GcRootGetTarget(lh* arg) {
+	internal static string GcRootGetTarget(StringGcRoot* arg) {
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
 		return (string)handle.Target;
 	}

@@ -51,7 +51,7 @@ internal struct AnimatedSkeletonPointerArray { }
 internal struct ObjectResourceRefPtr { }
 internal struct ig { }
 internal struct ih { }
-internal struct lh { }
+internal struct StringGcRoot { }
 internal struct __m128 { }
 internal struct _EXCEPTION_POINTERS { }
 internal enum __enative_startup_state { }
