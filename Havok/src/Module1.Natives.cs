@@ -67,7 +67,7 @@ internal unsafe partial class Module1 {
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void InitializeCore(f.LanguageSupport* p0);
+	public extern static void InitializeCore(CrtImplementationDetails.LanguageSupport* p0);
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]

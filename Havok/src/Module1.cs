@@ -16,17 +16,17 @@ internal unsafe partial class Module1 {
 	[FixedAddressValueType]
 	internal static int exitStarted;
 	[FixedAddressValueType]
-	internal static f.Progress.State firstProgressState;
+	internal static CrtImplementationDetails.Progress.State firstProgressState;
 	[FixedAddressValueType]
 	internal static bool initializedFlag;
 	[FixedAddressValueType]
-	internal static f.Progress.State secondProgressState;
+	internal static CrtImplementationDetails.Progress.State secondProgressState;
 	[FixedAddressValueType]
 	internal static int exitEnabled;
 	[FixedAddressValueType]
-	internal static f.Progress.State thirdProgressState;
+	internal static CrtImplementationDetails.Progress.State thirdProgressState;
 	[FixedAddressValueType]
-	internal static f.Progress.State fourthProgressState;
+	internal static CrtImplementationDetails.Progress.State fourthProgressState;
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
 	[FixedAddressValueType]
@@ -2981,25 +2981,25 @@ internal unsafe partial class Module1 {
 		initializedFlag = false;
 	}
 	internal static void ResetThirdProgressState() {
-		thirdProgressState = default(f.Progress.State);
+		thirdProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 	internal static void ResetSecondProgressState() {
-		secondProgressState = default(f.Progress.State);
+		secondProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 	internal static void ResetFourthProgressState() {
-		fourthProgressState = default(f.Progress.State);
+		fourthProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 	internal static void ResetFirstProgressState() {
-		firstProgressState = default(f.Progress.State);
+		firstProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 
-	internal static void InitializeDefaultAppDomain(f.LanguageSupport* arg) {
+	internal static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* arg) {
 		GcRootSetTarget((StringGcRoot*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		InitializeDefaultAppDomainCore();
 	}
 
 	[DebuggerStepThrough]
-	internal static void RegisterUnloadEvents(f.LanguageSupport* arg) {
+	internal static void RegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* arg) {
 		GcRootSetTarget((StringGcRoot*)arg, "The C++ module failed to load during registration for the unload events.\n");
 		anu(new EventHandler(OnDomainUnload));
 	}
@@ -3037,7 +3037,7 @@ internal unsafe partial class Module1 {
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal static void CleanupAfterFailure(f.LanguageSupport* arg, Exception innerException) {
+	internal static void CleanupAfterFailure(CrtImplementationDetails.LanguageSupport* arg, Exception innerException) {
 		try
 		{
 			bool executeExitCode = Interlocked.Decrement(ref appDomainCount) == 0;
@@ -3059,7 +3059,7 @@ internal unsafe partial class Module1 {
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal static void Initialize(f.LanguageSupport* info) {
+	internal static void Initialize(CrtImplementationDetails.LanguageSupport* info) {
 		bool incremented = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
@@ -3094,12 +3094,12 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static f.LanguageSupport* LanguageSupportConstruct(f.LanguageSupport* arg) {
+	internal static CrtImplementationDetails.LanguageSupport* LanguageSupportConstruct(CrtImplementationDetails.LanguageSupport* arg) {
 		GcRootConstruct((StringGcRoot*)arg);
 		return arg;
 	}
 
-	internal static void LanguageSupportDestruct(f.LanguageSupport* arg) {
+	internal static void LanguageSupportDestruct(CrtImplementationDetails.LanguageSupport* arg) {
 		GcRootDestruct((StringGcRoot*)arg);
 	}
 
@@ -3249,7 +3249,7 @@ internal unsafe partial class Module1 {
 
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle() {
-		return typeof(f.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]

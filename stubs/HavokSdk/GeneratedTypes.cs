@@ -58,7 +58,7 @@ internal enum __enative_startup_state { }
 
 }
 
-namespace Havok.f
+namespace Havok.CrtImplementationDetails
 {
 
 internal struct LanguageSupport { }
