@@ -1,6 +1,7 @@
 // Stand-in for the native side's opaque compiler-generated types that Havok's Module1 names:
-// the short-named template instances (arrays, ref pointers, type tags), the C runtime's start-up
-// types and the compiler's intrinsic and Win32 structures. Module1 only uses them through pointers.
+// the template instances (arrays, ref pointers, a thread-local, a GC root, type tags), the C
+// runtime's start-up types and the compiler's intrinsic and Win32 structures. Module1 only uses
+// them through pointers.
 namespace Havok
 {
 
