@@ -1589,9 +1589,9 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void ArrayClear(BoneArray* a) {
-		var k = *(int*)((byte*)a + 4);
+		var count = *(int*)((byte*)a + 4);
 		hkaBone* items = (hkaBone*)(*(int*)a);
-		var index = k - 1;
+		var index = count - 1;
 		if (index >= 0)
 		{
 			var item = (hkaBone*)((byte*)items + index * 8);
