@@ -519,17 +519,17 @@ internal unsafe partial class Module1 {
 	internal static void RefVariantAssign(hkRefVariant* a, hkRefVariant* other) {
 		if (a != other)
 		{
-			hkReferencedObject* tmp = (hkReferencedObject*)(*(int*)other);
-			if (tmp != null)
+			hkReferencedObject* value = (hkReferencedObject*)(*(int*)other);
+			if (value != null)
 			{
-				AddReference(tmp);
+				AddReference(value);
 			}
 			uint old = (uint)(*(int*)a);
 			if (old != 0u)
 			{
 				RemoveReference((hkReferencedObject*)old);
 			}
-			*(int*)a = (int)tmp;
+			*(int*)a = (int)value;
 		}
 	}
 
