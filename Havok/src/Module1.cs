@@ -3184,25 +3184,25 @@ internal unsafe partial class Module1 {
 	[DebuggerStepThrough]
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool TryEnterLock() {
-		bool lhrResult = false;
+		bool entered = false;
 		if (IsLockInitialized())
 		{
 			Monitor.Enter(GetLockObject());
-			lhrResult = true;
+			entered = true;
 		}
-		return lhrResult;
+		return entered;
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool TryExitLock() {
-		bool lhrResult = false;
+		bool exited = false;
 		if (IsLockInitialized())
 		{
 			Monitor.Exit(GetLockObject());
-			lhrResult = true;
+			exited = true;
 		}
-		return lhrResult;
+		return exited;
 	}
 
 	[DebuggerStepThrough]
