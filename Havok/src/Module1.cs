@@ -1299,13 +1299,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(QsTransformArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1329,13 +1329,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(FloatArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1373,13 +1373,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(fg* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1492,13 +1492,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(gc* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1607,13 +1607,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(BoneArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1695,13 +1695,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(StringPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1802,13 +1802,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(LocalFrameOnBoneArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1891,13 +1891,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(PartitionArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1978,13 +1978,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(SkeletonRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2104,13 +2104,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(AnimationRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2230,13 +2230,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(AnimationBindingRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2356,13 +2356,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(fs* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2482,13 +2482,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(ft* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
