@@ -498,7 +498,7 @@ internal unsafe partial class Module1 {
 	internal static void BaseObjectDestruct(hkBaseObject* a) {
 	}
 
-	internal static void* @new(uint __unnamed000, hkPlacementNewArg* p) {
+	internal static void* @new(uint size, hkPlacementNewArg* p) {
 		return (void*)p;
 	}
 
@@ -1318,10 +1318,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void ConstructItems(hkQsTransform* t, int n, PodTypeTag __unnamed002) {
+	internal static void ConstructItems(hkQsTransform* t, int n, PodTypeTag tag) {
 	}
 
-	internal static void DestructItems(hkQsTransform* t, int n, PodTypeTag __unnamed002) {
+	internal static void DestructItems(hkQsTransform* t, int n, PodTypeTag tag) {
 	}
 
 	internal static int ArrayGetCapacity(FloatArray* a) {
@@ -1348,10 +1348,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void DestructItems(float* t, int n, PodTypeTag __unnamed002) {
+	internal static void DestructItems(float* t, int n, PodTypeTag tag) {
 	}
 
-	internal static void ConstructItems(float* t, int n, float* tcopy, PodTypeTag __unnamed003) {
+	internal static void ConstructItems(float* t, int n, float* tcopy, PodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1392,10 +1392,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void ConstructItems(uint* t, int n, PodTypeTag __unnamed002) {
+	internal static void ConstructItems(uint* t, int n, PodTypeTag tag) {
 	}
 
-	internal static void DestructItems(uint* t, int n, PodTypeTag __unnamed002) {
+	internal static void DestructItems(uint* t, int n, PodTypeTag tag) {
 	}
 
 	internal static hkaSkeleton* RefPtrArrow(SkeletonRefPtr* a) {
@@ -1410,7 +1410,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static void ConstructItems(hkaSkeleton** t, int n, hkaSkeleton** tcopy, PodTypeTag __unnamed003) {
+	internal static void ConstructItems(hkaSkeleton** t, int n, hkaSkeleton** tcopy, PodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1431,7 +1431,7 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static void ConstructItems(hkaAnimatedSkeleton** t, int n, hkaAnimatedSkeleton** tcopy, PodTypeTag __unnamed003) {
+	internal static void ConstructItems(hkaAnimatedSkeleton** t, int n, hkaAnimatedSkeleton** tcopy, PodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1527,7 +1527,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(hkRootLevelContainer.NamedVariant* t, int n, hkRootLevelContainer.NamedVariant* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(hkRootLevelContainer.NamedVariant* t, int n, hkRootLevelContainer.NamedVariant* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1626,7 +1626,7 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void DestructItems(hkaBone* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(hkaBone* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1730,7 +1730,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(hkStringPtr* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(hkStringPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1745,7 +1745,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(hkStringPtr* t, int n, hkStringPtr* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(hkStringPtr* t, int n, hkStringPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1848,7 +1848,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(hkaSkeleton.LocalFrameOnBone* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(hkaSkeleton.LocalFrameOnBone* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1930,7 +1930,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(hkaSkeleton.Partition* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(hkaSkeleton.Partition* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2023,7 +2023,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(SkeletonRefPtr* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(SkeletonRefPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2041,7 +2041,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(SkeletonRefPtr* t, int n, SkeletonRefPtr* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(SkeletonRefPtr* t, int n, SkeletonRefPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2149,7 +2149,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(AnimationRefPtr* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(AnimationRefPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2167,7 +2167,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(AnimationRefPtr* t, int n, AnimationRefPtr* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(AnimationRefPtr* t, int n, AnimationRefPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2275,7 +2275,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(AnimationBindingRefPtr* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(AnimationBindingRefPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2293,7 +2293,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(AnimationBindingRefPtr* t, int n, AnimationBindingRefPtr* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(AnimationBindingRefPtr* t, int n, AnimationBindingRefPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2401,7 +2401,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(ig* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(ig* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2419,7 +2419,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(ig* t, int n, ig* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(ig* t, int n, ig* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2527,7 +2527,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(ih* t, int n, NonPodTypeTag __unnamed002) {
+	internal static void DestructItems(ih* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2545,7 +2545,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(ih* t, int n, ih* tcopy, NonPodTypeTag __unnamed003) {
+	internal static void ConstructItems(ih* t, int n, ih* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2579,10 +2579,10 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(hkaSkeleton** t, int n, PodTypeTag __unnamed002) {
+	internal static void DestructItems(hkaSkeleton** t, int n, PodTypeTag tag) {
 	}
 
-	internal static void DestructItems(hkaAnimatedSkeleton** t, int n, PodTypeTag __unnamed002) {
+	internal static void DestructItems(hkaAnimatedSkeleton** t, int n, PodTypeTag tag) {
 	}
 
 	internal static hkObjectResource* RefPtrValue(ObjectResourceRefPtr* a) {
@@ -2716,7 +2716,7 @@ internal unsafe partial class Module1 {
 	internal static void EmptyDelete5(void* a, uint b) {
 	}
 
-	internal static void DestructItems(short* t, int n, PodTypeTag __unnamed002) {
+	internal static void DestructItems(short* t, int n, PodTypeTag tag) {
 	}
 
 	[SpecialName]
