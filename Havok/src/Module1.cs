@@ -1514,13 +1514,13 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkRootLevelContainer.NamedVariant* dst, hkRootLevelContainer.NamedVariant* src, int n) {
 		if (0 < n)
 		{
-			hkRootLevelContainer.NamedVariant* end = dst;
+			hkRootLevelContainer.NamedVariant* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				NamedVariantAssign(end, (hkRootLevelContainer.NamedVariant*)((byte*)end + srcOffset));
-				end = (hkRootLevelContainer.NamedVariant*)((byte*)end + 12);
+				NamedVariantAssign(item, (hkRootLevelContainer.NamedVariant*)((byte*)item + srcOffset));
+				item = (hkRootLevelContainer.NamedVariant*)((byte*)item + 12);
 				k--;
 			}
 			while (k > 0);
@@ -1571,13 +1571,13 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(short* dst, short* src, int n) {
 		if (0 < n)
 		{
-			short* end = dst;
+			short* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				*end = *(short*)((byte*)end + srcOffset);
-				end = (short*)((byte*)end + 2);
+				*item = *(short*)((byte*)item + srcOffset);
+				item = (short*)((byte*)item + 2);
 				k--;
 			}
 			while (k > 0);
@@ -1660,13 +1660,13 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(float* dst, float* src, int n) {
 		if (0 < n)
 		{
-			float* end = dst;
+			float* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				*end = *(float*)((byte*)end + srcOffset);
-				end = (float*)((byte*)end + 4);
+				*item = *(float*)((byte*)item + srcOffset);
+				item = (float*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
@@ -1717,13 +1717,13 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkStringPtr* dst, hkStringPtr* src, int n) {
 		if (0 < n)
 		{
-			hkStringPtr* end = dst;
+			hkStringPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				StringPtrAssign(end, (hkStringPtr*)((byte*)end + srcOffset));
-				end = (hkStringPtr*)((byte*)end + 4);
+				StringPtrAssign(item, (hkStringPtr*)((byte*)item + srcOffset));
+				item = (hkStringPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
@@ -1824,24 +1824,24 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkaSkeleton.LocalFrameOnBone* dst, hkaSkeleton.LocalFrameOnBone* src, int n) {
 		if (0 < n)
 		{
-			hkaSkeleton.LocalFrameOnBone* end = dst;
+			hkaSkeleton.LocalFrameOnBone* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				*(short*)((byte*)end + 4) = *(short*)((byte*)end + srcOffset + 4);
-				end = (hkaSkeleton.LocalFrameOnBone*)((byte*)end + 8);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				*(short*)((byte*)item + 4) = *(short*)((byte*)item + srcOffset + 4);
+				item = (hkaSkeleton.LocalFrameOnBone*)((byte*)item + 8);
 				k--;
 			}
 			while (k > 0);
@@ -1913,16 +1913,16 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkaSkeleton.Partition* dst, hkaSkeleton.Partition* src, int n) {
 		if (0 < n)
 		{
-			hkaSkeleton.Partition* end = src;
+			hkaSkeleton.Partition* srci = src;
 			hkaSkeleton.Partition* dsti = (hkaSkeleton.Partition*)((byte*)dst + 4);
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				StringPtrAssign((hkStringPtr*)((byte*)dsti - 4), (hkStringPtr*)end);
+				StringPtrAssign((hkStringPtr*)((byte*)dsti - 4), (hkStringPtr*)srci);
 				*(short*)dsti = *(short*)((byte*)dsti + srcOffset);
-				*(short*)((byte*)dsti + 2) = *(short*)((byte*)end + 6);
-				end = (hkaSkeleton.Partition*)((byte*)end + 8);
+				*(short*)((byte*)dsti + 2) = *(short*)((byte*)srci + 6);
+				srci = (hkaSkeleton.Partition*)((byte*)srci + 8);
 				dsti = (hkaSkeleton.Partition*)((byte*)dsti + 8);
 				k--;
 			}
@@ -2000,23 +2000,23 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(SkeletonRefPtr* dst, SkeletonRefPtr* src, int n) {
 		if (0 < n)
 		{
-			SkeletonRefPtr* end = dst;
+			SkeletonRefPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (SkeletonRefPtr*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (SkeletonRefPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
@@ -2126,23 +2126,23 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(AnimationRefPtr* dst, AnimationRefPtr* src, int n) {
 		if (0 < n)
 		{
-			AnimationRefPtr* end = dst;
+			AnimationRefPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (AnimationRefPtr*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (AnimationRefPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
@@ -2252,23 +2252,23 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(AnimationBindingRefPtr* dst, AnimationBindingRefPtr* src, int n) {
 		if (0 < n)
 		{
-			AnimationBindingRefPtr* end = dst;
+			AnimationBindingRefPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (AnimationBindingRefPtr*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (AnimationBindingRefPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
@@ -2378,23 +2378,23 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(ig* dst, ig* src, int n) {
 		if (0 < n)
 		{
-			ig* end = dst;
+			ig* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (ig*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (ig*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
@@ -2504,23 +2504,23 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(ih* dst, ih* src, int n) {
 		if (0 < n)
 		{
-			ih* end = dst;
+			ih* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (ih*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (ih*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
