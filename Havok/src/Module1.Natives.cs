@@ -9,25 +9,25 @@ namespace Havok
 internal unsafe partial class Module1 {
 
 	[FixedAddressValueType]
-	internal static hkVersionPatchManager* rj;
+	internal static hkVersionPatchManager* versionPatchManagerInstance;
 	[FixedAddressValueType]
-	internal static hkBuiltinTypeRegistry* sg;
+	internal static hkBuiltinTypeRegistry* builtinTypeRegistryInstance;
 	[FixedAddressValueType]
-	internal static bool oh;
+	internal static bool initializedPerProcess;
 	[FixedAddressValueType]
 	internal static bool oi;
 	[FixedAddressValueType]
-	internal static bool oj;
+	internal static bool initializedNative;
 	[FixedAddressValueType]
-	internal static int ok;
+	internal static int appDomainCount;
 	[FixedAddressValueType]
-	internal static bool ou;
+	internal static bool ownsNativeStartup;
 	[FixedAddressValueType]
-	internal static uint oy;
+	internal static uint __exit_list_size_m;
 	[FixedAddressValueType]
-	internal static delegate*<void>* oz;
+	internal static delegate*<void>* __onexitbegin_m;
 	[FixedAddressValueType]
-	internal static delegate*<void>* pa;
+	internal static delegate*<void>* __onexitend_m;
 	[FixedAddressValueType]
 	internal static uint __native_dllmain_reason;
 	[FixedAddressValueType]
@@ -37,11 +37,11 @@ internal unsafe partial class Module1 {
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void wa();
+	public extern static void FirstExitHandler();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void wc();
+	public extern static void SecondExitHandler();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -49,41 +49,41 @@ internal unsafe partial class Module1 {
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static hkRootLevelContainer.NamedVariant* ait(hkRootLevelContainer.NamedVariant* p0, hkRootLevelContainer.NamedVariant* p1);
+	public extern static hkRootLevelContainer.NamedVariant* NamedVariantCopyConstruct(hkRootLevelContainer.NamedVariant* p0, hkRootLevelContainer.NamedVariant* p1);
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs (UnmanagedType.U1)]
-	public extern static bool ako();
+	public extern static bool HasPerProcessInitialization();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs (UnmanagedType.U1)]
-	public extern static bool akp();
+	public extern static bool HasNativeInitialization();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void aks();
+	public extern static void InitializeDefaultAppDomainCore();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void alg(f.LanguageSupport* p0);
+	public extern static void InitializeCore(CrtImplementationDetails.LanguageSupport* p0);
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void alj();
+	public extern static void ExecuteExitCode();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void alw(object p0);
+	public extern static void StoreLockObject(object p0);
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static object alx();
+	public extern static object GetLockObject();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void aly();
+	public extern static void FreeLockObject();
 
 	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]

@@ -16,17 +16,17 @@ internal unsafe partial class Module1 {
 	[FixedAddressValueType]
 	internal static int exitStarted;
 	[FixedAddressValueType]
-	internal static f.Progress.State firstProgressState;
+	internal static CrtImplementationDetails.Progress.State firstProgressState;
 	[FixedAddressValueType]
 	internal static bool initializedFlag;
 	[FixedAddressValueType]
-	internal static f.Progress.State secondProgressState;
+	internal static CrtImplementationDetails.Progress.State secondProgressState;
 	[FixedAddressValueType]
 	internal static int exitEnabled;
 	[FixedAddressValueType]
-	internal static f.Progress.State thirdProgressState;
+	internal static CrtImplementationDetails.Progress.State thirdProgressState;
 	[FixedAddressValueType]
-	internal static f.Progress.State fourthProgressState;
+	internal static CrtImplementationDetails.Progress.State fourthProgressState;
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
 	[FixedAddressValueType]
@@ -498,7 +498,7 @@ internal unsafe partial class Module1 {
 	internal static void BaseObjectDestruct(hkBaseObject* a) {
 	}
 
-	internal static void* @new(uint __unnamed000, hkPlacementNewArg* p) {
+	internal static void* @new(uint size, hkPlacementNewArg* p) {
 		return (void*)p;
 	}
 
@@ -519,17 +519,17 @@ internal unsafe partial class Module1 {
 	internal static void RefVariantAssign(hkRefVariant* a, hkRefVariant* other) {
 		if (a != other)
 		{
-			hkReferencedObject* tmp = (hkReferencedObject*)(*(int*)other);
-			if (tmp != null)
+			hkReferencedObject* value = (hkReferencedObject*)(*(int*)other);
+			if (value != null)
 			{
-				AddReference(tmp);
+				AddReference(value);
 			}
 			uint old = (uint)(*(int*)a);
 			if (old != 0u)
 			{
 				RemoveReference((hkReferencedObject*)old);
 			}
-			*(int*)a = (int)tmp;
+			*(int*)a = (int)value;
 		}
 	}
 
@@ -665,7 +665,7 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void RegisterVersionPatches() {
-		hkVersionPatchManager* versionPatchManager = rj;
+		hkVersionPatchManager* versionPatchManager = versionPatchManagerInstance;
 		registerCommonPatches_Legacy(versionPatchManager);
 		registerCollidePatches_Legacy(versionPatchManager);
 		registerAnimationPatches_Legacy(versionPatchManager);
@@ -710,9 +710,9 @@ internal unsafe partial class Module1 {
 
 	internal static void RegisterFeatures() {
 		hkFeature_serializeDeprecatedPre700();
-		if (*(int*)((byte*)rj + 16) > 0)
+		if (*(int*)((byte*)versionPatchManagerInstance + 16) > 0)
 		{
-			ClearVersionPatches(rj);
+			ClearVersionPatches(versionPatchManagerInstance);
 		}
 		RegisterVersionPatches();
 		hkpHeightFieldAgent_registerSelf();
@@ -726,11 +726,11 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static void RegisterFirstExitHandler() {
-		_atexit_m((delegate*<void>)&wa);
+		_atexit_m((delegate*<void>)&FirstExitHandler);
 	}
 
 	internal static void RegisterSecondExitHandler() {
-		_atexit_m((delegate*<void>)&wc);
+		_atexit_m((delegate*<void>)&SecondExitHandler);
 	}
 
 	internal static hkSerializeUtil.LoadOptions* LoadOptionsConstruct(hkSerializeUtil.LoadOptions* a, hkSerializeUtil.LoadOptionBits b) {
@@ -740,7 +740,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static hkMemoryRouter* GetThreadMemoryRouter(bp* a) {
+	internal static hkMemoryRouter* GetThreadMemoryRouter(MemoryRouterThreadLocal* a) {
 		return (hkMemoryRouter*)TlsGetValue((uint)(*(int*)a));
 	}
 
@@ -850,7 +850,7 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkVersionPatchManager* GetVersionPatchManager() {
-		return rj;
+		return versionPatchManagerInstance;
 	}
 
 	internal static eh* ArrayConstruct(eh* a) {
@@ -873,7 +873,7 @@ internal unsafe partial class Module1 {
 	}
 
 	[SpecialName]
-	internal static fz* RefPtrCopyConstruct(fz* a, fz* rp) {
+	internal static ReferencedObjectRefPtr* RefPtrCopyConstruct(ReferencedObjectRefPtr* a, ReferencedObjectRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -883,7 +883,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(fz* a) {
+	internal static void RefPtrDestruct(ReferencedObjectRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -892,7 +892,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static void RefPtrSet(fz* a, hkReferencedObject* e) {
+	internal static void RefPtrSet(ReferencedObjectRefPtr* a, hkReferencedObject* e) {
 		if (e != null)
 		{
 			AddReference(e);
@@ -905,11 +905,11 @@ internal unsafe partial class Module1 {
 		*(int*)a = (int)e;
 	}
 
-	internal static hkReferencedObject* RefPtrGet(fz* a) {
+	internal static hkReferencedObject* RefPtrGet(ReferencedObjectRefPtr* a) {
 		return (hkReferencedObject*)(*(int*)a);
 	}
 
-	internal static hkReferencedObject* RefPtrArrow(fz* a) {
+	internal static hkReferencedObject* RefPtrArrow(ReferencedObjectRefPtr* a) {
 		return (hkReferencedObject*)(*(int*)a);
 	}
 
@@ -976,57 +976,57 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static er* ArrayConstruct(er* a) {
+	internal static ShortArray* ArrayConstruct(ShortArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(er* a) {
+	internal static void ArrayDestruct(ShortArray* a) {
 	}
 
-	internal static short* ArrayGetItem(er* a, int i) {
+	internal static short* ArrayGetItem(ShortArray* a, int i) {
 		return (short*)(i * 2 + *(int*)a);
 	}
 
-	internal static short* ArrayGetItemConst(er* a, int i) {
+	internal static short* ArrayGetItemConst(ShortArray* a, int i) {
 		return (short*)(i * 2 + *(int*)a);
 	}
 
-	internal static es* ArrayConstruct(es* a) {
+	internal static BoneArray* ArrayConstruct(BoneArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(es* a) {
+	internal static void ArrayDestruct(BoneArray* a) {
 	}
 
-	internal static hkaBone* ArrayGetItem(es* a, int i) {
+	internal static hkaBone* ArrayGetItem(BoneArray* a, int i) {
 		return (hkaBone*)(i * 8 + *(int*)a);
 	}
 
-	internal static int ArrayGetSize(es* a) {
+	internal static int ArrayGetSize(BoneArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static et* ArrayConstruct(et* a) {
+	internal static QsTransformArray* ArrayConstruct(QsTransformArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(et* a) {
+	internal static void ArrayDestruct(QsTransformArray* a) {
 	}
 
-	internal static hkQsTransform* ArrayGetItem(et* a, int i) {
+	internal static hkQsTransform* ArrayGetItem(QsTransformArray* a, int i) {
 		return (hkQsTransform*)(i * 48 + *(int*)a);
 	}
 
-	internal static hkResult* ArrayReserveExact(et* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveExact(QsTransformArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
 		{
 			ArrayReserveNative(b, alloc, (void*)a, n, 48);
@@ -1036,21 +1036,21 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static hkQsTransform* ArrayBegin(et* a) {
+	internal static hkQsTransform* ArrayBegin(QsTransformArray* a) {
 		return (hkQsTransform*)(*(int*)a);
 	}
 
-	internal static eu* ArrayConstruct(eu* a) {
+	internal static FloatArray* ArrayConstruct(FloatArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(eu* a) {
+	internal static void ArrayDestruct(FloatArray* a) {
 	}
 
-	internal static hkResult* ArrayReserveExact(eu* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+	internal static hkResult* ArrayReserveExact(FloatArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
 		if ((*(int*)((byte*)a + 8) & 1073741823) < n)
 		{
 			ArrayReserveNative(b, alloc, (void*)a, n, 4);
@@ -1060,54 +1060,54 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static float* ArrayBegin(eu* a) {
+	internal static float* ArrayBegin(FloatArray* a) {
 		return (float*)(*(int*)a);
 	}
 
-	internal static ev* ArrayConstruct(ev* a) {
+	internal static StringPtrArray* ArrayConstruct(StringPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(ev* a) {
+	internal static void ArrayDestruct(StringPtrArray* a) {
 	}
 
-	internal static int ArrayGetSize(ev* a) {
+	internal static int ArrayGetSize(StringPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static ew* ArrayConstruct(ew* a) {
+	internal static LocalFrameOnBoneArray* ArrayConstruct(LocalFrameOnBoneArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(ew* a) {
+	internal static void ArrayDestruct(LocalFrameOnBoneArray* a) {
 	}
 
-	internal static int ArrayGetSize(ew* a) {
+	internal static int ArrayGetSize(LocalFrameOnBoneArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static ex* ArrayConstruct(ex* a) {
+	internal static PartitionArray* ArrayConstruct(PartitionArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(ex* a) {
+	internal static void ArrayDestruct(PartitionArray* a) {
 	}
 
-	internal static int ArrayGetSize(ex* a) {
+	internal static int ArrayGetSize(PartitionArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
 	[SpecialName]
-	internal static gf* RefPtrCopyConstruct(gf* a, gf* rp) {
+	internal static AnimationRefPtr* RefPtrCopyConstruct(AnimationRefPtr* a, AnimationRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -1117,7 +1117,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(gf* a) {
+	internal static void RefPtrDestruct(AnimationRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -1126,7 +1126,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static hkaAnimation* RefPtrGet(gf* a) {
+	internal static hkaAnimation* RefPtrGet(AnimationRefPtr* a) {
 		return (hkaAnimation*)(*(int*)a);
 	}
 
@@ -1164,50 +1164,50 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static hkaSkeleton* RefPtrGet(gm* a) {
+	internal static hkaSkeleton* RefPtrGet(SkeletonRefPtr* a) {
 		return (hkaSkeleton*)(*(int*)a);
 	}
 
-	internal static fp* ArrayConstruct(fp* a) {
+	internal static SkeletonRefPtrArray* ArrayConstruct(SkeletonRefPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(fp* a) {
+	internal static void ArrayDestruct(SkeletonRefPtrArray* a) {
 	}
 
-	internal static gm* ArrayGetItem(fp* a, int i) {
-		return (gm*)(i * 4 + *(int*)a);
+	internal static SkeletonRefPtr* ArrayGetItem(SkeletonRefPtrArray* a, int i) {
+		return (SkeletonRefPtr*)(i * 4 + *(int*)a);
 	}
 
-	internal static fq* ArrayConstruct(fq* a) {
+	internal static AnimationRefPtrArray* ArrayConstruct(AnimationRefPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(fq* a) {
+	internal static void ArrayDestruct(AnimationRefPtrArray* a) {
 	}
 
-	internal static gf* ArrayGetItem(fq* a, int i) {
-		return (gf*)(i * 4 + *(int*)a);
+	internal static AnimationRefPtr* ArrayGetItem(AnimationRefPtrArray* a, int i) {
+		return (AnimationRefPtr*)(i * 4 + *(int*)a);
 	}
 
-	internal static fr* ArrayConstruct(fr* a) {
+	internal static AnimationBindingRefPtrArray* ArrayConstruct(AnimationBindingRefPtrArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(fr* a) {
+	internal static void ArrayDestruct(AnimationBindingRefPtrArray* a) {
 	}
 
-	internal static gn* ArrayGetItem(fr* a, int i) {
-		return (gn*)(i * 4 + *(int*)a);
+	internal static AnimationBindingRefPtr* ArrayGetItem(AnimationBindingRefPtrArray* a, int i) {
+		return (AnimationBindingRefPtr*)(i * 4 + *(int*)a);
 	}
 
 	internal static fs* ArrayConstruct(fs* a) {
@@ -1234,43 +1234,43 @@ internal unsafe partial class Module1 {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static gt* ArrayConstruct(gt* a) {
+	internal static SkeletonPointerArray* ArrayConstruct(SkeletonPointerArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(gt* a) {
+	internal static void ArrayDestruct(SkeletonPointerArray* a) {
 	}
 
-	internal static hkaSkeleton** ArrayGetItem(gt* a, int i) {
+	internal static hkaSkeleton** ArrayGetItem(SkeletonPointerArray* a, int i) {
 		return (hkaSkeleton**)(i * 4 + *(int*)a);
 	}
 
-	internal static int ArrayGetSize(gt* a) {
+	internal static int ArrayGetSize(SkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static gu* ArrayConstruct(gu* a) {
+	internal static AnimatedSkeletonPointerArray* ArrayConstruct(AnimatedSkeletonPointerArray* a) {
 		*(int*)a = 0;
 		*(int*)((byte*)a + 4) = 0;
 		*(int*)((byte*)a + 8) = int.MinValue;
 		return a;
 	}
 
-	internal static void ArrayDestruct(gu* a) {
+	internal static void ArrayDestruct(AnimatedSkeletonPointerArray* a) {
 	}
 
-	internal static hkaAnimatedSkeleton** ArrayGetItem(gu* a, int i) {
+	internal static hkaAnimatedSkeleton** ArrayGetItem(AnimatedSkeletonPointerArray* a, int i) {
 		return (hkaAnimatedSkeleton**)(i * 4 + *(int*)a);
 	}
 
-	internal static int ArrayGetSize(gu* a) {
+	internal static int ArrayGetSize(AnimatedSkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static hkaAnimationBinding* RefPtrGet(gn* a) {
+	internal static hkaAnimationBinding* RefPtrGet(AnimationBindingRefPtr* a) {
 		return (hkaAnimationBinding*)(*(int*)a);
 	}
 
@@ -1294,18 +1294,18 @@ internal unsafe partial class Module1 {
 		Vector4Assign((hkVector4*)((byte*)a + 48), c);
 	}
 
-	internal static int ArrayGetCapacity(et* a) {
+	internal static int ArrayGetCapacity(QsTransformArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(et* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(QsTransformArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1318,24 +1318,24 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void ConstructItems(hkQsTransform* t, int n, ap __unnamed002) {
+	internal static void ConstructItems(hkQsTransform* t, int n, PodTypeTag tag) {
 	}
 
-	internal static void DestructItems(hkQsTransform* t, int n, ap __unnamed002) {
+	internal static void DestructItems(hkQsTransform* t, int n, PodTypeTag tag) {
 	}
 
-	internal static int ArrayGetCapacity(eu* a) {
+	internal static int ArrayGetCapacity(FloatArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(eu* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(FloatArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1348,10 +1348,10 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void DestructItems(float* t, int n, ap __unnamed002) {
+	internal static void DestructItems(float* t, int n, PodTypeTag tag) {
 	}
 
-	internal static void ConstructItems(float* t, int n, float* tcopy, ap __unnamed003) {
+	internal static void ConstructItems(float* t, int n, float* tcopy, PodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1364,7 +1364,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static hkaAnimation* RefPtrArrow(gf* a) {
+	internal static hkaAnimation* RefPtrArrow(AnimationRefPtr* a) {
 		return (hkaAnimation*)(*(int*)a);
 	}
 
@@ -1373,13 +1373,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(fg* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1392,25 +1392,25 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void ConstructItems(uint* t, int n, ap __unnamed002) {
+	internal static void ConstructItems(uint* t, int n, PodTypeTag tag) {
 	}
 
-	internal static void DestructItems(uint* t, int n, ap __unnamed002) {
+	internal static void DestructItems(uint* t, int n, PodTypeTag tag) {
 	}
 
-	internal static hkaSkeleton* RefPtrArrow(gm* a) {
+	internal static hkaSkeleton* RefPtrArrow(SkeletonRefPtr* a) {
 		return (hkaSkeleton*)(*(int*)a);
 	}
 
-	internal static int ArrayGetCapacity(gt* a) {
+	internal static int ArrayGetCapacity(SkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(gt* a) {
+	internal static void ArrayClear(SkeletonPointerArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static void ConstructItems(hkaSkeleton** t, int n, hkaSkeleton** tcopy, ap __unnamed003) {
+	internal static void ConstructItems(hkaSkeleton** t, int n, hkaSkeleton** tcopy, PodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1423,15 +1423,15 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(gu* a) {
+	internal static int ArrayGetCapacity(AnimatedSkeletonPointerArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(gu* a) {
+	internal static void ArrayClear(AnimatedSkeletonPointerArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static void ConstructItems(hkaAnimatedSkeleton** t, int n, hkaAnimatedSkeleton** tcopy, ap __unnamed003) {
+	internal static void ConstructItems(hkaAnimatedSkeleton** t, int n, hkaAnimatedSkeleton** tcopy, PodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1444,12 +1444,12 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static ib* RefPtrConstruct(ib* a) {
+	internal static ObjectResourceRefPtr* RefPtrConstruct(ObjectResourceRefPtr* a) {
 		*(int*)a = 0;
 		return a;
 	}
 
-	internal static void RefPtrDestruct(ib* a) {
+	internal static void RefPtrDestruct(ObjectResourceRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -1458,11 +1458,11 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static hkObjectResource* RefPtrGet(ib* a) {
+	internal static hkObjectResource* RefPtrGet(ObjectResourceRefPtr* a) {
 		return (hkObjectResource*)(*(int*)a);
 	}
 
-	internal static void RefPtrSet(ib* a, hkObjectResource* e) {
+	internal static void RefPtrSet(ObjectResourceRefPtr* a, hkObjectResource* e) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u && !((int)old == (int)e))
 		{
@@ -1471,16 +1471,16 @@ internal unsafe partial class Module1 {
 		*(int*)a = (int)e;
 	}
 
-	internal static hkObjectResource* RefPtrArrow(ib* a) {
+	internal static hkObjectResource* RefPtrArrow(ObjectResourceRefPtr* a) {
 		return (hkObjectResource*)(*(int*)a);
 	}
 
-	internal static hkaAnimationBinding* RefPtrArrow(gn* a) {
+	internal static hkaAnimationBinding* RefPtrArrow(AnimationBindingRefPtr* a) {
 		return (hkaAnimationBinding*)(*(int*)a);
 	}
 
 	internal static hkBuiltinTypeRegistry* GetBuiltinTypeRegistry() {
-		return sg;
+		return builtinTypeRegistryInstance;
 	}
 
 	internal static int ArrayGetSize(gc* a) {
@@ -1492,13 +1492,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(gc* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1514,20 +1514,20 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkRootLevelContainer.NamedVariant* dst, hkRootLevelContainer.NamedVariant* src, int n) {
 		if (0 < n)
 		{
-			hkRootLevelContainer.NamedVariant* end = dst;
+			hkRootLevelContainer.NamedVariant* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				NamedVariantAssign(end, (hkRootLevelContainer.NamedVariant*)((byte*)end + srcOffset));
-				end = (hkRootLevelContainer.NamedVariant*)((byte*)end + 12);
+				NamedVariantAssign(item, (hkRootLevelContainer.NamedVariant*)((byte*)item + srcOffset));
+				item = (hkRootLevelContainer.NamedVariant*)((byte*)item + 12);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void ConstructItems(hkRootLevelContainer.NamedVariant* t, int n, hkRootLevelContainer.NamedVariant* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(hkRootLevelContainer.NamedVariant* t, int n, hkRootLevelContainer.NamedVariant* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1539,7 +1539,7 @@ internal unsafe partial class Module1 {
 				{
 					if (item != null)
 					{
-						ait(item, (hkRootLevelContainer.NamedVariant*)((byte*)tcopy + k * 12));
+						NamedVariantCopyConstruct(item, (hkRootLevelContainer.NamedVariant*)((byte*)tcopy + k * 12));
 					}
 					constructed = true;
 				}
@@ -1556,42 +1556,42 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(er* a) {
+	internal static int ArrayGetSize(ShortArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(er* a) {
+	internal static int ArrayGetCapacity(ShortArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(er* a) {
+	internal static void ArrayClear(ShortArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
 	internal static void CopyItems(short* dst, short* src, int n) {
 		if (0 < n)
 		{
-			short* end = dst;
+			short* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				*end = *(short*)((byte*)end + srcOffset);
-				end = (short*)((byte*)end + 2);
+				*item = *(short*)((byte*)item + srcOffset);
+				item = (short*)((byte*)item + 2);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static int ArrayGetCapacity(es* a) {
+	internal static int ArrayGetCapacity(BoneArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(es* a) {
-		var k = *(int*)((byte*)a + 4);
+	internal static void ArrayClear(BoneArray* a) {
+		var count = *(int*)((byte*)a + 4);
 		hkaBone* items = (hkaBone*)(*(int*)a);
-		var index = k - 1;
+		var index = count - 1;
 		if (index >= 0)
 		{
 			var item = (hkaBone*)((byte*)items + index * 8);
@@ -1606,14 +1606,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(es* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(BoneArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1626,7 +1626,7 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void DestructItems(hkaBone* t, int n, aq __unnamed002) {
+	internal static void DestructItems(hkaBone* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1641,43 +1641,43 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(et* a) {
+	internal static int ArrayGetSize(QsTransformArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static void ArrayClear(et* a) {
+	internal static void ArrayClear(QsTransformArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static int ArrayGetSize(eu* a) {
+	internal static int ArrayGetSize(FloatArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static void ArrayClear(eu* a) {
+	internal static void ArrayClear(FloatArray* a) {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
 	internal static void CopyItems(float* dst, float* src, int n) {
 		if (0 < n)
 		{
-			float* end = dst;
+			float* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				*end = *(float*)((byte*)end + srcOffset);
-				end = (float*)((byte*)end + 4);
+				*item = *(float*)((byte*)item + srcOffset);
+				item = (float*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static int ArrayGetCapacity(ev* a) {
+	internal static int ArrayGetCapacity(StringPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(ev* a) {
+	internal static void ArrayClear(StringPtrArray* a) {
 		hkStringPtr* items = (hkStringPtr*)(*(int*)a);
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -1694,14 +1694,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(ev* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(StringPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1717,20 +1717,20 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkStringPtr* dst, hkStringPtr* src, int n) {
 		if (0 < n)
 		{
-			hkStringPtr* end = dst;
+			hkStringPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				StringPtrAssign(end, (hkStringPtr*)((byte*)end + srcOffset));
-				end = (hkStringPtr*)((byte*)end + 4);
+				StringPtrAssign(item, (hkStringPtr*)((byte*)item + srcOffset));
+				item = (hkStringPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(hkStringPtr* t, int n, aq __unnamed002) {
+	internal static void DestructItems(hkStringPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1745,7 +1745,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(hkStringPtr* t, int n, hkStringPtr* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(hkStringPtr* t, int n, hkStringPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -1774,11 +1774,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(ew* a) {
+	internal static int ArrayGetCapacity(LocalFrameOnBoneArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(ew* a) {
+	internal static void ArrayClear(LocalFrameOnBoneArray* a) {
 		var count = *(int*)((byte*)a + 4);
 		hkaSkeleton.LocalFrameOnBone* items = (hkaSkeleton.LocalFrameOnBone*)(*(int*)a);
 		var index = count - 1;
@@ -1801,14 +1801,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(ew* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(LocalFrameOnBoneArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1824,31 +1824,31 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkaSkeleton.LocalFrameOnBone* dst, hkaSkeleton.LocalFrameOnBone* src, int n) {
 		if (0 < n)
 		{
-			hkaSkeleton.LocalFrameOnBone* end = dst;
+			hkaSkeleton.LocalFrameOnBone* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				*(short*)((byte*)end + 4) = *(short*)((byte*)end + srcOffset + 4);
-				end = (hkaSkeleton.LocalFrameOnBone*)((byte*)end + 8);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				*(short*)((byte*)item + 4) = *(short*)((byte*)item + srcOffset + 4);
+				item = (hkaSkeleton.LocalFrameOnBone*)((byte*)item + 8);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(hkaSkeleton.LocalFrameOnBone* t, int n, aq __unnamed002) {
+	internal static void DestructItems(hkaSkeleton.LocalFrameOnBone* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1868,11 +1868,11 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetCapacity(ex* a) {
+	internal static int ArrayGetCapacity(PartitionArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(ex* a) {
+	internal static void ArrayClear(PartitionArray* a) {
 		var count = *(int*)((byte*)a + 4);
 		hkaSkeleton.Partition* items = (hkaSkeleton.Partition*)(*(int*)a);
 		var index = count - 1;
@@ -1890,14 +1890,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(ex* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(PartitionArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1913,16 +1913,16 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(hkaSkeleton.Partition* dst, hkaSkeleton.Partition* src, int n) {
 		if (0 < n)
 		{
-			hkaSkeleton.Partition* end = src;
+			hkaSkeleton.Partition* srci = src;
 			hkaSkeleton.Partition* dsti = (hkaSkeleton.Partition*)((byte*)dst + 4);
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				StringPtrAssign((hkStringPtr*)((byte*)dsti - 4), (hkStringPtr*)end);
+				StringPtrAssign((hkStringPtr*)((byte*)dsti - 4), (hkStringPtr*)srci);
 				*(short*)dsti = *(short*)((byte*)dsti + srcOffset);
-				*(short*)((byte*)dsti + 2) = *(short*)((byte*)end + 6);
-				end = (hkaSkeleton.Partition*)((byte*)end + 8);
+				*(short*)((byte*)dsti + 2) = *(short*)((byte*)srci + 6);
+				srci = (hkaSkeleton.Partition*)((byte*)srci + 8);
 				dsti = (hkaSkeleton.Partition*)((byte*)dsti + 8);
 				k--;
 			}
@@ -1930,7 +1930,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(hkaSkeleton.Partition* t, int n, aq __unnamed002) {
+	internal static void DestructItems(hkaSkeleton.Partition* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -1949,15 +1949,15 @@ internal unsafe partial class Module1 {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static int ArrayGetSize(fp* a) {
+	internal static int ArrayGetSize(SkeletonRefPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(fp* a) {
+	internal static int ArrayGetCapacity(SkeletonRefPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(fp* a) {
+	internal static void ArrayClear(SkeletonRefPtrArray* a) {
 		int items = *(int*)a;
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -1977,14 +1977,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(fp* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(SkeletonRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -1997,33 +1997,33 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void CopyItems(gm* dst, gm* src, int n) {
+	internal static void CopyItems(SkeletonRefPtr* dst, SkeletonRefPtr* src, int n) {
 		if (0 < n)
 		{
-			gm* end = dst;
+			SkeletonRefPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (gm*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (SkeletonRefPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(gm* t, int n, aq __unnamed002) {
+	internal static void DestructItems(SkeletonRefPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2041,13 +2041,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(gm* t, int n, gm* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(SkeletonRefPtr* t, int n, SkeletonRefPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
 			do
 			{
-				gm* item = (gm*)((byte*)t + k * 4);
+				SkeletonRefPtr* item = (SkeletonRefPtr*)((byte*)t + k * 4);
 				var constructed = false;
 				try
 				{
@@ -2075,15 +2075,15 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(fq* a) {
+	internal static int ArrayGetSize(AnimationRefPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(fq* a) {
+	internal static int ArrayGetCapacity(AnimationRefPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(fq* a) {
+	internal static void ArrayClear(AnimationRefPtrArray* a) {
 		int items = *(int*)a;
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -2103,14 +2103,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(fq* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(AnimationRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2123,33 +2123,33 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void CopyItems(gf* dst, gf* src, int n) {
+	internal static void CopyItems(AnimationRefPtr* dst, AnimationRefPtr* src, int n) {
 		if (0 < n)
 		{
-			gf* end = dst;
+			AnimationRefPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (gf*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (AnimationRefPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(gf* t, int n, aq __unnamed002) {
+	internal static void DestructItems(AnimationRefPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2167,13 +2167,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(gf* t, int n, gf* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(AnimationRefPtr* t, int n, AnimationRefPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
 			do
 			{
-				gf* item = (gf*)((byte*)t + k * 4);
+				AnimationRefPtr* item = (AnimationRefPtr*)((byte*)t + k * 4);
 				var constructed = false;
 				try
 				{
@@ -2201,15 +2201,15 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static int ArrayGetSize(fr* a) {
+	internal static int ArrayGetSize(AnimationBindingRefPtrArray* a) {
 		return *(int*)((byte*)a + 4);
 	}
 
-	internal static int ArrayGetCapacity(fr* a) {
+	internal static int ArrayGetCapacity(AnimationBindingRefPtrArray* a) {
 		return *(int*)((byte*)a + 8) & 1073741823;
 	}
 
-	internal static void ArrayClear(fr* a) {
+	internal static void ArrayClear(AnimationBindingRefPtrArray* a) {
 		int items = *(int*)a;
 		var index = *(int*)((byte*)a + 4) - 1;
 		if (index >= 0)
@@ -2229,14 +2229,14 @@ internal unsafe partial class Module1 {
 		*(int*)((byte*)a + 4) = 0;
 	}
 
-	internal static hkResult* ArrayReserveGrowing(fr* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+	internal static hkResult* ArrayReserveGrowing(AnimationBindingRefPtrArray* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2249,33 +2249,33 @@ internal unsafe partial class Module1 {
 		return b;
 	}
 
-	internal static void CopyItems(gn* dst, gn* src, int n) {
+	internal static void CopyItems(AnimationBindingRefPtr* dst, AnimationBindingRefPtr* src, int n) {
 		if (0 < n)
 		{
-			gn* end = dst;
+			AnimationBindingRefPtr* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (gn*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (AnimationBindingRefPtr*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(gn* t, int n, aq __unnamed002) {
+	internal static void DestructItems(AnimationBindingRefPtr* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2293,13 +2293,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(gn* t, int n, gn* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(AnimationBindingRefPtr* t, int n, AnimationBindingRefPtr* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
 			do
 			{
-				gn* item = (gn*)((byte*)t + k * 4);
+				AnimationBindingRefPtr* item = (AnimationBindingRefPtr*)((byte*)t + k * 4);
 				var constructed = false;
 				try
 				{
@@ -2356,13 +2356,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(fs* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2378,30 +2378,30 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(ig* dst, ig* src, int n) {
 		if (0 < n)
 		{
-			ig* end = dst;
+			ig* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (ig*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (ig*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(ig* t, int n, aq __unnamed002) {
+	internal static void DestructItems(ig* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2419,7 +2419,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(ig* t, int n, ig* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(ig* t, int n, ig* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2482,13 +2482,13 @@ internal unsafe partial class Module1 {
 	}
 
 	internal static hkResult* ArrayReserveGrowing(ft* a, hkResult* b, hkMemoryAllocator* alloc, int n) {
-		var m_limit = *(int*)((byte*)a + 8) & 1073741823;
-		if (m_limit < n)
+		var capacity = *(int*)((byte*)a + 8) & 1073741823;
+		if (capacity < n)
 		{
 			int newNum;
-			if (n < (m_limit << 1))
+			if (n < (capacity << 1))
 			{
-				newNum = m_limit << 1;
+				newNum = capacity << 1;
 			}
 			else
 			{
@@ -2504,30 +2504,30 @@ internal unsafe partial class Module1 {
 	internal static void CopyItems(ih* dst, ih* src, int n) {
 		if (0 < n)
 		{
-			ih* end = dst;
+			ih* item = dst;
 			int srcOffset = (int)((byte*)src - (byte*)dst);
 			var k = n;
 			do
 			{
-				int value = *(int*)((byte*)end + srcOffset);
+				int value = *(int*)((byte*)item + srcOffset);
 				if (value != 0)
 				{
 					AddReference((hkReferencedObject*)value);
 				}
-				uint old = (uint)(*(int*)end);
+				uint old = (uint)(*(int*)item);
 				if (old != 0u)
 				{
 					RemoveReference((hkReferencedObject*)old);
 				}
-				*(int*)end = *(int*)((byte*)end + srcOffset);
-				end = (ih*)((byte*)end + 4);
+				*(int*)item = *(int*)((byte*)item + srcOffset);
+				item = (ih*)((byte*)item + 4);
 				k--;
 			}
 			while (k > 0);
 		}
 	}
 
-	internal static void DestructItems(ih* t, int n, aq __unnamed002) {
+	internal static void DestructItems(ih* t, int n, NonPodTypeTag tag) {
 		var index = n - 1;
 		if (index >= 0)
 		{
@@ -2545,7 +2545,7 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void ConstructItems(ih* t, int n, ih* tcopy, aq __unnamed003) {
+	internal static void ConstructItems(ih* t, int n, ih* tcopy, NonPodTypeTag tag) {
 		var k = 0;
 		if (0 < n)
 		{
@@ -2579,13 +2579,13 @@ internal unsafe partial class Module1 {
 		}
 	}
 
-	internal static void DestructItems(hkaSkeleton** t, int n, ap __unnamed002) {
+	internal static void DestructItems(hkaSkeleton** t, int n, PodTypeTag tag) {
 	}
 
-	internal static void DestructItems(hkaAnimatedSkeleton** t, int n, ap __unnamed002) {
+	internal static void DestructItems(hkaAnimatedSkeleton** t, int n, PodTypeTag tag) {
 	}
 
-	internal static hkObjectResource* RefPtrValue(ib* a) {
+	internal static hkObjectResource* RefPtrValue(ObjectResourceRefPtr* a) {
 		return (hkObjectResource*)(*(int*)a);
 	}
 
@@ -2634,7 +2634,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void* RefPtrDestructAndReturn(gm* a, uint b) {
+	internal static void* RefPtrDestructAndReturn(SkeletonRefPtr* a, uint b) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2644,7 +2644,7 @@ internal unsafe partial class Module1 {
 		return (void*)a;
 	}
 
-	internal static void* RefPtrDestructAndReturn(gf* a, uint b) {
+	internal static void* RefPtrDestructAndReturn(AnimationRefPtr* a, uint b) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2654,7 +2654,7 @@ internal unsafe partial class Module1 {
 		return (void*)a;
 	}
 
-	internal static void* RefPtrDestructAndReturn(gn* a, uint b) {
+	internal static void* RefPtrDestructAndReturn(AnimationBindingRefPtr* a, uint b) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2716,11 +2716,11 @@ internal unsafe partial class Module1 {
 	internal static void EmptyDelete5(void* a, uint b) {
 	}
 
-	internal static void DestructItems(short* t, int n, ap __unnamed002) {
+	internal static void DestructItems(short* t, int n, PodTypeTag tag) {
 	}
 
 	[SpecialName]
-	internal static gm* RefPtrCopyConstruct(gm* a, gm* rp) {
+	internal static SkeletonRefPtr* RefPtrCopyConstruct(SkeletonRefPtr* a, SkeletonRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2730,7 +2730,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(gm* a) {
+	internal static void RefPtrDestruct(SkeletonRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2739,7 +2739,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static void RefPtrAssign(gm* a, gm* rp) {
+	internal static void RefPtrAssign(SkeletonRefPtr* a, SkeletonRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2753,7 +2753,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = *(int*)rp;
 	}
 
-	internal static void RefPtrAssign(gf* a, gf* rp) {
+	internal static void RefPtrAssign(AnimationRefPtr* a, AnimationRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2768,7 +2768,7 @@ internal unsafe partial class Module1 {
 	}
 
 	[SpecialName]
-	internal static gn* RefPtrCopyConstruct(gn* a, gn* rp) {
+	internal static AnimationBindingRefPtr* RefPtrCopyConstruct(AnimationBindingRefPtr* a, AnimationBindingRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2778,7 +2778,7 @@ internal unsafe partial class Module1 {
 		return a;
 	}
 
-	internal static void RefPtrDestruct(gn* a) {
+	internal static void RefPtrDestruct(AnimationBindingRefPtr* a) {
 		uint old = (uint)(*(int*)a);
 		if (old != 0u)
 		{
@@ -2787,7 +2787,7 @@ internal unsafe partial class Module1 {
 		*(int*)a = 0;
 	}
 
-	internal static void RefPtrAssign(gn* a, gn* rp) {
+	internal static void RefPtrAssign(AnimationBindingRefPtr* a, AnimationBindingRefPtr* rp) {
 		uint value = (uint)(*(int*)rp);
 		if (value != 0u)
 		{
@@ -2955,7 +2955,7 @@ internal unsafe partial class Module1 {
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool NeedsInitialization() {
 		int result;
-		if (ako() && !oh || akp() && !oj && __native_startup_state == default(__enative_startup_state))
+		if (HasPerProcessInitialization() && !initializedPerProcess || HasNativeInitialization() && !initializedNative && __native_startup_state == default(__enative_startup_state))
 		{
 			result = 1;
 		}
@@ -2981,26 +2981,26 @@ internal unsafe partial class Module1 {
 		initializedFlag = false;
 	}
 	internal static void ResetThirdProgressState() {
-		thirdProgressState = default(f.Progress.State);
+		thirdProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 	internal static void ResetSecondProgressState() {
-		secondProgressState = default(f.Progress.State);
+		secondProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 	internal static void ResetFourthProgressState() {
-		fourthProgressState = default(f.Progress.State);
+		fourthProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 	internal static void ResetFirstProgressState() {
-		firstProgressState = default(f.Progress.State);
+		firstProgressState = default(CrtImplementationDetails.Progress.State);
 	}
 
-	internal static void InitializeDefaultAppDomain(f.LanguageSupport* arg) {
-		GcRootSetTarget((lh*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		aks();
+	internal static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* arg) {
+		GcRootSetTarget((StringGcRoot*)arg, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		InitializeDefaultAppDomainCore();
 	}
 
 	[DebuggerStepThrough]
-	internal static void RegisterUnloadEvents(f.LanguageSupport* arg) {
-		GcRootSetTarget((lh*)arg, "The C++ module failed to load during registration for the unload events.\n");
+	internal static void RegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* arg) {
+		GcRootSetTarget((StringGcRoot*)arg, "The C++ module failed to load during registration for the unload events.\n");
 		anu(new EventHandler(OnDomainUnload));
 	}
 
@@ -3010,14 +3010,14 @@ internal unsafe partial class Module1 {
 
 	internal static int CleanupOnExit(void* cookie) {
 		_exit_callback();
-		oh = false;
-		if (ou)
+		initializedPerProcess = false;
+		if (ownsNativeStartup)
 		{
 			_cexit();
 			__native_startup_state = default(__enative_startup_state);
-			ou = false;
+			ownsNativeStartup = false;
 		}
-		oj = false;
+		initializedNative = false;
 		return 0;
 	}
 
@@ -3026,25 +3026,25 @@ internal unsafe partial class Module1 {
 	internal static void OnDomainUnload(object source, EventArgs arguments) {
 		if (exitEnabled != 0 && Interlocked.Exchange(ref exitStarted, 1) == 0)
 		{
-			bool executeExitCode = Interlocked.Decrement(ref ok) == 0;
+			bool executeExitCode = Interlocked.Decrement(ref appDomainCount) == 0;
 			_app_exit_callback();
 			if (executeExitCode)
 			{
-				alj();
+				ExecuteExitCode();
 			}
 		}
 	}
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal static void CleanupAfterFailure(f.LanguageSupport* arg, Exception innerException) {
+	internal static void CleanupAfterFailure(CrtImplementationDetails.LanguageSupport* arg, Exception innerException) {
 		try
 		{
-			bool executeExitCode = Interlocked.Decrement(ref ok) == 0;
+			bool executeExitCode = Interlocked.Decrement(ref appDomainCount) == 0;
 			RunAppExitCallbacks();
 			if (executeExitCode)
 			{
-				alj();
+				ExecuteExitCode();
 			}
 		}
 		catch (Exception e)
@@ -3059,22 +3059,22 @@ internal unsafe partial class Module1 {
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal static void Initialize(f.LanguageSupport* info) {
+	internal static void Initialize(CrtImplementationDetails.LanguageSupport* info) {
 		bool incremented = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			GcRootSetTarget((lh*)info, "The C++ module failed to load.\n");
+			GcRootSetTarget((StringGcRoot*)info, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try {
 			}
 			finally
 			{
-				Interlocked.Increment(ref ok);
+				Interlocked.Increment(ref appDomainCount);
 				incremented = true;
 			}
 
-			alg(info);
+			InitializeCore(info);
 		}
 		catch (Exception e)
 		{
@@ -3082,7 +3082,7 @@ internal unsafe partial class Module1 {
 			{
 				CleanupAfterFailure(info, e);
 			}
-			anr(GcRootGetTarget((lh*)info), e);
+			anr(GcRootGetTarget((StringGcRoot*)info), e);
 		}
 		catch
 		{
@@ -3090,41 +3090,41 @@ internal unsafe partial class Module1 {
 			{
 				CleanupAfterFailure(info, null);
 			}
-			anr(GcRootGetTarget((lh*)info), (Exception)null);
+			anr(GcRootGetTarget((StringGcRoot*)info), (Exception)null);
 		}
 	}
 
-	internal static f.LanguageSupport* LanguageSupportConstruct(f.LanguageSupport* arg) {
-		GcRootConstruct((lh*)arg);
+	internal static CrtImplementationDetails.LanguageSupport* LanguageSupportConstruct(CrtImplementationDetails.LanguageSupport* arg) {
+		GcRootConstruct((StringGcRoot*)arg);
 		return arg;
 	}
 
-	internal static void LanguageSupportDestruct(f.LanguageSupport* arg) {
-		GcRootDestruct((lh*)arg);
+	internal static void LanguageSupportDestruct(CrtImplementationDetails.LanguageSupport* arg) {
+		GcRootDestruct((StringGcRoot*)arg);
 	}
 
 	[DebuggerStepThrough]
-	internal static lh* GcRootConstruct(lh* arg) {
+	internal static StringGcRoot* GcRootConstruct(StringGcRoot* arg) {
 		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
 		*(int*)arg = (int)handle.ToPointer();
 		return arg;
 	}
 
 	[DebuggerStepThrough]
-	internal static void GcRootDestruct(lh* arg) {
+	internal static void GcRootDestruct(StringGcRoot* arg) {
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
 		handle.Free();
 		*(int*)arg = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal static lh* GcRootSetTarget(lh* arg, string t) {
+	internal static StringGcRoot* GcRootSetTarget(StringGcRoot* arg, string t) {
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
 		handle.Target = t;
 		return arg;
 	}
 
-	internal static string GcRootGetTarget(lh* arg) {
+	internal static string GcRootGetTarget(StringGcRoot* arg) {
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)arg);
 		return (string)handle.Target;
 	}
@@ -3141,13 +3141,13 @@ internal unsafe partial class Module1 {
 	[DebuggerStepThrough]
 	internal static void SetLockObject(object value) {
 		lockHandle = null;
-		alw(value);
+		StoreLockObject(value);
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool IsLockInitialized() {
-		return alx() != null;
+		return GetLockObject() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -3156,7 +3156,7 @@ internal unsafe partial class Module1 {
 		{
 			object value = new object();
 			lockHandle = null;
-			alw(value);
+			StoreLockObject(value);
 			lockCount = 0;
 		}
 		lockCount = lockCount + 1;
@@ -3167,42 +3167,42 @@ internal unsafe partial class Module1 {
 		lockCount = lockCount - 1;
 		if (lockCount == 0)
 		{
-			aly();
+			FreeLockObject();
 		}
 	}
 
 	[DebuggerStepThrough]
 	internal static void EnterLock() {
-		Monitor.Enter(alx());
+		Monitor.Enter(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	internal static void ExitLock() {
-		Monitor.Exit(alx());
+		Monitor.Exit(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool TryEnterLock() {
-		bool lhrResult = false;
+		bool entered = false;
 		if (IsLockInitialized())
 		{
-			Monitor.Enter(alx());
-			lhrResult = true;
+			Monitor.Enter(GetLockObject());
+			entered = true;
 		}
-		return lhrResult;
+		return entered;
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs (UnmanagedType.U1)]
 	internal static bool TryExitLock() {
-		bool lhrResult = false;
+		bool exited = false;
 		if (IsLockInitialized())
 		{
-			Monitor.Exit(alx());
-			lhrResult = true;
+			Monitor.Exit(GetLockObject());
+			exited = true;
 		}
-		return lhrResult;
+		return exited;
 	}
 
 	[DebuggerStepThrough]
@@ -3217,7 +3217,7 @@ internal unsafe partial class Module1 {
 		lockCount = lockCount - 1;
 		if (lockCount == 0)
 		{
-			aly();
+			FreeLockObject();
 		}
 	}
 
@@ -3227,9 +3227,9 @@ internal unsafe partial class Module1 {
 		if (InitializeLock())
 		{
 			IntPtr ptr = Marshal.AllocHGlobal(128);
-			oz = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
-			pa = oz;
-			oy = 32u;
+			__onexitbegin_m = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32u;
 			result = 1;
 		}
 		return result;
@@ -3249,7 +3249,7 @@ internal unsafe partial class Module1 {
 
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle() {
-		return typeof(f.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]

@@ -1,13 +1,14 @@
 // Stand-in for the native side's opaque compiler-generated types that Havok's Module1 names:
-// the short-named template instances (arrays, ref pointers, type tags), the C runtime's start-up
-// types and the compiler's intrinsic and Win32 structures. Module1 only uses them through pointers.
+// the template instances (arrays, ref pointers, a thread-local, a GC root, type tags), the C
+// runtime's start-up types and the compiler's intrinsic and Win32 structures. Module1 only uses
+// them through pointers.
 namespace Havok
 {
 
-internal struct ap { }
-internal struct aq { }
+internal struct PodTypeTag { }
+internal struct NonPodTypeTag { }
 internal struct bk { }
-internal struct bp { }
+internal struct MemoryRouterThreadLocal { }
 internal struct cg { }
 internal struct cm { }
 internal struct cn { }
@@ -25,40 +26,40 @@ internal struct ec { }
 internal struct eh { }
 internal struct ei { }
 internal struct em { }
-internal struct er { }
-internal struct es { }
-internal struct et { }
-internal struct eu { }
-internal struct ev { }
-internal struct ew { }
-internal struct ex { }
+internal struct ShortArray { }
+internal struct BoneArray { }
+internal struct QsTransformArray { }
+internal struct FloatArray { }
+internal struct StringPtrArray { }
+internal struct LocalFrameOnBoneArray { }
+internal struct PartitionArray { }
 internal struct fd { }
 internal struct fg { }
-internal struct fp { }
-internal struct fq { }
-internal struct fr { }
+internal struct SkeletonRefPtrArray { }
+internal struct AnimationRefPtrArray { }
+internal struct AnimationBindingRefPtrArray { }
 internal struct fs { }
 internal struct ft { }
-internal struct fz { }
+internal struct ReferencedObjectRefPtr { }
 internal struct gc { }
 internal struct ge { }
-internal struct gf { }
-internal struct gm { }
-internal struct gn { }
+internal struct AnimationRefPtr { }
+internal struct SkeletonRefPtr { }
+internal struct AnimationBindingRefPtr { }
 internal struct gr { }
-internal struct gt { }
-internal struct gu { }
-internal struct ib { }
+internal struct SkeletonPointerArray { }
+internal struct AnimatedSkeletonPointerArray { }
+internal struct ObjectResourceRefPtr { }
 internal struct ig { }
 internal struct ih { }
-internal struct lh { }
+internal struct StringGcRoot { }
 internal struct __m128 { }
 internal struct _EXCEPTION_POINTERS { }
 internal enum __enative_startup_state { }
 
 }
 
-namespace Havok.f
+namespace Havok.CrtImplementationDetails
 {
 
 internal struct LanguageSupport { }
